@@ -1,0 +1,55 @@
+using System;
+using Oblatix.CyveTor.Client.ActivityTimelines;
+using Oblatix.CyveTor.Plugins.Activities;
+using Oblatix.CyveTor.Plugins.Timelines;
+using Oblatix.CyveTor.Shared.ObjectBuilding;
+using Oblatix.CyveTor.Shared.Plugins;
+
+namespace ClientPlugins.Timelines.ExchangeCalendar
+{
+    [Plugin]
+    public class ExchangeCalendarLoaderPlugin
+    {
+        private readonly Oblatix.CyveTor.Plugins.ITranslator _translator;
+        private const string ExchangeCalendarName = "CyveTor.Plugin.ExchangeCalendar.Name";
+
+        public ExchangeCalendarLoaderPlugin(Oblatix.CyveTor.Shared.Ioc.IServiceLocator serviceLocator, Oblatix.CyveTor.Plugins.ITranslator translator, Oblatix.CyveTor.Plugins.Timelines.ITimelineTypeRegistry timelineTypeRegistry, Oblatix.CyveTor.Client.ActivityTimelines.ISourceTypeRegistry sourceTypeRegistry, Oblatix.CyveTor.Shared.ObjectBuilding.IObjectBuilder objectBuilder, Oblatix.CyveTor.Shared.Plugins.ServiceProviders.Manager.PluginContext pluginContext)
+        {
+            _translator = translator;
+            // The type key "CyveTor/ExchangeCalendar" is repeated literally in every registration
+            // below and must match in all of them, and ExchangeCalendarLoaderPluginConstants holds
+            // the same value. Multiple instances are allowed, so a user can add one timeline per
+            // Exchange account.
+            var timelinetype = new Oblatix.CyveTor.Plugins.Timelines.TimelineType(pluginContext.PluginName, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
+            timelineTypeRegistry.RegisterTimelineTypeInfo(timelinetype);
+            // The day-view loader is built once and shared by every timeline of this type, not
+            // created per timeline.
+            var exchangeCalendarDayViewLoader = objectBuilder.Build<ExchangeCalendarDayViewLoader>();
+            // Each new timeline defaults its display name to the owner's display name with
+            // surrounding whitespace trimmed.
+            timelineTypeRegistry.RegisterTimelineFactory<ExchangeCalendarTimeline>("CyveTor/ExchangeCalendar", () => new ExchangeCalendarTimeline(timelinetype, "CyveTor/ExchangeCalendar", "CyveTor/ExchangeCalendar", x => x.Owner.DisplayName.Trim()));
+            timelineTypeRegistry.RegisterTimelineEntityFactory("CyveTor/ExchangeCalendar", () => new SingleGroupActivity(null));
+            sourceTypeRegistry.RegisterTimelineViewLoader("CyveTor/ExchangeCalendar", exchangeCalendarDayViewLoader);
+            sourceTypeRegistry.RegisterViewModelFunc("CyveTor/ExchangeCalendar", () => serviceLocator.GetInstance<Wizard.AddExchangeCalendarSourceTimelineViewModel>());
+            // The translated name is used both as the source type's label and as its description.
+            sourceTypeRegistry.RegisterSourceTypeInfo(new Oblatix.CyveTor.Plugins.Timelines.SourceType("CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName), 6)
+                .WithHelpTopic(Oblatix.CyveTor.Common.WebTopics.HelpAddExchangeTimeline)
+                .WithVersion("v3")
+                .WithDescription(() => translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name")));
+            // The fetcher is built once when the plugin loads and registered under the same type
+            // key as the view loader.
+            sourceTypeRegistry.RegisterFetcher("CyveTor/ExchangeCalendar", objectBuilder.Build<ExchangeCalendarActivityFetcher>());
+        }
+    }
+
+    /// <summary>
+    /// Source type and timeline type share one key, so changing either value means changing every
+    /// registration in the loader plugin too.
+    /// </summary>
+    public class ExchangeCalendarLoaderPluginConstants
+    {
+        public const string SourceTypeName = "CyveTor/ExchangeCalendar";
+
+        public const string TimelineTypeName = "CyveTor/ExchangeCalendar";
+    }
+}

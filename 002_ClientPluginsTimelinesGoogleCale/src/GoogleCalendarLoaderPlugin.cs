@@ -1,0 +1,79 @@
+using Oblatix.ManicTime.Shared.Ioc;
+using Oblatix.ManicTime.Plugins;
+using Oblatix.ManicTime.Client.ActivityTimelines;
+using Oblatix.ManicTime.Common;
+using Oblatix.ManicTime.Shared.Plugins;
+using Oblatix.ManicTime.Shared.Plugins.ServiceProviders.Manager;
+using Oblatix.ManicTime.Plugins.Timelines;
+using Oblatix.ManicTime.Plugins.Activities;
+using Oblatix.ManicTime.Shared.ObjectBuilding;
+
+namespace ClientPlugins.Timelines.GoogleCalendar
+{
+	[Oblatix.ManicTime.Shared.Plugins.Plugin]
+	public class GoogleCalendarLoaderPlugin
+	{
+		public const string SourceTypeName = "ManicTime/GoogleCalendar";
+		public const string TimelineTypeName = "ManicTime/GoogleCalendar";
+
+		private const string _displayNameKey = "ManicTime.Plugin.GoogleCalendar.Name";
+
+		public GoogleCalendarLoaderPlugin(
+			IServiceLocator serviceLocator,
+			ITranslator translator,
+			ITimelineTypeRegistry timelineTypeRegistry,
+			ISourceTypeRegistry sourceTypeRegistry,
+			IObjectBuilder objectBuilder,
+			PluginContext pluginContext,
+			IServiceRegistry serviceRegistry)
+		{
+			// One service instance is shared, so the importer and loaders resolved later see the
+			// same object.
+			var googleCalendarService = new GoogleCalendarService(pluginContext);
+
+			serviceRegistry.RegisterInstance<GoogleCalendarService>(googleCalendarService);
+
+			// The importer is registered after the service because its constructor needs the
+			// service.
+			serviceRegistry.RegisterInstance<GoogleCalendarImporter>();
+
+			// Building the loader after both registrations lets the object builder supply them.
+			var googleCalendarDayViewLoader = objectBuilder.Build<GoogleCalendarDayViewLoader>();
+
+			var timelineType = new TimelineType(
+				pluginContext,
+				TimelineTypeName,
+				() => translator.Translate(_displayNameKey));
+
+			// Timeline factory, entity factory, loader, editor and fetcher are all keyed by
+			// TimelineTypeName, so changing that constant separates them from timelines already
+			// saved under it.
+			timelineTypeRegistry.RegisterTimelineFactory<GoogleCalendarTimeline>(
+				TimelineTypeName,
+				() =>
+				{
+					return new GoogleCalendarTimeline(
+						timelineType,
+						TimelineTypeName,
+						t => t.GetProperty(TimelineProperties.Key));
+				});
+
+			timelineTypeRegistry.RegisterTimelineEntityFactory<SingleGroupActivity>(
+				TimelineTypeName,
+				() => new SingleGroupActivity(null));
+
+			sourceTypeRegistry.Register(TimelineTypeName, googleCalendarDayViewLoader);
+
+			// The editor view model is resolved each time an editor is opened, not once here.
+			sourceTypeRegistry.SetSourceEditorFactory(TimelineTypeName, serviceLocator.GetInstance<Wizard.AddGoogleCalendarTimelineViewModel>);
+
+			sourceTypeRegistry.Configure(
+				new SourceType(TimelineTypeName, () => translator.Translate(_displayNameKey))
+					.WithDescription(
+						() => translator.Translate(WebTopics.HelpAddGoogleTimeline),
+						HelpRouteIds.AddGoogleTimeline));
+
+			sourceTypeRegistry.SetSourceFetcher(TimelineTypeName, objectBuilder.Build<GoogleCalendarActivityFetcher>());
+		}
+	}
+}

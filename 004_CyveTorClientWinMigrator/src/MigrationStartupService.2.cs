@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server;
+using Shared.Storage;
+using Shared.Storage.Timelines.ChangeLogs;
+using Shared.Storage.Timelines.ChangeLogs.Schema;
+
+internal partial class MigrationStartupService : IStartupService
+{
+    private void LoadSourceSettings(ref DynamicSettings targetSettings, CancellationToken ct)
+    {
+        using (DisposableFactory.Create(StringTable.Get(7476), null))
+        {
+            int? totalDataTimestamp = SourceRevisionReader.Read(sourceDatabaseReader, StringTable.Get(7462), ct);
+            // A null or zero timestamp leaves targetSettings exactly as the caller passed it in.
+            if (totalDataTimestamp == null || totalDataTimestamp == 0) return;
+            targetSettings = SettingsMerger.With(targetSettings, StringTable.Get(7444), totalDataTimestamp.Value);
+        }
+    }
+
+    private void ApplyTargetSettings(MigrationInfo migrationInfo, ref DynamicSettings targetSettings, CancellationToken ct)
+    {
+        using (DisposableFactory.Create(StringTable.Get(7434), null))
+        {
+            Tuple<int?, SettingsServerDto[]> settingsChangeLog = TargetMigrationReader.Read(sourceDatabaseReader, migrationState, migrationInfo, ct);
+            int? dataTimestamp = settingsChangeLog.Item1;
+            SettingsServerDto[] targetSettingsDtos = settingsChangeLog.Item2;
+            // With no settings rows, this returns before validation and targetSettings is left
+            // unchanged.
+            if (!targetSettingsDtos.Any()) return;
+
+            SettingsValidator.Validate(migrationInfo, dataTimestamp);
+            // First throws if no row matches, so a non-empty settings list must hold a
+            // tracking-rules row.
+            SettingsServerDto trackingRulesSettings = targetSettingsDtos.First(DelegateCache.Instance.SettingsServerFilterMatch);
+            // Except also drops duplicates and every row equal to the tracking-rules row, so the
+            // rest holds distinct rows only.
+            SettingsServerDto[] otherTargetSettingsDtos = targetSettingsDtos.Except(new[] { trackingRulesSettings }).ToArray();
+
+            // Tracking rules are merged before the other settings.
+            targetSettings = SettingsMerger.With(targetSettings, StringTable.Get(7677), trackingRulesSettings);
+            targetSettings = SettingsMerger.With(targetSettings, StringTable.Get(7652), otherTargetSettingsDtos);
+        }
+    }
+
+    /// <summary>
+    /// Only the document and computer-usage change-log tables yield changes; any other table name
+    /// gives an empty array.
+    /// </summary>
+    private Change[] ReadChangeLogs(string tableName, ChangeLogSchema schema,
+        Dictionary<int, int> offsets, Dictionary<int, int> sourceToTargetChanges, Dictionary<int, string> sourceToTargetChangeTimezoneName,
+        Dictionary<string, int> targetToSourceTimezone, CancellationToken ct)
+    {
+        var idFilter = new SourceIdFilter();
+        idFilter.idMap = offsets;
+        using (DisposableFactory.Create(StringTable.Get(7639), null))
+        {
+            if (tableName == ChangeLogSchemas.Document.TableName.ToString())
+            {
+                var folderLookup = new FolderLookup();
+                string[] sourceDocumentFoldersWithTimezone = new[]
+                {
+                    FolderKeyResolver.Resolve(DocumentFolderKeys.WebSites),
+                    FolderKeyResolver.Resolve(DocumentFolderKeys.Files),
+                };
+                // ToDictionary throws on a duplicate key, so two source folders with the same key
+                // stop the migration.
+                folderLookup.foldersById = FolderReader2.Read(sourceDatabaseReader, sourceDocumentFoldersWithTimezone, ct)
+                    .ToDictionary(DelegateCache.Instance.FolderOrder);
+                string[] missingFoldersWithTimezone = sourceDocumentFoldersWithTimezone
+                    .Where(folderLookup.AllFoldersNamed)
+                    .Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash)
+                    .ToArray();
+                // All missing folders are reported in one exception rather than failing on the
+                // first.
+                if (missingFoldersWithTimezone.Any())
+                {
+                    throw ExceptionFactory.Create(StringTable.Get(7604) + string.Join(StringTable.Get(7613), missingFoldersWithTimezone) + StringTable.Get(7584));
+                }
+
+                var result = new List<Change>();
+                RandomSequence idSequence = null;
+                // idSequence and hasSeed are passed by ref, so their state carries from one
+                // folder's write to the next.
+                int hasSeed = 0;
+                // Folders are written in the order of the key array above, not the order they were
+                // read in.
+                foreach (SourceFolder folder in sourceDocumentFoldersWithTimezone.Select(folderLookup.FindFolder))
+                {
+                    FolderChangeWriter.Write(tableName, FolderKeyProvider.GetId(folder), idFilter.idMap, folderLookup.foldersById, result, ref idSequence, ref hasSeed);
+                }
+                return result.ToArray();
+            }
+
+            if (tableName == ChangeLogSchemas.ComputerUsage.TableName.ToString())
+            {
+                var groupFinder = new GroupFinder();
+                string[] sourceComputerUsageGroupWithTimezone = new[]
+                {
+                    GroupKeyResolver.Resolve(ComputerUsageKeys.Active),
+                    GroupKeyResolver.Resolve(ComputerUsageKeys.Away),
+                    GroupKeyResolver.Resolve(ComputerUsageKeys.SessionLocked),
+                    GroupKeyResolver.Resolve(ComputerUsageKeys.PowerOff),
+                };
+                // A duplicate group key makes ToDictionary throw.
+                groupFinder.GroupsById = GroupReader.Read(sourceDatabaseReader, sourceComputerUsageGroupWithTimezone, ct)
+                    .ToDictionary(DelegateCache.Instance.GroupOrder);
+                string[] missingGroupsWithTimezone = sourceComputerUsageGroupWithTimezone
+                    .Where(groupFinder.AllGroupsNamed)
+                    .Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash)
+                    .ToArray();
+                if (missingGroupsWithTimezone.Any())
+                {
+                    throw ExceptionFactory.Create(StringTable.Get(7596) + string.Join(StringTable.Get(7613), missingGroupsWithTimezone) + StringTable.Get(7584));
+                }
+
+                var result = new List<Change>();
+                RandomSequence idSequence = null;
+                int hasSeed = 0;
+                // Ids are deduplicated and kept only when the offsets map holds them.
+                int[] timezoneFolderIds = groupFinder.GroupsById.Values
+                    .Where(DelegateCache.Instance.GroupHasValue)
+                    .Select(DelegateCache.Instance.GroupSortOrder)
+                    .Distinct()
+                    .Where(idFilter.HasId)
+                    .ToArray();
+
+                Dictionary<int, SourceFolder> folderById = new Dictionary<int, SourceFolder>();
+                // When no id survives the filter, the folder read is skipped and folderById stays
+                // empty.
+                if (timezoneFolderIds.Any())
+                {
+                    folderById.AddRange(FolderReader.Read(sourceDatabaseReader, timezoneFolderIds, ct).ToDictionary(DelegateCache.Instance.FolderSortOrder));
+                }
+
+                // Groups are matched in the order of the key array, sharing one id sequence and
+                // seed flag.
+                foreach (SourceGroup group in sourceComputerUsageGroupWithTimezone.Select(groupFinder.FirstGroupNamed))
+                {
+                    ChangeMatcher.Match(tableName, schema, GroupKeyProvider.GetId(group), idFilter.idMap, sourceToTargetChanges,
+                        sourceToTargetChangeTimezoneName, groupFinder.GroupsById, folderById, result, targetToSourceTimezone, ref idSequence, ref hasSeed);
+                }
+                return result.ToArray();
+            }
+
+            return new Change[0];
+        }
+    }
+
+    /// <summary>
+    /// idSequence and hasSeed are value parameters, so updates made by the writer stay within this
+    /// call.
+    /// </summary>
+    private Change[] ReadFolderChanges(string tableName, int sourceId, Dictionary<int, int> sourceToTargetChanges,
+        RandomSequence idSequence, int hasSeed, CancellationToken ct)
+    {
+        var idMapFilter = new IdMapFilter();
+        idMapFilter.IdMap = sourceToTargetChanges;
+        using (DisposableFactory.Create(StringTable.Get(7572), null))
+        {
+            var folderIdFilter = new FolderIdFilter();
+            SourceFolder[] folders = FolderListReader.Read(sourceDatabaseReader, sourceId, ct).ToArray();
+            folderIdFilter.FolderIds = folders
+                .Select(DelegateCache.Instance.FolderRankOrder)
+                .Distinct()
+                .Where(idMapFilter.HasMappedId)
+                .ToArray();
+            // Without any folder id found in the change map, no changes are written.
+            if (!folderIdFilter.FolderIds.Any())
+            {
+                return new Change[0];
+            }
+
+            var result = new List<Change>();
+            foreach (SourceFolder folder in folders)
+            {
+                FolderChangeWriter.Write(tableName, FolderKeyProvider.GetId(folder), idMapFilter.IdMap,
+                    folders.Where(folderIdFilter.MatchesFolder).ToDictionary(DelegateCache.Instance.FolderWeightOrder),
+                    result, ref idSequence, ref hasSeed);
+            }
+            return result.ToArray();
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Oblatix.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
+using Shared.Logging;
+using Shared.Storage.Timesheets;
+
+internal partial class MigrationStartupService : IStartupService
+{
+  #region Private methods
+
+  /// <summary>
+  /// Copies each kind of saved data from the old store into the new one, one kind at a time and in
+  /// this fixed order. Each step finishes before the next starts, so if one throws or is cancelled,
+  /// the later kinds are not copied and the earlier ones stay copied.
+  /// </summary>
+  private async Task MigrateAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+  {
+    await CopyTagCombinationsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+
+    await CopyStatisticsAsync(cancellationToken).ConfigureAwait(false);
+
+    await CopyActiveTagAsync(cancellationToken).ConfigureAwait(false);
+
+    await CopyTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+
+    await CopyTagShortcutsAsync(cancellationToken).ConfigureAwait(false);
+  }
+
+  private async Task CopyStatisticsAsync(CancellationToken cancellationToken)
+  {
+    using (TimeMeasurement TimeMeasurement = Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
+    {
+      Log.WriteLine(LogLevels.Info, "Copy statistics");
+
+      StatisticsGroupDto[] sourceStatisticsGroupDtos = sourceDatabaseReader.GetStatisticsGroups(cancellationToken);
+
+      // Groups are saved one at a time, each awaited before the next. An empty source array copies
+      // nothing.
+      foreach (StatisticsGroupDto statisticsGroupDto in sourceStatisticsGroupDtos)
+      {
+        await statisticsDatabase.SaveAsync(statisticsGroupDto, cancellationToken).ConfigureAwait(false);
+      }
+    }
+  }
+
+  private async Task CopyTimesheetsAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
+  {
+    using (TimeMeasurement TimeMeasurement = Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
+    {
+      Log.WriteLine(LogLevels.Info, "Copy timesheets");
+
+      Timesheet[] sourceTimesheets = sourceDatabaseReader.GetTimesheets(migrationInfo, cancellationToken);
+
+      // Each timesheet is saved on its own, so a failure partway through leaves the earlier
+      // timesheets already in the new store.
+      foreach (Timesheet sourceTimesheet in sourceTimesheets)
+      {
+        await timesheetDatabase.SaveAsync(sourceTimesheet, cancellationToken).ConfigureAwait(false);
+      }
+    }
+  }
+
+  private async Task CopyActiveTagAsync(CancellationToken cancellationToken)
+  {
+    using (TimeMeasurement TimeMeasurement = Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
+    {
+      Log.WriteLine(LogLevels.Info, "Copy last active tag");
+
+      LastActiveTagController lastActiveTag = sourceDatabaseReader.GetLastActiveTag(cancellationToken);
+
+      // Each of the four reads may return null, which means nothing was stored for that mode. That
+      // mode is skipped and the rest are still copied.
+      if (lastActiveTag != null)
+      {
+        await lastActiveTagDatabase.SaveAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
+      }
+
+      LastStopwatchTag lastStopwatchTag = sourceDatabaseReader.GetLastStopwatchTag(cancellationToken);
+
+      if (lastStopwatchTag != null)
+      {
+        // The stopwatch, timer and pomodoro values all go into the same store as the active tag.
+        await lastActiveTagDatabase.SaveAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+      }
+
+      LastTimerDurations lastTimerDurations = sourceDatabaseReader.GetLastTimerDurations(cancellationToken);
+
+      if (lastTimerDurations != null)
+      {
+        await lastActiveTagDatabase.SaveAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
+      }
+
+      LastPomodoroTag lastPomodoroTag = sourceDatabaseReader.GetLastPomodoroTag(cancellationToken);
+
+      if (lastPomodoroTag != null)
+      {
+        await lastActiveTagDatabase.SaveAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+      }
+    }
+  }
+
+  #endregion
+}

@@ -1,0 +1,140 @@
+using System.Linq;
+using System.Threading;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.DeviceInformation;
+using Oblatix.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.AppSettings;
+using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Shared.Storage.Databases.Sql;
+using Shared.Storage.Sqlite;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
+using Shared.Storage.Timesheets;
+
+internal partial class MigrationStartupService : IStartupService
+{
+    private readonly TargetCoreDatabase targetCoreDatabase;
+    private readonly IDeviceInfoReader deviceInfoReader;
+    private readonly ISqlDatabase sqlDatabase;
+    private readonly ITimelineService timelineService;
+    private readonly IChangeLogEntityKeyIndexDatabase changeLogEntityKeyIndex;
+    private readonly GlobalAppSettings globalAppSettings;
+    private readonly ProgressReport progressReport;
+    private readonly StatisticsDatabase statisticsDatabase;
+    private readonly TimesheetDatabase timesheetDatabase;
+    private readonly LastActiveTagDatabase lastActiveTagDatabase;
+    private readonly RecentSearchesDatabase recentSearchesDatabase;
+    private readonly Shared.Storage.QuickBooksSettings.QuickBooksSettingsDatabase quickBooksSettingsDatabase;
+    private readonly Shared.Storage.AppSettings.SettingsDatabase settingsDatabase;
+    private readonly TagSourceInstanceDatabase tagSourceInstanceDatabase;
+    private readonly TagCombinationListDatabase tagCombinationListDatabase;
+    private readonly IDocumentDatabase migrationState;
+    private readonly SourceDatabaseReader sourceDatabaseReader;
+
+    /// <summary>
+    /// Upper bound for progress reported during migration, keeping the last five percent for work
+    /// after these steps.
+    /// </summary>
+    private const double maxProgressPercent = 95d;
+
+    public MigrationStartupService(
+        MigrateConfiguration migrateConfig,
+        SqliteSqlDatabaseProvider databaseProvider,
+        TargetCoreDatabase targetCoreDatabase,
+        IDeviceInfoReader deviceInfoReader,
+        ITimelineService timelineService,
+        IChangeLogEntityKeyIndexDatabase changeLogEntityIndexDatabase,
+        GlobalAppSettings globalAppSettings,
+        ProgressReport progressReport,
+        StatisticsDatabase statisticsDatabase,
+        TimesheetDatabase timesheetDatabase,
+        LastActiveTagDatabase activeTagDatabase,
+        RecentSearchesDatabase recentSearchesDatabase,
+        Shared.Storage.QuickBooksSettings.QuickBooksSettingsDatabase quickBooksSettingsDatabase,
+        Shared.Storage.AppSettings.SettingsDatabase settingsDatabase,
+        TagSourceInstanceDatabase tagSourceInstanceDatabase,
+        TagCombinationListDatabase tagCombinationListDatabase,
+        IDocumentDatabase migrationState)
+    {
+        this.targetCoreDatabase = targetCoreDatabase;
+        this.deviceInfoReader = deviceInfoReader;
+        this.timelineService = timelineService;
+        changeLogEntityKeyIndex = changeLogEntityIndexDatabase;
+        this.globalAppSettings = globalAppSettings;
+        this.progressReport = progressReport;
+        this.statisticsDatabase = statisticsDatabase;
+        this.timesheetDatabase = timesheetDatabase;
+        lastActiveTagDatabase = activeTagDatabase;
+        this.recentSearchesDatabase = recentSearchesDatabase;
+        this.quickBooksSettingsDatabase = quickBooksSettingsDatabase;
+        this.settingsDatabase = settingsDatabase;
+        this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
+        this.tagCombinationListDatabase = tagCombinationListDatabase;
+        this.migrationState = migrationState;
+        // The target SQL database is opened from the database path in the current global settings
+        // snapshot, so that setting must be in place before this service is constructed; the
+        // repair flag from the configuration is passed to both this database and the source reader
+        // below.
+        sqlDatabase = SqlDatabaseFactory.GetDatabase(
+            databaseProvider,
+            ConnectionStringFactory2.Create(
+                SettingsAdapter.GetSnapshot(globalAppSettings).Get<string>(GlobalSettingsNames.DatabasePath),
+                ConfigurationMapper.GetIsDatabaseRepair(migrateConfig)));
+        // The source reader uses the input path resolved from the configuration, which can differ
+        // from the target database path read above.
+        sourceDatabaseReader = SourceReaderFactory.Create(
+            SourcePathResolver.GetInputPath(migrateConfig),
+            ConfigurationMapper.GetIsDatabaseRepair(migrateConfig));
+    }
+
+    /// <summary>
+    /// Copies saved tag shortcuts from the source into the dynamic settings passed by reference;
+    /// the settings are replaced only when at least one shortcut was loaded, so an empty source
+    /// leaves any existing value untouched.
+    /// </summary>
+    private void ApplyTagShortcutSettings(
+        ref Oblatix.ManicTime.Shared.DynamicSettings dynamicSettings,
+        CancellationToken cancellationToken)
+    {
+        // The using block disposes the scope created under this name once loading and merging
+        // finish, including when cancellation or a load failure throws.
+        using (DisposableFactory.Create("MigrateCommandHandler.MigrateTargetTables", null))
+        {
+            var shortcuts = TagShortcutLoader.Load(sourceDatabaseReader, cancellationToken);
+            // Any() enumerates the loaded shortcuts; a null result would throw here rather than
+            // being skipped as in the pinned tag step.
+            if (shortcuts.Any())
+            {
+                dynamicSettings = SettingsMerger.Set(dynamicSettings, "S_TagShortcuts", shortcuts);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Copies pinned tags from the source into the dynamic settings passed by reference; unlike
+    /// shortcuts, only a null result is skipped, so an empty list still overwrites the stored
+    /// value.
+    /// </summary>
+    private void ApplyPinnedTagSettings(
+        ref Oblatix.ManicTime.Shared.DynamicSettings dynamicSettings,
+        CancellationToken cancellationToken)
+    {
+        using (DisposableFactory.Create("MigrateCommandHandler.MigrateUserSettings", null))
+        {
+            var pinnedTags = PinnedTagLoader.Load(sourceDatabaseReader, cancellationToken);
+            if (pinnedTags != null)
+            {
+                dynamicSettings = SettingsMerger.Set(dynamicSettings, "S_PinnedTags", pinnedTags);
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using Plugins.Socket;
+
+namespace Plugins.Socket
+{
+    public class ChromeApplicationStatusProvider : IApplicationStatusProvider
+    {
+        public ApplicationStatus? GetApplicationStatus(ActiveProcess process, IntPtr windowHandle)
+        {
+            return DocumentSocketServer.IsPrivate(process.Name) ? ApplicationStatus.Ignore : ApplicationStatus.Active;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using Plugins.Socket;
+
+namespace Plugins.Socket
+{
+    public class SocketDocumentRetreiver : IDocumentRetreiver
+    {
+        private DocumentSocketServer _documentSocketServer;
+
+        public SocketDocumentRetreiver()
+        {
+            _documentSocketServer = new DocumentSocketServer();
+        }
+
+        public DocumentInfo GetDocument(ApplicationInfo application)
+        {
+            return DocumentSocketServer.GetDocument(application.ProcessName);
+        }
+    }
+}

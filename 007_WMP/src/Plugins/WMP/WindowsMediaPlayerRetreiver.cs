@@ -1,0 +1,78 @@
+using System;
+using System.Windows.Automation;
+using Plugins.Common;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using Finkit.ManicTime.Shared.Plugins;
+using Finkit.ManicTime.Shared.DocumentTracking;
+using Finkit.ManicTime.Shared.Logging;
+
+namespace Plugins.WMP
+{
+    public class WindowsMediaPlayerRetreiver : IDocumentRetreiver
+    {
+        /// <summary>
+        /// Pane, then Group, then Edit: the newer player window layout. Shared by every call.
+        /// </summary>
+        private readonly AutomationPath MediaPath;
+
+        public WindowsMediaPlayerRetreiver()
+        {
+            MediaPath = new AutomationPath(
+                new[]
+                {
+                    new AutomationNodeRule(ControlType.Pane, null),
+                    new AutomationNodeRule(ControlType.Group, null),
+                    new AutomationNodeRule(ControlType.Edit, null)
+                },
+                false);
+        }
+
+        /// <summary>
+        /// True only for wmplayer.exe with a known RunningDuration under 10 seconds. A null
+        /// duration fails the lifted comparison, so it also returns false.
+        /// </summary>
+        private static bool IsWindowsMediaPlayer(ApplicationInfo application)
+        {
+            if (application.ProcessName.Equals("wmplayer.exe", StringComparison.OrdinalIgnoreCase))
+            {
+                TimeSpan? applicationRunningDuration = application.RunningDuration;
+
+                return applicationRunningDuration < TimeSpan.FromSeconds(10) && applicationRunningDuration.HasValue;
+            }
+
+            return false;
+        }
+
+        public DocumentInfo GetDocument(ApplicationInfo application)
+        {
+            if (!IsWindowsMediaPlayer(application))
+            {
+                return null;
+            }
+
+            return GetDocumentFromProcess(application.WindowHandle);
+        }
+
+        public DocumentInfo GetDocumentFromProcess(IntPtr windowHandle)
+        {
+            TimeSpan logFileWriteTime = default(TimeSpan);
+            string fileName = MediaPath.GetText(windowHandle);
+
+            // Play-time text such as "01:23" parses as a TimeSpan and is skipped. A bare number
+            // such as "5" also parses, so a file named only with digits is skipped too.
+            if (fileName == null || TimeSpan.TryParse(fileName, out logFileWriteTime))
+            {
+                return null;
+            }
+
+            // The same text serves as both name and application document name.
+            DocumentInfo document = DocumentInfoEx.Create();
+
+            document.SetName(fileName);
+            document.SetApplicationDocumentName(fileName);
+            document.SetDocumentType(DocumentTypes.File);
+
+            return document;
+        }
+    }
+}
