@@ -1,26 +1,26 @@
 using System;
-using Oblatix.CyveTor.Client.ActivityTimelines;
-using Oblatix.CyveTor.Plugins.Activities;
-using Oblatix.CyveTor.Plugins.Timelines;
-using Oblatix.CyveTor.Shared.ObjectBuilding;
-using Oblatix.CyveTor.Shared.Plugins;
+using Finkit.ManicTime.Client.ActivityTimelines;
+using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Plugins.Timelines;
+using Finkit.ManicTime.Shared.ObjectBuilding;
+using Finkit.ManicTime.Shared.Plugins;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar
 {
     [Plugin]
     public class ExchangeCalendarLoaderPlugin
     {
-        private readonly Oblatix.CyveTor.Plugins.ITranslator _translator;
+        private readonly Finkit.ManicTime.Plugins.ITranslator _translator;
         private const string ExchangeCalendarName = "CyveTor.Plugin.ExchangeCalendar.Name";
 
-        public ExchangeCalendarLoaderPlugin(Oblatix.CyveTor.Shared.Ioc.IServiceLocator serviceLocator, Oblatix.CyveTor.Plugins.ITranslator translator, Oblatix.CyveTor.Plugins.Timelines.ITimelineTypeRegistry timelineTypeRegistry, Oblatix.CyveTor.Client.ActivityTimelines.ISourceTypeRegistry sourceTypeRegistry, Oblatix.CyveTor.Shared.ObjectBuilding.IObjectBuilder objectBuilder, Oblatix.CyveTor.Shared.Plugins.ServiceProviders.Manager.PluginContext pluginContext)
+        public ExchangeCalendarLoaderPlugin(Finkit.ManicTime.Shared.Ioc.IServiceLocator serviceLocator, Finkit.ManicTime.Plugins.ITranslator translator, Finkit.ManicTime.Plugins.Timelines.ITimelineTypeRegistry timelineTypeRegistry, Finkit.ManicTime.Client.ActivityTimelines.ISourceTypeRegistry sourceTypeRegistry, Finkit.ManicTime.Shared.ObjectBuilding.IObjectBuilder objectBuilder, Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager.PluginContext pluginContext)
         {
             _translator = translator;
             // The type key "CyveTor/ExchangeCalendar" is repeated literally in every registration
             // below and must match in all of them, and ExchangeCalendarLoaderPluginConstants holds
             // the same value. Multiple instances are allowed, so a user can add one timeline per
             // Exchange account.
-            var timelinetype = new Oblatix.CyveTor.Plugins.Timelines.TimelineType(pluginContext.PluginName, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
+            var timelinetype = new Finkit.ManicTime.Plugins.Timelines.TimelineType(pluginContext.PluginName, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
             timelineTypeRegistry.RegisterTimelineTypeInfo(timelinetype);
             // The day-view loader is built once and shared by every timeline of this type, not
             // created per timeline.
@@ -32,8 +32,8 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             sourceTypeRegistry.RegisterTimelineViewLoader("CyveTor/ExchangeCalendar", exchangeCalendarDayViewLoader);
             sourceTypeRegistry.RegisterViewModelFunc("CyveTor/ExchangeCalendar", () => serviceLocator.GetInstance<Wizard.AddExchangeCalendarSourceTimelineViewModel>());
             // The translated name is used both as the source type's label and as its description.
-            sourceTypeRegistry.RegisterSourceTypeInfo(new Oblatix.CyveTor.Plugins.Timelines.SourceType("CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName), 6)
-                .WithHelpTopic(Oblatix.CyveTor.Common.WebTopics.HelpAddExchangeTimeline)
+            sourceTypeRegistry.RegisterSourceTypeInfo(new Finkit.ManicTime.Plugins.Timelines.SourceType("CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName), 6)
+                .WithHelpTopic(Finkit.ManicTime.Common.WebTopics.HelpAddExchangeTimeline)
                 .WithVersion("v3")
                 .WithDescription(() => translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name")));
             // The fetcher is built once when the plugin loads and registered under the same type

@@ -1,6 +1,6 @@
 using System;
 using System.ServiceModel;
-using Oblatix.CyveTor.Client.Exchange365WebService;
+using Finkit.ManicTime.Client.Exchange365WebService;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar
 {

@@ -1,6 +1,6 @@
 using System;
-using Oblatix.CyveTor.Plugins.Serialization;
-using Oblatix.CyveTor.Plugins.Timelines;
+using Finkit.ManicTime.Plugins.Serialization;
+using Finkit.ManicTime.Plugins.Timelines;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar
 {
@@ -38,7 +38,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             set => Properties["ExchangeCalendarId"] = value;
         }
 
-        public ExchangeCalendarTimeline(Oblatix.CyveTor.Plugins.Timelines.TimelineType timelineType, string typeName, string genericTypeName, Func<Timeline, string> getDefaultDisplayName) : base(timelineType, typeName, genericTypeName, getDefaultDisplayName)
+        public ExchangeCalendarTimeline(Finkit.ManicTime.Plugins.Timelines.TimelineType timelineType, string typeName, string genericTypeName, Func<Timeline, string> getDefaultDisplayName) : base(timelineType, typeName, genericTypeName, getDefaultDisplayName)
         {
         }
     }

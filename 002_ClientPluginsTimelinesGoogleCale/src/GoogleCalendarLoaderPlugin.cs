@@ -1,16 +1,16 @@
-using Oblatix.ManicTime.Shared.Ioc;
-using Oblatix.ManicTime.Plugins;
-using Oblatix.ManicTime.Client.ActivityTimelines;
-using Oblatix.ManicTime.Common;
-using Oblatix.ManicTime.Shared.Plugins;
-using Oblatix.ManicTime.Shared.Plugins.ServiceProviders.Manager;
-using Oblatix.ManicTime.Plugins.Timelines;
-using Oblatix.ManicTime.Plugins.Activities;
-using Oblatix.ManicTime.Shared.ObjectBuilding;
+using Finkit.ManicTime.Shared.Ioc;
+using Finkit.ManicTime.Plugins;
+using Finkit.ManicTime.Client.ActivityTimelines;
+using Finkit.ManicTime.Common;
+using Finkit.ManicTime.Shared.Plugins;
+using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
+using Finkit.ManicTime.Plugins.Timelines;
+using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Shared.ObjectBuilding;
 
 namespace ClientPlugins.Timelines.GoogleCalendar
 {
-	[Oblatix.ManicTime.Shared.Plugins.Plugin]
+	[Finkit.ManicTime.Shared.Plugins.Plugin]
 	public class GoogleCalendarLoaderPlugin
 	{
 		public const string SourceTypeName = "ManicTime/GoogleCalendar";

@@ -4,8 +4,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
-using Oblatix.ManicTime.Logging;
-using Oblatix.ManicTime.Shared.StartupServices;
+using Finkit.ManicTime.Logging;
+using Finkit.ManicTime.Shared.StartupServices;
 
 partial class MigrationStartupService : IStartupService
 {

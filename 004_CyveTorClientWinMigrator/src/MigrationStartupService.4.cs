@@ -1,5 +1,5 @@
-using Oblatix.ManicTime.Shared.Helpers;
-using Oblatix.ManicTime.Shared.StartupServices;
+using Finkit.ManicTime.Shared.Helpers;
+using Finkit.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using Shared.Storage;
 using Shared.Storage.Databases;

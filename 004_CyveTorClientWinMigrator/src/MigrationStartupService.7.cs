@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Oblatix.ManicTime.Shared.StartupServices;
+using Finkit.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 
 internal partial class MigrationStartupService : IStartupService

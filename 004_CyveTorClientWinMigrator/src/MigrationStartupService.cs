@@ -1,9 +1,9 @@
 using System.Linq;
 using System.Threading;
-using Oblatix.ManicTime.Shared;
-using Oblatix.ManicTime.Shared.AppSettings;
-using Oblatix.ManicTime.Shared.DeviceInformation;
-using Oblatix.ManicTime.Shared.StartupServices;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.AppSettings;
+using Finkit.ManicTime.Shared.DeviceInformation;
+using Finkit.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.AppSettings;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
@@ -102,7 +102,7 @@ internal partial class MigrationStartupService : IStartupService
     /// leaves any existing value untouched.
     /// </summary>
     private void ApplyTagShortcutSettings(
-        ref Oblatix.ManicTime.Shared.DynamicSettings dynamicSettings,
+        ref Finkit.ManicTime.Shared.DynamicSettings dynamicSettings,
         CancellationToken cancellationToken)
     {
         // The using block disposes the scope created under this name once loading and merging
@@ -125,7 +125,7 @@ internal partial class MigrationStartupService : IStartupService
     /// value.
     /// </summary>
     private void ApplyPinnedTagSettings(
-        ref Oblatix.ManicTime.Shared.DynamicSettings dynamicSettings,
+        ref Finkit.ManicTime.Shared.DynamicSettings dynamicSettings,
         CancellationToken cancellationToken)
     {
         using (DisposableFactory.Create("MigrateCommandHandler.MigrateUserSettings", null))

@@ -1,8 +1,8 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using Oblatix.ManicTime.Shared;
-using Oblatix.ManicTime.Shared.AppSettings;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.AppSettings;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;

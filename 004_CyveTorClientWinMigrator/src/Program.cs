@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using Oblatix.ManicTime.Shared;
+using Finkit.ManicTime.Shared;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 
 internal class Launcher

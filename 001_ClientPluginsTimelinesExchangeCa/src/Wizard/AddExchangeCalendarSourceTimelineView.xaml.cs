@@ -1,4 +1,4 @@
-using Oblatix.CyveTor.Client.Main.Views;
+using Finkit.ManicTime.Client.Main.Views;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using Oblatix.CyveTor.Client.Views;
-using Oblatix.CyveTor.Common;
-using Oblatix.CyveTor.Common.Core;
-using Oblatix.CyveTor.Common.Servers.Repositories;
-using Oblatix.CyveTor.Plugins;
+using Finkit.ManicTime.Client.Views;
+using Finkit.ManicTime.Common;
+using Finkit.ManicTime.Common.Core;
+using Finkit.ManicTime.Common.Servers.Repositories;
+using Finkit.ManicTime.Plugins;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 {
