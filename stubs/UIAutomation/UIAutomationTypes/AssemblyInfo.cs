@@ -1,0 +1,4 @@
+// Stands in for the UIAutomationTypes assembly of .NET Framework (absent under Mono).
+using System.Reflection;
+
+[assembly: AssemblyVersion("4.0.0.0")]
