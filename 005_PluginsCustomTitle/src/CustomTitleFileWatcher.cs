@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Plugins.CustomTitle
 {
-    public class CustomTitleFileWatcher
+    public class CustomTitleFileWatcher : IDisposable
     {
         readonly object locker = new object();
         /// <summary>
@@ -127,6 +127,11 @@ namespace Plugins.CustomTitle
                     m_DirectoryWatcher = null;
                 }
             }
+        }
+
+        public void Dispose()
+        {
+            Stop();
         }
 
         void M_FileSystemWatcher_Event(object sender, FileSystemEventArgs e)
