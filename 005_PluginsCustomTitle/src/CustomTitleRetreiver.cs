@@ -112,9 +112,9 @@ namespace Plugins.CustomTitle
                         {
                             return new DocumentInfo
                             {
-                                DisplayName = title,
-                                DocumentPath = path,
-                                DocumentType = DocumentTypes.File
+                                Path = title,
+                                LongName = path,
+                                Type = DocumentTypes.File
                             };
                         }
                     }
