@@ -52,7 +52,7 @@ namespace Shared.Storage.Timelines
 			if (_timer != null)
 				_timer.Start();
 
-			return Task.FromResult(StartupServiceStartResult.Success);
+			return Task.FromResult(StartupServiceStartResult.Started);
 		}
 
 		public async Task StopAsync(CancellationToken cancellationToken)
