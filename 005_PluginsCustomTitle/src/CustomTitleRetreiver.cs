@@ -1,4 +1,5 @@
 using Finkit.ManicTime.Shared.DocumentTracking;
+using Finkit.ManicTime.Shared.Logging;
 using CyveTor.Client.Tracker;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
@@ -26,8 +27,8 @@ namespace Plugins.CustomTitle
             public string DocumentFormat { get; set; }
         }
 
-        private static readonly string rulesFileName = StringTable.LookupString(8157);
-        private static readonly string def_plus = StringTable.LookupString(8141);
+        private static readonly string rulesFileName = StringTable.Get(8157);
+        private static readonly string def_plus = StringTable.Get(8141);
 
         private readonly string commonRulesDir;
         private readonly string localRulesDir;

@@ -1,6 +1,7 @@
 using Finkit.ManicTime.Shared.AppSettings;
 using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
+using Finkit.ManicTime.Shared.Logging;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using System;
 using System.IO;
@@ -20,7 +21,7 @@ namespace Plugins.CustomTitle
 
             // Migration runs before deployment so that a user's own rules take the place of the
             // default file instead of being skipped.
-            MoveRulesFile(Path.Combine(appSettingsSnapshot.DataFolder, StringTable.LookupString(8131)), retreiver.GetCommonRulesFilePath());
+            MoveRulesFile(Path.Combine(appSettingsSnapshot.DataFolder, StringTable.Get(8131)), retreiver.GetCommonRulesFilePath());
             DeployRulesFile(retreiver.GetCommonRulesFilePath());
 
             serviceRegistry.RegisterInstance<IDocumentRetreiver>(retreiver);
@@ -69,7 +70,7 @@ namespace Plugins.CustomTitle
 
                 CreateDirectory(file);
                 File.WriteAllText(file, Resource.LocalizedText);
-                Log.Debug(StringTable.LookupString(7979), file);
+                Log.Debug(StringTable.Get(7979), file);
             }
             catch (Exception x) { Log.Exception(x); }
         }
