@@ -20,8 +20,8 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             // below and must match in all of them, and ExchangeCalendarLoaderPluginConstants holds
             // the same value. Multiple instances are allowed, so a user can add one timeline per
             // Exchange account.
-            var timelinetype = new Finkit.ManicTime.Plugins.Timelines.TimelineType(pluginContext.PluginName, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
-            timelineTypeRegistry.RegisterTimelineTypeInfo(timelinetype);
+            var timelinetype = new Finkit.ManicTime.Plugins.Timelines.TimelineType(pluginContext, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
+            timelineTypeRegistry.RegisterTimelineType(timelinetype, true);
             // The day-view loader is built once and shared by every timeline of this type, not
             // created per timeline.
             var exchangeCalendarDayViewLoader = objectBuilder.Build<ExchangeCalendarDayViewLoader>();
@@ -38,7 +38,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                 .WithDescription(() => translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name")));
             // The fetcher is built once when the plugin loads and registered under the same type
             // key as the view loader.
-            sourceTypeRegistry.RegisterFetcher("CyveTor/ExchangeCalendar", objectBuilder.Build<ExchangeCalendarActivityFetcher>());
+            sourceTypeRegistry.RegisterActivityFetcher("CyveTor/ExchangeCalendar", objectBuilder.Build<ExchangeCalendarActivityFetcher>());
         }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using Finkit.ManicTime.Plugins.Serialization;
 using Finkit.ManicTime.Plugins.Timelines;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar

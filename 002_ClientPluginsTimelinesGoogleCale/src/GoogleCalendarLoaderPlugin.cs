@@ -55,25 +55,25 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 					return new GoogleCalendarTimeline(
 						timelineType,
 						TimelineTypeName,
-						t => t.GetProperty(TimelineProperties.Key));
+						t => t.GetPropertyValueOrDefault<string>(TimelineProperties.Key));
 				});
 
 			timelineTypeRegistry.RegisterTimelineEntityFactory<SingleGroupActivity>(
 				TimelineTypeName,
 				() => new SingleGroupActivity(null));
 
-			sourceTypeRegistry.Register(TimelineTypeName, googleCalendarDayViewLoader);
+			sourceTypeRegistry.RegisterTimelineViewLoader(TimelineTypeName, googleCalendarDayViewLoader);
 
 			// The editor view model is resolved each time an editor is opened, not once here.
-			sourceTypeRegistry.SetSourceEditorFactory(TimelineTypeName, serviceLocator.GetInstance<Wizard.AddGoogleCalendarTimelineViewModel>);
+			sourceTypeRegistry.RegisterViewModelFunc(TimelineTypeName, serviceLocator.GetInstance<Wizard.AddGoogleCalendarTimelineViewModel>);
 
-			sourceTypeRegistry.Configure(
+			sourceTypeRegistry.RegisterSourceTypeInfo(
 				new SourceType(TimelineTypeName, () => translator.Translate(_displayNameKey))
 					.WithDescription(
 						() => translator.Translate(WebTopics.HelpAddGoogleTimeline),
 						HelpRouteIds.AddGoogleTimeline));
 
-			sourceTypeRegistry.SetSourceFetcher(TimelineTypeName, objectBuilder.Build<GoogleCalendarActivityFetcher>());
+			sourceTypeRegistry.RegisterActivityFetcher(TimelineTypeName, objectBuilder.Build<GoogleCalendarActivityFetcher>());
 		}
 	}
 }

@@ -73,13 +73,13 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     foreach (object outlookCategory in outlookCategories)
                     {
                         Group group = getNewGroup();
-                        group.SetName(InvokeMember(outlookCategory, "Name", System.Reflection.BindingFlags.GetProperty).ToString());
-                        group.SetDisplayKey(group.GetName());
+                        group.Title = InvokeMember(outlookCategory, "Name", System.Reflection.BindingFlags.GetProperty).ToString();
+                        group.SetDisplayKey(group.Title);
                         group.SetColor(OutlookGroups.ToRgbColor((int)InvokeMember(outlookCategory, "Color", System.Reflection.BindingFlags.GetProperty)));
                         // The category name serves as name, display key and native id, so
                         // FindOrCreateByNativeId can match it against an appointment's Categories
                         // text.
-                        group.SetNativeData0(group.GetName());
+                        group.SetNativeData0(group.Title);
                         outlook.Add(group);
                     }
                     Marshal.ReleaseComObject(outlookCategories);
@@ -110,8 +110,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
                     Group calendarGroup = getNewGroup();
                     calendarGroup.SetColor(outlookCalendar.Color);
-                    calendarGroup.SetName(outlookCalendar.Name);
-                    calendarGroup.SetDisplayKey(calendarGroup.GetName());
+                    calendarGroup.Title = outlookCalendar.Name;
+                    calendarGroup.SetDisplayKey(calendarGroup.Title);
                     calendarGroup.SetNativeData0(outlookCalendar.OutlookCalendarId);
                     outlook.SetCalendarGroup(calendarGroup);
 
@@ -145,12 +145,12 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             activity.SetNativeData0(entryId);
                             // A blank location adds nothing; otherwise it is appended, e.g.
                             // "Standup" + "Room 4" gives "Standup, Room 4".
-                            activity.SetTitle(title + (string.IsNullOrWhiteSpace(location) ? "" : ", " + location));
+                            activity.Title = title + (string.IsNullOrWhiteSpace(location) ? "" : ", " + location);
 
                             string nativeCategoryName = InvokeMember(appointment, "Categories", System.Reflection.BindingFlags.GetProperty, null).ToString();
                             if (useCategories)
                             {
-                                activity.SetGroup(outlook.FindOrCreateByNativeId(nativeCategoryName));
+                                activity.Group = outlook.FindOrCreateByNativeId(nativeCategoryName);
                             }
                             else
                             {
@@ -160,29 +160,29 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                                 if (!groupsByName.ContainsKey(groupName.ToLowerInvariant()))
                                 {
                                     var newGroup = getNewGroup();
-                                    newGroup.SetName(groupName);
-                                    newGroup.SetDisplayKey(newGroup.GetName());
+                                    newGroup.Title = groupName;
+                                    newGroup.SetDisplayKey(newGroup.Title);
                                     newGroup.SetColor(OutlookGroups.CalculateColor(groupName));
                                     newGroup.SetNativeData0(groupName);
                                     groupsByName[groupName.ToLowerInvariant()] = newGroup;
                                 }
-                                activity.SetGroup(groupsByName[groupName.ToLowerInvariant()]);
+                                activity.Group = groupsByName[groupName.ToLowerInvariant()];
                             }
                             activity.SetDescription(description);
                             if (isAllDay)
                             {
                                 // All-day items cover the whole requested range instead of their
                                 // own dates.
-                                activity.SetFromUtc(from);
-                                activity.SetToUtc(to);
+                                activity.StartTime = from;
+                                activity.EndTime = to;
                                 activity.SetIsIncomplete(false);
                             }
                             else
                             {
                                 // Timed items are clipped to the range, e.g. 9:00-11:00 with range
                                 // 10:00-12:00 gives 10:00-11:00.
-                                activity.SetFromUtc(from > uniqueStartDate ? from : uniqueStartDate);
-                                activity.SetToUtc(to < uniqueEndDate ? to : uniqueEndDate);
+                                activity.StartTime = from > uniqueStartDate ? from : uniqueStartDate;
+                                activity.EndTime = to < uniqueEndDate ? to : uniqueEndDate;
                             }
                             result.Add(activity);
                         }

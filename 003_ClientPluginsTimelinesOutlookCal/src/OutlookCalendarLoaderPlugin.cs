@@ -34,7 +34,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
             _translator = translator;
 
             // Built before registration because the same loader instance is passed to
-            // RegisterSourceType below.
+            // RegisterTimelineViewLoader below.
             var dayViewLoader = objectBuilder.Build<OutlookCalendarDayViewLoader>();
 
             var timelineType = new TimelineType(pluginContext, SourceTypeName, () => translator.Translate("ManicTime.Plugin.OutlookCalendar.Name"));
@@ -46,13 +46,13 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
             timelineTypeRegistry.RegisterTimelineEntityFactory<SingleGroupActivity>(SourceTypeName, () => new SingleGroupActivity(null));
 
-            sourceTypeRegistry.RegisterSourceType(SourceTypeName, dayViewLoader);
-            sourceTypeRegistry.RegisterWizard(SourceTypeName, serviceLocator.GetInstance<AddOutlookCalendarSourceTimelineViewModel>);
+            sourceTypeRegistry.RegisterTimelineViewLoader(SourceTypeName, dayViewLoader);
+            sourceTypeRegistry.RegisterViewModelFunc(SourceTypeName, serviceLocator.GetInstance<AddOutlookCalendarSourceTimelineViewModel>);
             // The 4 is an order value for this source type; the import switch is removed and a
             // help topic attached.
-            sourceTypeRegistry.RegisterExtraInformation(
+            sourceTypeRegistry.RegisterSourceTypeInfo(
                 new SourceType(SourceTypeName, () => translator.Translate(nameKey), 4)
-                    .CombineWith(WebTopics.HelpAddOutlookTimeline)
+                    .WithHelpTopic(WebTopics.HelpAddOutlookTimeline)
                     .RemoveImportSwitch(),
                 translator,
                 () => translator.Translate("ManicTime.Plugin.OutlookCalendar.Help"));

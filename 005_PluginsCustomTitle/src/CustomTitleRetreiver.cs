@@ -1,7 +1,6 @@
 using Finkit.ManicTime.Shared.DocumentTracking;
 using CyveTor.Client.Tracker;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using CyveTor.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
 using System;
 using System.IO;
 using System.Linq;
@@ -112,9 +111,9 @@ namespace Plugins.CustomTitle
                         {
                             return new DocumentInfo
                             {
-                                DisplayName = title,
-                                DocumentPath = path,
-                                DocumentType = DocumentTypes.File
+                                Path = title,
+                                LongName = path,
+                                Type = DocumentTypes.File
                             };
                         }
                     }

@@ -91,7 +91,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
             _passwordEncryptor = iPasswordEncryptor;
             _timelineFactory = timelineFactory;
             _timelineEntityFactory = timelineEntityFactory;
-            HeaderText = Translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name");
+            PageTitle = Translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name");
             Title = Translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name");
             UpdateInterval = "60";
             HelpTopic = WebTopics.HelpAddExchangeTimeline;

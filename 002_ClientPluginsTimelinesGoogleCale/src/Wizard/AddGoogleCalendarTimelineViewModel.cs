@@ -5,11 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Finkit.ManicTime.Client;
-using Finkit.ManicTime.Client.Common;
-using Finkit.ManicTime.Client.Common.Options;
-using Finkit.ManicTime.Client.Main.Models;
 using Finkit.ManicTime.Client.Main.Views;
-using Finkit.ManicTime.Client.Models.Loading;
 using Finkit.ManicTime.Client.Views;
 using Finkit.ManicTime.Common;
 using Finkit.ManicTime.Common.Core;
@@ -20,7 +16,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 {
     /// <summary>
     /// Wizard page that signs in to a calendar account, lists its calendars and saves the chosen
-    /// ones on a new timeline or on the timeline already held in State.Timeline.
+    /// ones on a new timeline or on the timeline already held in State.EditedTimeline.
     /// </summary>
     public class AddGoogleCalendarTimelineViewModel : WizardModel<TimelineEditorWizardState>
     {
@@ -122,7 +118,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         /// An existing timeline counts as connected without a credential; a new one needs a
         /// credential from this page, and any error overrides both.
         /// </summary>
-        public bool ConnectionSuccessful => (State.Timeline != null || credential != null) && Error == null;
+        public bool ConnectionSuccessful => (State.EditedTimeline != null || credential != null) && Error == null;
 
         #endregion
 
@@ -133,8 +129,8 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         {
             this.timelineFactory = timelineFactory;
             this.googleCalendarService = googleCalendarService;
-            PageTitle = LocalizationManager.Instance.GetString("AddGoogleTimelineDialog");
-            Title = LocalizationManager.Instance.GetString("AddGoogleTimelineDialog");
+            PageTitle = Translator.Translate("AddGoogleTimelineDialog");
+            Title = Translator.Translate("AddGoogleTimelineDialog");
             HelpTopic = WebTopics.HelpAddGoogleTimeline;
             AuthorizeCommand = new DelegateCommand(AuthorizeAccess);
         }
@@ -149,12 +145,12 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
             // Sign-in is only offered for new timelines; existing ones list calendars at once with
             // their stored application name.
-            bool isNewTimeline = State.Timeline == null;
+            bool isNewTimeline = State.EditedTimeline == null;
             if (!isNewTimeline)
             {
-                Title = string.IsNullOrEmpty(State.Timeline.Name)
-                    ? LocalizationManager.Instance.GetString("AddGoogleTimelineDialog")
-                    : State.Timeline.Name;
+                Title = string.IsNullOrEmpty(State.EditedTimeline.Title)
+                    ? Translator.Translate("AddGoogleTimelineDialog")
+                    : State.EditedTimeline.Title;
 
                 await LoadAccountCalendars();
             }
@@ -211,7 +207,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
         private async Task LoadAccountCalendars()
         {
-            var timeline = (GoogleCalendarTimeline)State.Timeline;
+            var timeline = (GoogleCalendarTimeline)State.EditedTimeline;
 
             if (timeline == null)
             {
@@ -278,7 +274,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
             ConnectionStatusVisible = false;
 
             GoogleCalendarTimeline timeline;
-            if (State.Timeline == null)
+            if (State.EditedTimeline == null)
             {
                 // A new timeline cannot be saved before sign-in has produced a credential.
                 if (credential == null)
@@ -293,12 +289,12 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
             }
             else
             {
-                timeline = (GoogleCalendarTimeline)State.Timeline;
+                timeline = (GoogleCalendarTimeline)State.EditedTimeline;
             }
 
-            timeline.Name = !string.IsNullOrEmpty(Title)
+            timeline.Title = !string.IsNullOrEmpty(Title)
                 ? Title
-                : LocalizationManager.Instance.GetString("AddGoogleTimelineDialog");
+                : Translator.Translate("AddGoogleTimelineDialog");
             // The refresh interval is written on every save, for new and existing timelines alike.
             timeline.RefreshInterval = TimeSpan.FromMinutes(ConstantProvider.GetValue(0));
 
@@ -316,13 +312,13 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
             // The timeline is placed in one of two lists according to whether it existed before,
             // so only one of them is updated.
-            if (State.Timeline == null)
+            if (State.EditedTimeline == null)
             {
-                State.NewTimelines.Add(timeline);
+                State.AddedTimelines.Add(timeline);
             }
             else
             {
-                State.UpdatedTimelines.Add(timeline);
+                State.ChangedTimelines.Add(timeline);
             }
 
             return true;

@@ -15,8 +15,6 @@ using Finkit.ManicTime.Plugins.Groups;
 using Finkit.ManicTime.Shared.Diagnostics;
 using Finkit.ManicTime.Shared.Helpers;
 using Finkit.ManicTime.Shared.Views;
-using Finkit.ManicTime.Client.Wizards;
-using Finkit.ManicTime.Storage.Client;
 
 namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 {
@@ -45,7 +43,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			{
 				if (updateInterval == value) return;
 				updateInterval = value;
-				RaisePropertyChanged("UpdateInterval");
+				OnPropertyChanged("UpdateInterval");
 			}
 		}
 
@@ -61,7 +59,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			{
 				if (title == value) return;
 				title = value;
-				RaisePropertyChanged("Title");
+				OnPropertyChanged("Title");
 			}
 		}
 
@@ -77,7 +75,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			{
 				if (outlookCalendars == value) return;
 				outlookCalendars = value;
-				RaisePropertyChanged("OutlookCalendars");
+				OnPropertyChanged("OutlookCalendars");
 			}
 		}
 
@@ -93,7 +91,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			{
 				if (connectionStatusVisible == value) return;
 				connectionStatusVisible = value;
-				RaisePropertyChanged("ConnectionStatusVisible");
+				OnPropertyChanged("ConnectionStatusVisible");
 			}
 		}
 
@@ -109,7 +107,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			{
 				if (error == value) return;
 				error = value;
-				RaisePropertyChanged("Error");
+				OnPropertyChanged("Error");
 			}
 		}
 
@@ -137,7 +135,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			{
 				if (useCategories == value) return;
 				useCategories = value;
-				RaisePropertyChanged("UseCategories");
+				OnPropertyChanged("UseCategories");
 			}
 		}
 
@@ -145,10 +143,10 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 		{
 			this.timelineFactory = timelineFactory;
 			this.timelineEntityFactory = timelineEntityFactory;
-			DisplayName = Resources.DefaultTimeline_Title;
+			PageTitle = Resources.DefaultTimeline_Title;
 			this.Title = Resources.DefaultTimeline_Title;
 			UpdateInterval = Constants.DefaultTimelineUpdateInterval.ToString();
-			HelpLink = WebTopics.HelpAddOutlookTimeline;
+			HelpTopic = WebTopics.HelpAddOutlookTimeline;
 			UseCategories = true;
 		}
 
@@ -173,10 +171,10 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 				this.Title = string.IsNullOrEmpty(State.EditedTimeline.Title) ? Resources.DefaultTimeline_Title : State.EditedTimeline.Title;
 				// Interval is stored as a TimeSpan and shown as whole minutes, for example 90
 				// minutes becomes "90".
-				this.UpdateInterval = State.EditedTimeline.UpdateInterval.TotalMinutes.ToString();
+				this.UpdateInterval = State.EditedTimeline.RefreshInterval.TotalMinutes.ToString();
 				UseCategories = ((OutlookCalendarTimeline)State.EditedTimeline).UseCategories;
 			}
-			RaisePropertyChanged("MultipleCalendars");
+			OnPropertyChanged("MultipleCalendars");
 		}
 
 		public override Task<bool> CanMoveToNextPage()
@@ -234,14 +232,14 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 					// A new timeline is only added to the wizard state once its calendars have
 					// been imported successfully.
 					outlookCalendarTimeline = (OutlookCalendarTimeline)timelineFactory.CreateTimeline(OutlookCalendarTimeline.TypeName, OutlookCalendarTimeline.TypeName);
-					outlookCalendarTimeline.TimelineType = OutlookCalendarTimeline.TypeName;
+					outlookCalendarTimeline.TimelineTypeName = OutlookCalendarTimeline.TypeName;
 				}
 				else
 				{
 					outlookCalendarTimeline = (OutlookCalendarTimeline)State.EditedTimeline;
 				}
 				outlookCalendarTimeline.Title = string.IsNullOrEmpty(this.Title) ? Resources.DefaultTimeline_Title : this.Title;
-				outlookCalendarTimeline.UpdateInterval = TimeSpan.FromMinutes(string.IsNullOrEmpty(UpdateInterval) ? Constants.DefaultTimelineUpdateInterval : int.Parse(UpdateInterval));
+				outlookCalendarTimeline.RefreshInterval = TimeSpan.FromMinutes(string.IsNullOrEmpty(UpdateInterval) ? Constants.DefaultTimelineUpdateInterval : int.Parse(UpdateInterval));
 				OutlookCalendarHelper.SetTimelineCalendars(outlookCalendarTimeline, calendars);
 				outlookCalendarTimeline.UseCategories = UseCategories;
 				// Cleared so an error from an earlier run does not stay on the timeline once it is
