@@ -9,6 +9,7 @@ namespace Plugins.Socket
         public PluginRegistrator(IServiceRegistry serviceRegistry)
         {
             serviceRegistry.RegisterInstance<IDocumentRetreiver>(new SocketDocumentRetreiver());
+            serviceRegistry.RegisterInstance<IApplicationStatusProvider>(new ChromeApplicationStatusProvider());
         }
     }
 }
