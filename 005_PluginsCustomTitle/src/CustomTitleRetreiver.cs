@@ -2,7 +2,6 @@ using Finkit.ManicTime.Shared.DocumentTracking;
 using Finkit.ManicTime.Shared.Logging;
 using CyveTor.Client.Tracker;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using CyveTor.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
 using System;
 using System.IO;
 using System.Linq;
