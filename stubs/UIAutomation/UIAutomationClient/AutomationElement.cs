@@ -75,11 +75,6 @@ namespace System.Windows.Automation
                 this.element = element;
             }
 
-            public ControlType ControlType
-            {
-                get { return element.ControlType; }
-            }
-
             public string Name
             {
                 get { return element.Name ?? ""; }

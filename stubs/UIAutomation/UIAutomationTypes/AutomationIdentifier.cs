@@ -3,39 +3,36 @@ namespace System.Windows.Automation
 {
     public class AutomationIdentifier
     {
-        internal AutomationIdentifier(int id, string programmaticName)
+        internal AutomationIdentifier(string programmaticName)
         {
-            Id = id;
             ProgrammaticName = programmaticName;
         }
-
-        public int Id { get; }
 
         public string ProgrammaticName { get; }
     }
 
     public class AutomationProperty : AutomationIdentifier
     {
-        internal AutomationProperty(int id, string programmaticName) : base(id, programmaticName)
+        internal AutomationProperty(string programmaticName) : base(programmaticName)
         {
         }
     }
 
     public class AutomationPattern : AutomationIdentifier
     {
-        internal AutomationPattern(int id, string programmaticName) : base(id, programmaticName)
+        internal AutomationPattern(string programmaticName) : base(programmaticName)
         {
         }
     }
 
     public static class AutomationElementIdentifiers
     {
-        public static readonly AutomationProperty ControlTypeProperty = new AutomationProperty(30003, "AutomationElementIdentifiers.ControlTypeProperty");
-        public static readonly AutomationProperty NameProperty = new AutomationProperty(30005, "AutomationElementIdentifiers.NameProperty");
+        public static readonly AutomationProperty ControlTypeProperty = new AutomationProperty("AutomationElementIdentifiers.ControlTypeProperty");
+        public static readonly AutomationProperty NameProperty = new AutomationProperty("AutomationElementIdentifiers.NameProperty");
     }
 
     public static class ValuePatternIdentifiers
     {
-        public static readonly AutomationPattern Pattern = new AutomationPattern(10002, "ValuePatternIdentifiers.Pattern");
+        public static readonly AutomationPattern Pattern = new AutomationPattern("ValuePatternIdentifiers.Pattern");
     }
 }

@@ -3,13 +3,13 @@ namespace System.Windows.Automation
 {
     public class ControlType : AutomationIdentifier
     {
-        public static readonly ControlType Custom = new ControlType(50025, "ControlType.Custom");
-        public static readonly ControlType Edit = new ControlType(50004, "ControlType.Edit");
-        public static readonly ControlType Group = new ControlType(50026, "ControlType.Group");
-        public static readonly ControlType Pane = new ControlType(50033, "ControlType.Pane");
-        public static readonly ControlType Window = new ControlType(50032, "ControlType.Window");
+        public static readonly ControlType Custom = new ControlType("ControlType.Custom");
+        public static readonly ControlType Edit = new ControlType("ControlType.Edit");
+        public static readonly ControlType Group = new ControlType("ControlType.Group");
+        public static readonly ControlType Pane = new ControlType("ControlType.Pane");
+        public static readonly ControlType Window = new ControlType("ControlType.Window");
 
-        private ControlType(int id, string programmaticName) : base(id, programmaticName)
+        private ControlType(string programmaticName) : base(programmaticName)
         {
         }
     }
