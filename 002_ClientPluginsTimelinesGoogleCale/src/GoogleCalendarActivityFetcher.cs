@@ -40,7 +40,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             {
                 // Each call covers one day, from the start of day to the start of day + 1. The
                 // timeline must be a GoogleCalendarTimeline or the cast throws.
-                foreach(var item in _googleCalendarImporter.GetGoogleCalendarActivities(((GoogleCalendarTimeline)timeline).CalendarId, groupFactory, activityFactory, ((GoogleCalendarTimeline)timeline).CategoryKeyword, DateConverter.ToDateTime(day), DateConverter.ToDateTime(day + 1)))
+                foreach(var item in _googleCalendarImporter.GetEvents(((GoogleCalendarTimeline)timeline).ApplicationName, groupFactory, activityFactory, ((GoogleCalendarTimeline)timeline).SelectedGoogleCalendars, DateConverter.ToDateTime(day), DateConverter.ToDateTime(day + 1)))
                 {
                     yield return item;
                 }

@@ -40,7 +40,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                         {
                             // Each timeline gets its own call with a one-entry dictionary, so
                             // results arrive one at a time instead of all together at the end.
-                            onLoadComplete(new[] { timeline }.ToDictionary(t => t, t => new DayViewLoadResult(_googleCalendarImporter.GetGoogleCalendarActivities(((GoogleCalendarTimeline)t).CalendarId, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), ((GoogleCalendarTimeline)t).CategoryKeyword, fromLocalTime, toLocalTime), new Folder[0], null)), null);
+                            onLoadComplete(new[] { timeline }.ToDictionary(t => t, t => new DayViewLoadResult(_googleCalendarImporter.GetEvents(((GoogleCalendarTimeline)t).ApplicationName, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), ((GoogleCalendarTimeline)t).SelectedGoogleCalendars, fromLocalTime, toLocalTime), new Folder[0], null)), null);
                         }
                         catch (Exception exception)
                         {

@@ -26,7 +26,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 			DateTime from,
 			DateTime to)
 		{
-			var events = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds);
+			var events = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds).GetAwaiter().GetResult();
 			var activities = events.SelectMany(GetActivity);
 			return activities.ToArray();
 

@@ -29,13 +29,13 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 		{
 			// One service instance is shared, so the importer and loaders resolved later see the
 			// same object.
-			var googleCalendarService = new GoogleCalendarService(pluginContext);
+			var googleCalendarService = new GoogleCalendarService(pluginContext.GetLocalConfigDirectory());
 
 			serviceRegistry.RegisterInstance<GoogleCalendarService>(googleCalendarService);
 
 			// The importer is registered after the service because its constructor needs the
 			// service.
-			serviceRegistry.RegisterInstance<GoogleCalendarImporter>();
+			serviceRegistry.RegisterInstance<GoogleCalendarImporter>(new GoogleCalendarImporter(googleCalendarService));
 
 			// Building the loader after both registrations lets the object builder supply them.
 			var googleCalendarDayViewLoader = objectBuilder.Build<GoogleCalendarDayViewLoader>();
@@ -44,6 +44,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 				pluginContext,
 				TimelineTypeName,
 				() => translator.Translate(_displayNameKey));
+			timelineTypeRegistry.RegisterTimelineType(timelineType, true);
 
 			// Timeline factory, entity factory, loader, editor and fetcher are all keyed by
 			// TimelineTypeName, so changing that constant separates them from timelines already

@@ -123,9 +123,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
                 var calendarGroup = new CalendarGroup()
                 {
-                    CalendarId = calendar.Id,
-                    CalendarName = calendar.Summary,
-                    CalendarColor = this.CalendarColors[calendar.ColorId].Background,
+                    Id = calendar.Id,
+                    Title = calendar.Summary,
+                    Color = ColorTranslator.FromHtml(this.CalendarColors[calendar.ColorId].Background).ToArgb(),
                     CalendarEvents = eventsForCalendar.Items.Select(x => CalendarEvent.FromGoogleEvent(x)).ToArray()
                 };
 

@@ -269,7 +269,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
         private async Task<bool> GetUserCredential(CancellationToken ct)
         {
-            credential = await googleCalendarService.GetUserCredential(this.applicationName, ct);
+            credential = await googleCalendarService.GetCredentialsAsync(this.applicationName, ct);
             return credential != null;
         }
 
@@ -286,8 +286,8 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                     return false;
                 }
 
-                timeline = (GoogleCalendarTimeline)timelineFactory.CreateTimeline(TimelineTypes.GoogleCalendar, GoogleCalendarTimeline.DefaultName);
-                timeline.TimelineTypeName = TimelineTypes.GoogleCalendar;
+                timeline = (GoogleCalendarTimeline)timelineFactory.CreateTimeline(GoogleCalendarLoaderPlugin.TimelineTypeName, GoogleCalendarTimeline.DefaultName);
+                timeline.TimelineTypeName = GoogleCalendarLoaderPlugin.TimelineTypeName;
                 timeline.ApplicationName = this.applicationName;
                 timeline.Email = "";
             }

@@ -1,0 +1,12 @@
+using System;
+
+namespace ClientPlugins.Timelines.GoogleCalendar
+{
+	public class GoogleCalendarExpection : Exception
+	{
+		public GoogleCalendarExpection(string message)
+			: base(message)
+		{
+		}
+	}
+}
