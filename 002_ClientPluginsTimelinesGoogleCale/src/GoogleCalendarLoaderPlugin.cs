@@ -35,7 +35,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
 			// The importer is registered after the service because its constructor needs the
 			// service.
-			serviceRegistry.RegisterInstance<GoogleCalendarImporter>(new GoogleCalendarImporter(googleCalendarService));
+			serviceRegistry.RegisterInstance<GoogleCalendarImporter>();
 
 			// Building the loader after both registrations lets the object builder supply them.
 			var googleCalendarDayViewLoader = objectBuilder.Build<GoogleCalendarDayViewLoader>();
