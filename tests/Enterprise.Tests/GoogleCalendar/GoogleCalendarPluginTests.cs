@@ -1,0 +1,122 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Enterprise.Tests.GoogleCalendar
+{
+    /// <summary>
+    /// The calendar plugin loaded once by the host, over the sample calendars, with a stored token for the key "demo".
+    /// </summary>
+    public class GoogleCalendarFixture
+    {
+        public static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string PluginPath = Path.Combine(BaseDirectory, "ClientPlugins.Timelines.GoogleCalendar.dll");
+        private readonly StringWriter _output = new StringWriter();
+
+        public GoogleCalendarFixture()
+        {
+            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_DATA", Path.Combine(BaseDirectory, "GoogleCalendarData"));
+            var configFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var tokenFolder = Directory.CreateDirectory(Path.Combine(configFolder, "local", "ClientPlugins.Timelines.GoogleCalendar")).FullName;
+            File.Copy(Path.Combine(BaseDirectory, "GoogleCalendarData", "token.json"), Path.Combine(tokenFolder, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-demo"));
+
+            Host = new PluginHost.Program(_output);
+            Host.Load(PluginPath, configFolder);
+        }
+
+        public PluginHost.Program Host { get; }
+
+        public string Run(string command)
+        {
+            _output.GetStringBuilder().Clear();
+            Host.Run(command);
+            return _output.ToString().Replace(Environment.NewLine, "\n");
+        }
+    }
+
+    public class GoogleCalendarPluginTests : IClassFixture<GoogleCalendarFixture>
+    {
+        private const string Selected = " ApplicationName=demo SelectedGoogleCalendars=[\"work@example.com\",\"home@example.com\"]";
+        private readonly GoogleCalendarFixture _plugin;
+
+        public GoogleCalendarPluginTests(GoogleCalendarFixture plugin)
+        {
+            _plugin = plugin;
+        }
+
+        [Fact]
+        public void RegisterShowsTheTimelineTypeLoaderFetcherAndWizard()
+        {
+            var output = _plugin.Run("register");
+
+            Assert.Contains("timeline type ManicTime/GoogleCalendar: ManicTime.Plugin.GoogleCalendar.Name (multiple instances)\n", output);
+            Assert.Contains("source type ManicTime/GoogleCalendar: ManicTime.Plugin.GoogleCalendar.Name\n", output);
+            Assert.Contains("day-view loader ManicTime/GoogleCalendar: ClientPlugins.Timelines.GoogleCalendar.GoogleCalendarDayViewLoader\n", output);
+            Assert.Contains("activity fetcher ManicTime/GoogleCalendar: ClientPlugins.Timelines.GoogleCalendar.GoogleCalendarActivityFetcher\n", output);
+            Assert.Contains("wizard ManicTime/GoogleCalendar\n", output);
+        }
+
+        [Fact]
+        public void DayViewGivesOneGroupPerSelectedCalendarAndClipsToTheRange()
+        {
+            Assert.Equal(
+                "Work\tStandup {Room 4}\t2026-03-02 09:00\t2026-03-02 09:30\n" +
+                "Work\tPlanning\t2026-03-03 10:00\t2026-03-03 11:00\n" +
+                "Home\tDentist {Main St}\t2026-03-02 00:00\t2026-03-02 00:30\n" +
+                "Home\tTrip\t2026-03-02 00:00\t2026-03-04 00:00\n" +
+                "Home\tDinner\t2026-03-03 23:00\t2026-03-04 00:00\n",
+                _plugin.Run("dayview ManicTime/GoogleCalendar 2026-03-02 2026-03-04" + Selected));
+        }
+
+        [Theory]
+        [InlineData("2026-03-03 2026-03-04 ApplicationName=demo SelectedGoogleCalendars=[\"work@example.com\"]",
+            "Work\tPlanning\t2026-03-03 10:00\t2026-03-03 11:00\nWork\tOffsite\t2026-03-03 00:00\t2026-03-04 00:00\n")]
+        [InlineData("2026-03-02T09:15 2026-03-02T12:00 ApplicationName=demo",
+            "Work\tStandup {Room 4}\t2026-03-02 09:15\t2026-03-02 09:30\nHome\tTrip\t2026-03-02 09:15\t2026-03-02 12:00\nHolidays\tHoliday\t2026-03-02 09:15\t2026-03-02 12:00\n")]
+        public void AllDayEventsFillARangeTheyCoverAndNoSelectionKeepsEveryCalendar(string arguments, string expected)
+        {
+            Assert.Equal(expected, _plugin.Run("dayview ManicTime/GoogleCalendar " + arguments));
+        }
+
+        [Fact]
+        public void FetchYieldsTheEventsDayByDayNewestFirst()
+        {
+            Assert.Equal(
+                "Work\tRetro\t2026-03-04 10:00\t2026-03-04 11:00\n" +
+                "Home\tDinner\t2026-03-04 00:00\t2026-03-04 01:00\n" +
+                "Work\tPlanning\t2026-03-03 10:00\t2026-03-03 11:00\n" +
+                "Work\tOffsite\t2026-03-03 00:00\t2026-03-04 00:00\n" +
+                "Home\tTrip\t2026-03-03 00:00\t2026-03-04 00:00\n" +
+                "Home\tDinner\t2026-03-03 23:00\t2026-03-04 00:00\n" +
+                "Work\tStandup {Room 4}\t2026-03-02 09:00\t2026-03-02 09:30\n" +
+                "Home\tDentist {Main St}\t2026-03-02 00:00\t2026-03-02 00:30\n" +
+                "Home\tTrip\t2026-03-02 00:00\t2026-03-03 00:00\n",
+                _plugin.Run("fetch ManicTime/GoogleCalendar 2026-03-02 2026-03-04" + Selected));
+        }
+
+        [Fact]
+        public void WithoutAStoredTokenTheDayViewReportsTheSignInError()
+        {
+            // Started as its own host, with no program on PATH that could open a browser.
+            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(GoogleCalendarFixture.BaseDirectory, "PluginHost.exe") + "\" \"" + GoogleCalendarFixture.PluginPath + "\" \"" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables["PATH"] = "";
+            using (var host = Process.Start(start))
+            {
+                host.StandardInput.WriteLine("dayview ManicTime/GoogleCalendar 2026-03-02 2026-03-03 ApplicationName=nobody");
+                host.StandardInput.Close();
+                var exited = host.WaitForExit(60000);
+                if (!exited)
+                    host.Kill();
+
+                Assert.True(exited);
+                Assert.StartsWith("error: NotSupportedException: Failed to launch browser", host.StandardOutput.ReadToEnd());
+            }
+        }
+    }
+}
