@@ -41,71 +41,59 @@ namespace Google.Apis.Calendar.v3
 		}
 	}
 
-	public abstract class CalendarBaseServiceRequest<TResponse> : ClientServiceRequest<TResponse>
+	public class CalendarBaseServiceRequest<TResponse> : ClientServiceRequest<TResponse>
 	{
-		protected CalendarBaseServiceRequest(IClientService service)
+		private readonly string methodName;
+		private readonly string restPath;
+
+		public CalendarBaseServiceRequest(IClientService service, string methodName, string restPath)
+			: base(service)
+		{
+			this.methodName = methodName;
+			this.restPath = restPath;
+			InitParameters();
+		}
+
+		public override string MethodName => methodName;
+		public override string RestPath => restPath;
+		public override string HttpMethod => "GET";
+	}
+
+	public abstract class CalendarResource
+	{
+		protected readonly IClientService service;
+
+		protected CalendarResource(IClientService service)
+		{
+			this.service = service;
+		}
+	}
+
+	public class CalendarListResource : CalendarResource
+	{
+		public CalendarListResource(IClientService service)
 			: base(service)
 		{
 		}
 
-		public override string HttpMethod => "GET";
+		public virtual CalendarBaseServiceRequest<Data.CalendarList> List() => new CalendarBaseServiceRequest<Data.CalendarList>(service, "list", "users/me/calendarList");
 	}
 
-	public class CalendarListResource
+	public class ColorsResource : CalendarResource
 	{
-		private readonly IClientService service;
-
-		public CalendarListResource(IClientService service)
-		{
-			this.service = service;
-		}
-
-		public virtual ListRequest List() => new ListRequest(service);
-
-		public class ListRequest : CalendarBaseServiceRequest<Data.CalendarList>
-		{
-			public ListRequest(IClientService service)
-				: base(service)
-			{
-				InitParameters();
-			}
-
-			public override string MethodName => "list";
-			public override string RestPath => "users/me/calendarList";
-		}
-	}
-
-	public class ColorsResource
-	{
-		private readonly IClientService service;
-
 		public ColorsResource(IClientService service)
+			: base(service)
 		{
-			this.service = service;
 		}
 
-		public virtual GetRequest Get() => new GetRequest(service);
-
-		public class GetRequest : CalendarBaseServiceRequest<Data.Colors>
-		{
-			public GetRequest(IClientService service)
-				: base(service)
-			{
-				InitParameters();
-			}
-
-			public override string MethodName => "get";
-			public override string RestPath => "colors";
-		}
+		public virtual CalendarBaseServiceRequest<Data.Colors> Get() => new CalendarBaseServiceRequest<Data.Colors>(service, "get", "colors");
 	}
 
-	public class EventsResource
+	public class EventsResource : CalendarResource
 	{
-		private readonly IClientService service;
-
 		public EventsResource(IClientService service)
+			: base(service)
 		{
-			this.service = service;
 		}
 
 		public virtual ListRequest List(string calendarId) => new ListRequest(service, calendarId);
@@ -113,10 +101,9 @@ namespace Google.Apis.Calendar.v3
 		public class ListRequest : CalendarBaseServiceRequest<Data.Events>
 		{
 			public ListRequest(IClientService service, string calendarId)
-				: base(service)
+				: base(service, "list", "calendars/{calendarId}/events")
 			{
 				CalendarId = calendarId;
-				InitParameters();
 			}
 
 			[RequestParameter("calendarId", RequestParameterType.Path)]
@@ -142,9 +129,6 @@ namespace Google.Apis.Calendar.v3
 				get => Utilities.GetDateTimeFromString(TimeMaxRaw);
 				set => TimeMaxRaw = Utilities.GetStringFromDateTime(value);
 			}
-
-			public override string MethodName => "list";
-			public override string RestPath => "calendars/{calendarId}/events";
 
 			protected override void InitParameters()
 			{
