@@ -193,7 +193,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			if (State.EditedTimeline != null)
 			{
 				// SingleOrDefault throws if the timeline stores the same OutlookId twice.
-				var outlookCalendar = OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).SingleOrDefault(x => x.OutlookId == outlookId);
+				var outlookCalendar = OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).SingleOrDefault(x => x.OutlookCalendarId == outlookId);
 				if (outlookCalendar != null)
 				{
 					return outlookCalendar.Color;
@@ -277,15 +277,15 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 
 		private bool IsEditedCalendar(OutlookCalendarModelItem item)
 		{
-			return OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).Any(x => x.OutlookId == item.Folder.OutlookId);
+			return OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).Any(x => x.OutlookCalendarId == item.Folder.OutlookCalendarId);
 		}
 
 		private OutlookCalendar GetOutlookCalendar(OutlookCalendarModelItem outlookCalendar)
 		{
 			var newOutlookCalendar = new OutlookCalendar();
 			newOutlookCalendar.Name = outlookCalendar.Folder.Name;
-			newOutlookCalendar.OutlookId = outlookCalendar.Folder.OutlookId;
-			newOutlookCalendar.Color = GetCalendarColor(outlookCalendar.Folder.OutlookId);
+			newOutlookCalendar.OutlookCalendarId = outlookCalendar.Folder.OutlookCalendarId;
+			newOutlookCalendar.Color = GetCalendarColor(outlookCalendar.Folder.OutlookCalendarId);
 			return newOutlookCalendar;
 		}
 	}

@@ -1,0 +1,9 @@
+namespace ClientPlugins.Timelines.OutlookCalendar
+{
+    public class OutlookCalendarFolder
+    {
+        public string Name { get; set; }
+
+        public string OutlookCalendarId { get; set; }
+    }
+}
