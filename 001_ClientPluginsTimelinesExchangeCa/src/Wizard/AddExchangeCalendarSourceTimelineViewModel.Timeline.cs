@@ -1,0 +1,36 @@
+using System;
+
+namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
+{
+    public partial class AddExchangeCalendarSourceTimelineViewModel
+    {
+        /// <summary>
+        /// Saves the page into a new or the edited timeline once today's items can be read with
+        /// its credentials; on a failure the error is kept for the page to show.
+        /// </summary>
+        private bool CreateTimeline()
+        {
+            try
+            {
+                var timeline = (ExchangeCalendarTimeline)(State.EditedTimeline ?? _timelineFactory.CreateTimeline(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, Title));
+                timeline.Title = Title;
+                timeline.RefreshInterval = TimeSpan.FromMinutes(int.Parse(UpdateInterval));
+                timeline.Username = Username;
+                timeline.EncryptedPassword = _passwordEncryptor.EncryptPassword(Password);
+                timeline.Color = GetColor();
+                ExchangeCalendarDayViewLoader.GetActivities(_timelineEntityFactory, _passwordEncryptor, timeline, DateTime.Today, DateTime.Today.AddDays(1));
+                if (State.EditedTimeline == null)
+                    State.NewTimelines.Add(timeline);
+                else
+                    State.UpdatedTimelines.Add(timeline);
+                Error = null;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Error = ex;
+                return false;
+            }
+        }
+    }
+}
