@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Finkit.ManicTime.Client.Plugins;
-using Finkit.ManicTime.Common.Core;
+using Finkit.ManicTime.Common.Servers.Repositories;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;
 using Finkit.ManicTime.Plugins.Timelines;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Finkit.ManicTime.Client.Views.DayView;
-using Finkit.ManicTime.Common.Core;
+using Finkit.ManicTime.Common.Servers.Repositories;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;
 using Finkit.ManicTime.Plugins.Folders;
@@ -50,17 +50,17 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             var exchangeCalendarTimeline = (ExchangeCalendarTimeline)timeline;
             var items = ExchangeCalendarService.GetCalendarItems(exchangeCalendarTimeline.Username, passwordEncryptor.DecryptPassword(exchangeCalendarTimeline.EncryptedPassword), from, to);
             var group = timelineEntityFactory.Create<Group>(timeline);
-            group.SetName(timeline.Title);
-            group.SetDisplayKey(group.GetName());
+            group.Title = timeline.DisplayName;
+            group.SetDisplayKey(group.Title);
             group.SetColor(exchangeCalendarTimeline.Color);
             return items.Select(item =>
             {
                 var activity = timelineEntityFactory.Create<Activity>(timeline);
                 activity.SetNativeData0(item.ItemId?.Id);
-                activity.SetTitle(item.Subject + (string.IsNullOrWhiteSpace(item.Location) ? "" : ", " + item.Location));
-                activity.SetGroup(group);
-                activity.SetFromUtc(item.IsAllDayEvent || item.Start < from ? from : item.Start);
-                activity.SetToUtc(item.IsAllDayEvent || item.End > to ? to : item.End);
+                activity.Title = item.Subject + (string.IsNullOrWhiteSpace(item.Location) ? "" : ", " + item.Location);
+                activity.Group = group;
+                activity.StartTime = item.IsAllDayEvent || item.Start < from ? from : item.Start;
+                activity.EndTime = item.IsAllDayEvent || item.End > to ? to : item.End;
                 activity.IsAllDay = item.IsAllDayEvent;
                 return activity;
             }).ToArray();

@@ -22,7 +22,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
         public void Add(Group group)
         {
-            _categoryGroups[group.GetName()] = group;
+            _categoryGroups[group.NativeData0] = group;
         }
 
         public void SetCalendarGroup(Group group)

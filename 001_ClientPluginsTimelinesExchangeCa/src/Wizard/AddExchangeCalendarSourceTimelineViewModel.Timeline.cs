@@ -20,9 +20,9 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
                 timeline.Color = GetColor();
                 ExchangeCalendarDayViewLoader.GetActivities(_timelineEntityFactory, _passwordEncryptor, timeline, DateTime.Today, DateTime.Today.AddDays(1));
                 if (State.EditedTimeline == null)
-                    State.NewTimelines.Add(timeline);
+                    State.AddedTimelines.Add(timeline);
                 else
-                    State.UpdatedTimelines.Add(timeline);
+                    State.ChangedTimelines.Add(timeline);
                 Error = null;
                 return true;
             }

@@ -9,10 +9,8 @@ using Finkit.ManicTime.Common;
 using Finkit.ManicTime.Common.Core;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.Services;
 using Finkit.ManicTime.Plugins.Activities;
 using Finkit.ManicTime.Plugins.Groups;
-using Finkit.ManicTime.Shared.Diagnostics;
 using Finkit.ManicTime.Shared.Helpers;
 using Finkit.ManicTime.Shared.Views;
 
