@@ -50,7 +50,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             var exchangeCalendarTimeline = (ExchangeCalendarTimeline)timeline;
             var items = ExchangeCalendarService.GetCalendarItems(exchangeCalendarTimeline.Username, passwordEncryptor.DecryptPassword(exchangeCalendarTimeline.EncryptedPassword), from, to);
             var group = timelineEntityFactory.Create<Group>(timeline);
-            group.Title = timeline.DisplayName;
+            group.Title = exchangeCalendarTimeline.Username;
             group.SetDisplayKey(group.Title);
             group.SetColor(exchangeCalendarTimeline.Color);
             return items.Select(item =>

@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Linq;
+using ClientPlugins.Timelines.OutlookCalendar;
+using ClientPlugins.Timelines.OutlookCalendar.Core;
+using Enterprise.Tests.ExchangeCalendar;
+using Finkit.ManicTime.Plugins.Groups;
+using Xunit;
+
+namespace Enterprise.Tests.OutlookCalendar
+{
+    public class OutlookCalendarFixture
+    {
+        public LoadedPlugin Plugin { get; } = new LoadedPlugin("ClientPlugins.Timelines.OutlookCalendar");
+    }
+
+    public class OutlookCalendarPluginTests : IClassFixture<OutlookCalendarFixture>
+    {
+        private const string Calendars = "UseCategories=true Calendars=[{Name:'Work',Color:255,OutlookCalendarId:null}]";
+        private readonly LoadedPlugin _plugin;
+
+        public OutlookCalendarPluginTests(OutlookCalendarFixture outlook)
+        {
+            _plugin = outlook.Plugin;
+        }
+
+        [Fact]
+        public void RegisterShowsTheTypesLoaderFetcherAndWizard()
+        {
+            Assert.Equal(new[]
+            {
+                "timeline type ManicTime/OutlookCalendar: ManicTime.Plugin.OutlookCalendar.Name (multiple instances)",
+                "timeline factory ManicTime/OutlookCalendar",
+                "entity factory ManicTime/OutlookCalendar",
+                "day-view loader ManicTime/OutlookCalendar: ClientPlugins.Timelines.OutlookCalendar.OutlookCalendarDayViewLoader",
+                "wizard ManicTime/OutlookCalendar",
+                "source type ManicTime/OutlookCalendar: ManicTime.Plugin.OutlookCalendar.Name",
+                "activity fetcher ManicTime/OutlookCalendar: ClientPlugins.Timelines.OutlookCalendar.OutlookCalendarActivityFetcher"
+            }, _plugin.Run("register"));
+        }
+
+        [Fact]
+        public void DayViewReportsTheImportersFailureAsThatTimelinesError()
+        {
+            Assert.StartsWith("error: NotImplementedException", Assert.Single(_plugin.Run("dayview ManicTime/OutlookCalendar 2026-12-14 2026-12-15 " + Calendars)));
+        }
+
+        [Fact]
+        public void FetchReportsTheImportersFailure()
+        {
+            Assert.StartsWith("error: NotImplementedException", Assert.Single(_plugin.Run("fetch ManicTime/OutlookCalendar 2026-12-14 2026-12-16 " + Calendars)));
+        }
+
+        [Fact]
+        public void CalendarsSavedOnATimelineReadBackEqual()
+        {
+            var timeline = new OutlookCalendarTimeline(null, OutlookCalendarTimeline.TypeName, t => "");
+            Assert.Empty(OutlookCalendarHelper.GetTimelineCalendars(timeline));
+
+            var calendars = new List<ClientPlugins.Timelines.OutlookCalendar.OutlookCalendar>
+            {
+                new ClientPlugins.Timelines.OutlookCalendar.OutlookCalendar { Name = "Calendar", Color = 0x9DB7E8 },
+                new ClientPlugins.Timelines.OutlookCalendar.OutlookCalendar { Name = "Mailbox\\Team", Color = 255, OutlookCalendarId = "00AB" }
+            };
+            OutlookCalendarHelper.SetTimelineCalendars(timeline, calendars);
+
+            Assert.Equal(calendars.Select(c => (c.Name, c.Color, c.OutlookCalendarId)), OutlookCalendarHelper.GetTimelineCalendars(timeline).Select(c => (c.Name, c.Color, c.OutlookCalendarId)));
+        }
+
+        [Fact]
+        public void CategoryAndSubjectColours()
+        {
+            Assert.Equal(0xE7A1A2, OutlookGroups.ToRgbColor(1));
+            Assert.Equal(0x9DB7E8, OutlookGroups.ToRgbColor(8));
+            Assert.Equal(0x93446B, OutlookGroups.ToRgbColor(25));
+            Assert.Equal(0xFFFFFF, OutlookGroups.ToRgbColor(-1));
+            Assert.Equal(OutlookGroups.ToRgbColor(8), OutlookCalendarHelper.DefaultCalendarColor);
+
+            Assert.Equal(OutlookGroups.CalculateColor("Standup"), OutlookGroups.CalculateColor("standup"));
+            Assert.Contains(OutlookGroups.CalculateColor("Standup"), Enumerable.Range(1, 25).Select(OutlookGroups.ToRgbColor));
+            Assert.NotEqual(OutlookGroups.CalculateColor("Standup"), OutlookGroups.CalculateColor("Review"));
+        }
+
+        [Fact]
+        public void CategoryGroupFoundByNameElseTheCalendarGroup()
+        {
+            var groups = new OutlookGroups();
+            var red = new Group();
+            red.SetNativeData0("Red");
+            var blue = new Group();
+            blue.SetNativeData0("Blue");
+            var calendar = new Group();
+            groups.Add(red);
+            groups.Add(blue);
+            groups.SetCalendarGroup(calendar);
+
+            Assert.Same(blue, groups.FindOrCreateByNativeId("Blue"));
+            Assert.Same(red, groups.FindOrCreateByNativeId("Other, Red, Blue"));
+            Assert.Same(calendar, groups.FindOrCreateByNativeId("Other"));
+            Assert.Same(calendar, groups.FindOrCreateByNativeId(""));
+        }
+    }
+}
