@@ -19,8 +19,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Core
 
         public static IEnumerable<OutlookCalendar> GetTimelineCalendars(OutlookCalendarTimeline timeline)
         {
-            var calendars = timeline.GetPropertyValueOrDefault<string>(CalendarsProperty);
-            return string.IsNullOrEmpty(calendars) ? new List<OutlookCalendar>() : JsonConvert.DeserializeObject<List<OutlookCalendar>>(calendars);
+            return timeline.GetPropertyValueOrDefault<List<OutlookCalendar>>(CalendarsProperty) ?? new List<OutlookCalendar>();
         }
 
         public static void SetTimelineCalendars(OutlookCalendarTimeline timeline, List<OutlookCalendar> calendars)
