@@ -5,8 +5,8 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
     public partial class AddExchangeCalendarSourceTimelineViewModel
     {
         /// <summary>
-        /// Saves the page into a new or the edited timeline once today's items can be read with
-        /// its credentials; on a failure the error is kept for the page to show.
+        /// Fills a new or the edited timeline from the page and reads today's items with its
+        /// credentials; on a failure the timeline is not added and the error is kept for the page.
         /// </summary>
         private bool CreateTimeline()
         {
