@@ -21,9 +21,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			try
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				cn = this.databaseManager.OpenConnection(cancellationToken);
+				cn = OpenConnection(cancellationToken);
 				string cmdSql = this.sql["Server"];
-				IEnumerator<object[]> enumerator = cn.ExecuteReader(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+				IEnumerator<object[]> enumerator = cn.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -70,9 +70,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			try
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				cn = this.databaseManager.OpenConnection(cancellationToken);
+				cn = OpenConnection(cancellationToken);
 				string cmdSql = this.sql["ServerDocument"];
-				IEnumerator<object[]> enumerator = cn.ExecuteReader(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+				IEnumerator<object[]> enumerator = cn.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -109,9 +109,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			try
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				cn = this.databaseManager.OpenConnection(cancellationToken);
+				cn = OpenConnection(cancellationToken);
 				string cmdSql = this.sql["TimelineShare"];
-				IEnumerator<object[]> enumerator = cn.ExecuteReader(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+				IEnumerator<object[]> enumerator = cn.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())

@@ -171,14 +171,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // failure part way releases exactly what was opened.
                         case 0:
                             state = -1;
-                            resource = DisposableFactory.dum(StringTable.dat(1009), null);
+                            resource = DisposableFactory.Create(StringTable.Get(1009), null);
                             state = -3;
                             // Cancellation is checked once before opening the connection; later
                             // rows are not checked here.
                             initialToken.ThrowIfCancellationRequested();
-                            connection = ConnectionOpener.gnf(owner, initialToken);
+                            connection = owner.OpenConnection(initialToken);
                             state = -4;
-                            rows = DbRowSource.gpl(CommandFactory.gpj(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+                            rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
                             state = -5;
                             break;
                         case 1:
@@ -197,10 +197,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // Column 0 holds the JSON body of the document; columns 1 and 2 are
                         // applied to it afterwards.
                         var document = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(
-                            DecimalValueConverter.gpr(values[0], null),
-                            JsonSettingsFactory.dra());
-                        bes.hcj(document, DecimalValueConverter.gpr(values[2], null));
-                        ber.hch(document, DecimalValueConverter.gpr(values[1], null));
+                            Convert.ToString(values[0], null),
+                            JsonSettingsFactory.Create());
+                        document.ProjectId = Convert.ToString(values[2], null);
+                        document.Date = Convert.ToString(values[1], null);
                         // The document becomes Current only after both values are applied, so a
                         // failure in either leaves the previous item in place.
                         current = document;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
-using Finkit.ManicTime.Shared.Database;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport;
@@ -10,8 +9,6 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.RecentSearch;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using Newtonsoft.Json;
-using Shared.StorageUtils;
-using Shared.UtilsUtils;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -25,7 +22,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         {
             const string selectSql = "SELECT Value FROM Settings WHERE Name='LastPomodoroTag'";
 
-            using (DiagnosticsStopwatch.Start(nameof(GetLastPomodoroTag)))
+            using (DisposableFactory.Create(nameof(GetLastPomodoroTag), null))
             using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -38,7 +35,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     return null;
                 }
 
-                return JsonConvert.DeserializeObject<SourceLastPomodoroTag>(result, ConverterSettingsFull.Current);
+                return JsonConvert.DeserializeObject<SourceLastPomodoroTag>(result, JsonSettingsFactory.Create());
             }
         }
 
@@ -50,7 +47,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         {
             const string selectSql = "SELECT Value FROM Settings WHERE Name='RecentSearches'";
 
-            using (DiagnosticsStopwatch.Start(nameof(GetRecentSearches)))
+            using (DisposableFactory.Create(nameof(GetRecentSearches), null))
             using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -61,7 +58,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     return null;
                 }
 
-                return JsonConvert.DeserializeObject<SourceRecentSearches>(result, ConverterSettingsFull.Current);
+                return JsonConvert.DeserializeObject<SourceRecentSearches>(result, JsonSettingsFactory.Create());
             }
         }
 
@@ -73,7 +70,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         {
             const string selectSql = "SELECT Value FROM Settings WHERE Name='QuickBooksExportSettings'";
 
-            using (DiagnosticsStopwatch.Start(nameof(GetQuickBooksExportSettings)))
+            using (DisposableFactory.Create(nameof(GetQuickBooksExportSettings), null))
             using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -85,7 +82,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 }
 
                 return JsonConvert.DeserializeObject<SourceQuickBooksExportSettings>(result,
-                    ConverterSettingsFull.Current);
+                    JsonSettingsFactory.Create());
             }
         }
 
@@ -253,7 +250,7 @@ FROM TagSourceInstanceCacheDocuments";
 
             // The sequence name is part of the timing label, so each sequence read is timed
             // separately.
-            using (DiagnosticsStopwatch.Start(nameof(GetSequenceValue) + "(" + sequenceName + ")"))
+            using (DisposableFactory.Create(nameof(GetSequenceValue) + "(" + sequenceName + ")", null))
             using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -270,13 +267,13 @@ FROM TagSourceInstanceCacheDocuments";
         /// </summary>
         private SqlCeConnection OpenConnection(CancellationToken cancellationToken)
         {
-            using (DiagnosticsStopwatch.Start("OpenReadonlyConnection"))
+            using (DisposableFactory.Create("OpenReadonlyConnection", null))
             {
                 // Cancellation is checked before the file is opened, and every caller checks again
                 // after opening, before running its query.
                 cancellationToken.ThrowIfCancellationRequested();
 
-                var result = new SqlCeConnection(connectionString);
+                var result = new SqlCeConnection(_connectionString);
 
                 result.Open();
 

@@ -1,6 +1,5 @@
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
-    using CyveTor.Client.Win.Migrator.Extensions;
     using System.Linq;
     using System.Threading;
     using System;
@@ -22,7 +21,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             using (IDisposable scope = DisposableFactory.Create("GetFolders", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))
             {
-                foreach (var values in conn.QueryValues(sqlText, new KeyValuePair<string, object>[0]))
+                foreach (var values in conn.Query(sqlText, new KeyValuePair<string, object>[0]))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     // Only the first four columns are read: child id, name, type and the parent's
@@ -41,7 +40,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             using (IDisposable transaction = DisposableFactory.Create("GetFolders", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))
             {
-                foreach (var values in conn.QueryValues(sqlText, new KeyValuePair<string, object>[0]))
+                foreach (var values in conn.Query(sqlText, new KeyValuePair<string, object>[0]))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     var folder = new SourceFolder(Convert.ToInt32(values[0]), Convert.ToString(values[1]), Convert.ToInt32(values[2]), Convert.ToString(values[3]));
@@ -58,7 +57,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             using (IDisposable resource = DisposableFactory.Create("GetFolders", null))
             using (SqlCeConnection conn = OpenConnection(cancelToken))
             {
-                foreach (var values in conn.QueryValues(sqlText, new KeyValuePair<string, object>[0]))
+                foreach (var values in conn.Query(sqlText, new KeyValuePair<string, object>[0]))
                 {
                     // Checked once per row so cancellation stops a long read between folders.
                     cancelToken.ThrowIfCancellationRequested();

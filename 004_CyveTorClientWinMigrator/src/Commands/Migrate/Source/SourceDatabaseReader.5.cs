@@ -1,14 +1,6 @@
-using Shared.Common.Base;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Activities;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ByData;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ByData.Domains;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Collections;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Tags;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
-using CyveTor.Client.Win.Migrator.Commands.Other;
-using CyveTor.SDK.Server.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -44,9 +36,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				}
 				query = String.Format("{0} AND T.TimelineID IN ({1})", query, String.Join(", ", parameterNames));
 			}
-			using (SqlCeConnection connection = this.GetConnection(cancellationToken))
+			using (SqlCeConnection connection = this.OpenConnection(cancellationToken))
 			{
-				using (IEnumerator<object[]> enumerator = connection.ExecuteQuery(query, parameters.ToArray()).GetEnumerator())
+				using (IEnumerator<object[]> enumerator = connection.Query(query, parameters.ToArray()).GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
@@ -82,18 +74,18 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			{
 				actItemsQuery = "SELECT * FROM [ActivityItems]";
 			}
-			using (SqlCeConnection connection = this.GetConnection(cancellationToken))
+			using (SqlCeConnection connection = this.OpenConnection(cancellationToken))
 			{
 				// All activity items are read and grouped before the group query runs, so each
 				// group row needs only a dictionary lookup. Member ids are sorted by LevelFromTop
 				// ascending: levels 2, 0, 1 give the ids in level order 0, 1, 2.
-				Dictionary<int, int[]> dictionary = connection.ExecuteQuery(actItemsQuery, new KeyValuePair<string, object>[0]).Select((object[] i) => new
+				Dictionary<int, int[]> dictionary = connection.Query(actItemsQuery, new KeyValuePair<string, object>[0]).Select((object[] i) => new
 				{
 					ActivityGroupId = Convert.ToInt32(i[0]),
 					GroupId = Convert.ToInt32(i[1]),
 					LevelFromTop = Convert.ToInt32(i[2])
 				}).GroupBy(i => i.ActivityGroupId).ToDictionary(i => i.Key, i => i.OrderBy(g => g.LevelFromTop).Select(l => l.GroupId).ToArray<int>());
-				using (IEnumerator<object[]> enumerator = connection.ExecuteQuery(query, new KeyValuePair<string, object>[]
+				using (IEnumerator<object[]> enumerator = connection.Query(query, new KeyValuePair<string, object>[]
 				{
 					new KeyValuePair<string, object>("@baseClassification", Classification.ActivityGroup)
 				}).GetEnumerator())
@@ -124,9 +116,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		{
 			string query = String.Format("SELECT A.ActivityID, A.ActivityGroupID, A.StartTime, A.EndTime, A.TimelineIdFk, A.OriginalTimelineID, A.ImportBatchID, A.DataHash FROM [Activities] A" +
 				" WHERE A.ActivityGroupID = {0}", groupId);
-			using (SqlCeConnection connection = this.GetConnection(cancellationToken))
+			using (SqlCeConnection connection = this.OpenConnection(cancellationToken))
 			{
-				using (IEnumerator<object[]> enumerator = connection.ExecuteQuery(query, new KeyValuePair<string, object>[0]).GetEnumerator())
+				using (IEnumerator<object[]> enumerator = connection.Query(query, new KeyValuePair<string, object>[0]).GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
@@ -135,22 +127,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 						yield return new SourceActivity(Convert.ToInt64(row[0]), Convert.ToInt32(row[1]), Convert.ToInt64(row[2]), Convert.ToInt64(row[3]), Convert.ToInt32(row[4]), Convert.ToString(row[5]), Convert.ToInt64(row[6]), Convert.ToInt64(row[7]));
 					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Returns every row of GroupStatistics. The token is passed only to GetConnection and is
-		/// not checked per row.
-		/// </summary>
-		public IEnumerable<SourceDbGroupStatistics> GetGroupStatistics(CancellationToken cancellationToken = default(CancellationToken))
-		{
-			var queryAll = "SELECT * FROM [GroupStatistics]";
-			using (SqlCeConnection connection = GetConnection(cancellationToken))
-			{
-				foreach (object[] row in connection.ExecuteQuery(queryAll, new KeyValuePair<string, object>[0]))
-				{
-					yield return new SourceDbGroupStatistics(Convert.ToInt32(row[0]), row[1].ToString(), Convert.ToInt64(row[2]));
 				}
 			}
 		}

@@ -72,16 +72,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                             // Each state is set just before its resource is assigned, so a throw
                             // during setup lets Dispose release exactly what was already acquired.
                             state = -1;
-                            disposable = DisposableFactory.dum(StringTable.dat(3121), null);
+                            disposable = DisposableFactory.Create(StringTable.Get(3121), null);
                             state = -3;
-                            connection = ConnectionOpener.gnf(Owner, cancellationToken);
+                            connection = Owner.OpenConnection(cancellationToken);
                             state = -4;
                             // Cancellation is checked after the connection opens and before the
                             // query runs, so a cancelled token stops the work before any rows are
                             // read.
-                            CancellationHelper.dpw(ref cancellationToken);
-                            sql = StringTable.dat(3115);
-                            rows = DbRowSource.gpl(CommandFactory.gpj(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+                            cancellationToken.ThrowIfCancellationRequested();
+                            sql = StringTable.Get(3115);
+                            rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
                             state = -5;
                             break;
                         case 1:
@@ -93,17 +93,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
                     // On an empty result set the first call goes straight to the cleanup below and
                     // returns false.
-                    if (RowAvailability.dxs(rows))
+                    if (rows.MoveNext())
                     {
-                        object[] values = RowReader.gpn(rows);
+                        object[] values = rows.Current;
                         // Cancellation is checked again for each row, after it is read but before
                         // it is converted and yielded.
-                        CancellationHelper.dpw(ref cancellationToken);
+                        cancellationToken.ThrowIfCancellationRequested();
                         current = new SourceDbGroupStatistics();
-                        current.Timestamps = ValueConverter.gpp(values[0]);
+                        current.Timestamps = Convert.ToInt32(values[0]);
                         // Column 1 arrives as a decimal and is cast to the group enum. Column
                         // order must match the query text.
-                        current.Group = (SourceDbGroupStatisticsGroup)DecimalValueConverter.gpr(values[1], null);
+                        current.Group = (SourceDbGroupStatisticsGroup)values[1];
                         state = 1;
                         return true;
                     }
@@ -135,7 +135,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -1;
                 if (disposable != null)
                 {
-                    DisposeHelper.dqi(disposable);
+                    disposable.Dispose();
                 }
             }
 
@@ -144,7 +144,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -3;
                 if (connection != null)
                 {
-                    DisposeHelper.dqi(connection);
+                    connection.Dispose();
                 }
             }
 
@@ -153,7 +153,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -4;
                 if (rows != null)
                 {
-                    DisposeHelper.dqi(rows);
+                    rows.Dispose();
                 }
             }
 
@@ -173,7 +173,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             void IEnumerator.Reset()
             {
                 // Reset is unsupported. To read again, call GetEnumerator for a fresh query.
-                throw ExceptionFactory.dps();
+                throw new NotSupportedException();
             }
 
             object IEnumerator.Current
@@ -192,14 +192,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 // The instance is reused only for the first enumeration on the creating thread
                 // (state -2). Otherwise a fresh enumerator starting at state 0 is made, so
                 // parallel or repeated loops each get their own connection.
-                if (state == -2 && initialThreadId == ThreadIdProvider.dpo())
+                if (state == -2 && initialThreadId == Environment.CurrentManagedThreadId)
                 {
                     state = 0;
                     enumerator = this;
                 }
                 else
                 {
-                    enumerator = GroupStatisticsIteratorFactory.gnx(0);
+                    enumerator = new GroupStatisticsEnumerator(0);
                     enumerator.Owner = Owner;
                 }
                 // The public token is copied into the private field, so every enumeration observes
@@ -237,7 +237,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 this.state = state;
                 // The creating thread is recorded so that GetEnumerator can hand out this same
                 // instance only on that thread.
-                initialThreadId = ThreadIdProvider.dpo();
+                initialThreadId = Environment.CurrentManagedThreadId;
             }
 
             [DebuggerHidden]
@@ -289,13 +289,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                             // rows, with the state advanced before each step so that cleanup can
                             // match it.
                             state = -1;
-                            disposable = DisposableFactory.dum(StringTable.dat(3121), null);
+                            disposable = DisposableFactory.Create(StringTable.Get(3121), null);
                             state = -3;
-                            connection = ConnectionOpener.gnf(Owner, cancellationToken);
+                            connection = Owner.OpenConnection(cancellationToken);
                             state = -4;
-                            CancellationHelper.dpw(ref cancellationToken);
-                            sql = StringTable.dat(3299);
-                            rows = DbRowSource.gpl(CommandFactory.gpj(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+                            cancellationToken.ThrowIfCancellationRequested();
+                            sql = StringTable.Get(3299);
+                            rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
                             state = -5;
                             break;
                         case 1:
@@ -305,19 +305,19 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                             return false;
                     }
 
-                    if (RowAvailability.dxs(rows))
+                    if (rows.MoveNext())
                     {
-                        object[] values = RowReader.gpn(rows);
-                        CancellationHelper.dpw(ref cancellationToken);
+                        object[] values = rows.Current;
+                        cancellationToken.ThrowIfCancellationRequested();
                         currentTopStatistics = new SourceDbTopStatistics();
                         // Columns are positional: 0 Timestamps, 1 GroupCount, 2 Group, 3 Date. The
                         // query must select them in this order.
-                        currentTopStatistics.Timestamps = ValueConverter.gpp(values[0]);
-                        currentTopStatistics.GroupCount = ValueConverter.gpp(values[1]);
+                        currentTopStatistics.Timestamps = Convert.ToInt32(values[0]);
+                        currentTopStatistics.GroupCount = Convert.ToInt32(values[1]);
                         // The group column is a decimal that is converted and then cast to the
                         // enum, as in the group statistics reader.
-                        currentTopStatistics.Group = (SourceDbGroupStatisticsGroup)DecimalValueConverter.gpr(values[2], null);
-                        currentTopStatistics.Date = DateValueConverter.grz(values[3]);
+                        currentTopStatistics.Group = (SourceDbGroupStatisticsGroup)values[2];
+                        currentTopStatistics.Date = Convert.ToDateTime(values[3]);
                         state = 1;
                         return true;
                     }
@@ -344,7 +344,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -1;
                 if (disposable != null)
                 {
-                    DisposeHelper.dqi(disposable);
+                    disposable.Dispose();
                 }
             }
 
@@ -353,7 +353,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -3;
                 if (connection != null)
                 {
-                    DisposeHelper.dqi(connection);
+                    connection.Dispose();
                 }
             }
 
@@ -362,7 +362,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -4;
                 if (rows != null)
                 {
-                    DisposeHelper.dqi(rows);
+                    rows.Dispose();
                 }
             }
 
@@ -378,7 +378,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             [DebuggerHidden]
             void IEnumerator.Reset()
             {
-                throw ExceptionFactory.dps();
+                throw new NotSupportedException();
             }
 
             object IEnumerator.Current
@@ -396,14 +396,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 TopStatisticsEnumerator enumerator;
                 // A second enumeration, or one started on another thread, gets a new instance so
                 // that the state and connection are never shared.
-                if (state == -2 && initialThreadId == ThreadIdProvider.dpo())
+                if (state == -2 && initialThreadId == Environment.CurrentManagedThreadId)
                 {
                     state = 0;
                     enumerator = this;
                 }
                 else
                 {
-                    enumerator = TopStatisticsIteratorFactory.gnz(0);
+                    enumerator = new TopStatisticsEnumerator(0);
                     enumerator.Owner = Owner;
                 }
                 enumerator.cancellationToken = CancellationToken;
@@ -437,7 +437,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             public GroupStatisticsGroupEnumerator(int state)
             {
                 this.state = state;
-                initialThreadId = ThreadIdProvider.dpo();
+                initialThreadId = Environment.CurrentManagedThreadId;
             }
 
             [DebuggerHidden]
@@ -461,19 +461,19 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                                     }
                                     finally
                                     {
-                                        ReaderEndHandler.gvh(this);
+                                        DisposeRows();
                                     }
                                 }
                             }
                             finally
                             {
-                                ReaderDisposeHandler.gvj(this);
+                                CloseConnection();
                             }
                         }
                     }
                     finally
                     {
-                        ReaderResetHandler.gvl(this);
+                        DisposeReader();
                     }
                 }
             }

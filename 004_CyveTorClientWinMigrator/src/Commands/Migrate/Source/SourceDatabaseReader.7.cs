@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Migrators.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
@@ -22,7 +21,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
                 // Rows are mapped by position, so the columns in the SELECT must stay in this
                 // order: Id, Description, Query, Date.
-                foreach (object[] row in connection.Reader(sql))
+                foreach (object[] row in connection.Query(sql))
                 {
                     // Checked before each row, so cancelling stops the read at the next row and
                     // the using block still closes the connection.
@@ -44,7 +43,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             {
                 string sql = $"SELECT GroupStatisticsGroupId, Description, Query, Date FROM GroupStatisticsGroups";
 
-                foreach (object[] row in connection.Reader(sql))
+                foreach (object[] row in connection.Query(sql))
                 {
                     cancel.ThrowIfCancellationRequested();
                     var data = new SourceDbGroupStatisticsGroup();
@@ -66,7 +65,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 // in the row[] mapping.
                 string sql = $"SELECT StatisticsId, Name, Tags, StatisticsGroupId, Breakdown, ShowNull, Order FROM Statistics";
 
-                foreach (object[] row in connection.Reader(sql))
+                foreach (object[] row in connection.Query(sql))
                 {
                     cancel.ThrowIfCancellationRequested();
                     var data = new SourceDbStatistics();

@@ -31,19 +31,19 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                             // Set to -1 before acquiring anything, so a throw from the factory
                             // leaves Dispose with nothing to release.
                             state = -1;
-                            disposable = DisposableFactory.dum(StringTable.dat(4009), null);
+                            disposable = DisposableFactory.Create(StringTable.Get(4009), null);
                             // Moving to -3 only after the disposable is assigned means Dispose
                             // will release it from here on, but never before it exists.
                             state = -3;
                             // Cancellation is checked before opening the connection, so a
                             // cancelled run never touches the database.
                             cancelToken.ThrowIfCancellationRequested();
-                            connection = ConnectionOpener.gnf(Owner, cancelToken);
+                            connection = Owner.OpenConnection(cancelToken);
                             // Advance only after the connection is stored, so a failed open does
                             // not make Dispose try to close a null or half-made connection.
                             state = -4;
-                            string sql = StringTable.dat(3972);
-                            rowEnumerator = DbRowSource.gpl(CommandFactory.gpj(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+                            string sql = StringTable.Get(3972);
+                            rowEnumerator = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
                             // From -5 on, Dispose releases the row reader, then the connection,
                             // then the scope, in that order.
                             state = -5;
@@ -66,17 +66,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // than only at the start.
                         cancelToken.ThrowIfCancellationRequested();
                         var group = new SourceDbStatisticsGroup();
-                        GroupNameWriter.gxj(group, ValueConverter.gpp(row[0]));
-                        GroupStartWriter.gxl(group, DecimalValueConverter.gpr(row[1], null));
-                        GroupEndWriter.gxn(group, ValueConverter.gpp(row[2]));
+                        group.StatisticsGroupId = Convert.ToInt32(row[0]);
+                        group.Name = Convert.ToString(row[1], null);
+                        group.DisplayOrder = Convert.ToInt32(row[2]);
                         // Columns 0 to 2 are read by literal index, the rest through
                         // StateCodes.daw; the row layout must match the column order of the query
                         // text.
-                        GroupDurationWriter.gxp(group, ValueConverter.gpp(row[StateCodes.daw(6)]));
-                        GroupFlagWriter.gxr(group, DateValueConverter.grz(row[StateCodes.daw(15)]));
-                        GroupTitleWriter.gxt(group, ValueConverter.gpp(row[StateCodes.daw(14)]));
-                        GroupOwnerWriter.gxv(group, ValueConverter.gpp(row[StateCodes.daw(16)]));
-                        GroupCountWriter.gxx(group, DateValueConverter.grz(row[StateCodes.daw(12)]));
+                        group.StatisticsGroupType = Convert.ToInt32(row[StateCodes.Get(6)]);
+                        group.Date = Convert.ToDateTime(row[StateCodes.Get(15)]);
+                        group.GroupBy = Convert.ToInt32(row[StateCodes.Get(14)]);
+                        group.TimelineId = Convert.ToInt32(row[StateCodes.Get(16)]);
+                        group.UpdatedTime = Convert.ToDateTime(row[StateCodes.Get(12)]);
                         current = group;
                         // State 1 marks a suspended yield; Dispose treats it like -5 and releases
                         // everything.
@@ -170,7 +170,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 // The object acts as its own enumerator only the first time, and only on the
                 // thread that created it. Any other call gets a fresh instance, so concurrent or
                 // repeated enumerations never share a connection.
-                if ((this.state == -2) && (this.initialThreadId == ThreadIdProvider.dpo()))
+                if ((this.state == -2) && (this.initialThreadId == Environment.CurrentManagedThreadId))
                 {
                     this.state = 0;
                     enumerator = this;
@@ -213,7 +213,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             public SourceTimeSheetEnumerator(int state)
             {
                 this.state = state;
-                this.threadId = ThreadIdProvider.dpo();
+                this.threadId = Environment.CurrentManagedThreadId;
             }
 
             [DebuggerHidden]
@@ -258,13 +258,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     {
                         case 0:
                             state = -1;
-                            disposable = DisposableFactory.dum(StringTable.dat(3598), null);
+                            disposable = DisposableFactory.Create(StringTable.Get(3598), null);
                             state = -3;
                             cancellationToken.ThrowIfCancellationRequested();
-                            connection = ConnectionOpener.gnf(Reader, cancellationToken);
+                            connection = Reader.OpenConnection(cancellationToken);
                             state = -4;
-                            string sql = StringTable.dat(3811);
-                            rowEnumerator = DbRowSource.gpl(CommandFactory.gpj(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+                            string sql = StringTable.Get(3811);
+                            rowEnumerator = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
                             state = -5;
                             break;
 
@@ -282,7 +282,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // Column 0 holds the serialized timesheet. The same serializer settings as
                         // the rest of the migration are used, so the JSON round-trips
                         // consistently.
-                        current = JsonConvert.DeserializeObject<SourceTimeSheet>(DecimalValueConverter.gpr(row[0], null), JsonSettingsFactory.dra());
+                        current = JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(row[0], null), JsonSettingsFactory.Create());
                         state = 1;
                         return true;
                     }
@@ -359,7 +359,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 SourceDatabaseReader.SourceTimeSheetEnumerator enumerator;
                 // State -2 with the same thread is only true before the first GetEnumerator call
                 // on the original object.
-                if ((this.state == -2) && (this.threadId == ThreadIdProvider.dpo()))
+                if ((this.state == -2) && (this.threadId == Environment.CurrentManagedThreadId))
                 {
                     this.state = 0;
                     enumerator = this;
@@ -396,7 +396,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             public TagShortcutEnumerator(int state)
             {
                 this.state = state;
-                this.initialThreadId = ThreadIdProvider.dpo();
+                this.initialThreadId = Environment.CurrentManagedThreadId;
             }
 
             [DebuggerHidden]
@@ -416,14 +416,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                                     // Releases the row reader through a helper rather than a local
                                     // method. It is expected to lower the state to -4 like the
                                     // other enumerators do.
-                                    TagShortcutPendingReleaser.gyn(this);
+                                    ClearRowEnumerator();
                                 }
                             }
                             finally
                             {
                                 // Runs even if releasing the rows threw, so the connection is
                                 // always closed once it was opened.
-                                TagShortcutConnectionReleaser.gyp(this);
+                                ClearConnection();
                             }
                         }
                     }
@@ -442,13 +442,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     {
                         case 0:
                             state = -1;
-                            disposable = DisposableFactory.dum(StringTable.dat(3745), null);
+                            disposable = DisposableFactory.Create(StringTable.Get(3745), null);
                             state = -3;
                             cancellationToken.ThrowIfCancellationRequested();
-                            connection = ConnectionOpener.gnf(Reader, cancellationToken);
+                            connection = Reader.OpenConnection(cancellationToken);
                             state = -4;
-                            string sql = StringTable.dat(3736);
-                            rowEnumerator = DbRowSource.gpl(CommandFactory.gpj(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+                            string sql = StringTable.Get(3736);
+                            rowEnumerator = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
                             state = -5;
                             break;
 
@@ -464,16 +464,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     {
                         object[] row = rowEnumerator.Current;
                         // One JSON column per row, deserialized into a SourceTagShortcut.
-                        current = JsonConvert.DeserializeObject<SourceTagShortcut>(DecimalValueConverter.gpr(row[0], null), JsonSettingsFactory.dra());
+                        current = JsonConvert.DeserializeObject<SourceTagShortcut>(Convert.ToString(row[0], null), JsonSettingsFactory.Create());
                         state = 1;
                         return true;
                     }
 
                     // End of rows: release in reverse order of acquisition, using the same helpers
                     // as Dispose.
-                    TagShortcutPendingReleaser.gyn(this);
+                    ClearRowEnumerator();
                     rowEnumerator = null;
-                    TagShortcutConnectionReleaser.gyp(this);
+                    ClearConnection();
                     connection = null;
                     ClearDisposable();
                     disposable = null;

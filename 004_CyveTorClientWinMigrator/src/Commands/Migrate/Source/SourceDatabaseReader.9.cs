@@ -16,24 +16,24 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceTagSourceInstanceDocument> ReadTagSourceInstanceDocument(CancellationToken cancellationToken)
         {
-            using (DisposableFactory.dum(StringTable.dat(498), null))
-            using (SqlCeConnection connection = ConnectionOpener.gnf(this, cancellationToken))
+            using (DisposableFactory.Create(StringTable.Get(498), null))
+            using (SqlCeConnection connection = this.OpenConnection(cancellationToken))
             {
                 // Checked once before the query runs; cancellation is not checked again between
                 // rows.
                 cancellationToken.ThrowIfCancellationRequested();
-                var query = StringTable.dat(344);
-                using (IEnumerator<object[]> rows = DbRowSource.gpl(CommandFactory.gpj(connection, query, Array.Empty<KeyValuePair<string, object>>())))
+                var query = StringTable.Get(344);
+                using (IEnumerator<object[]> rows = connection.Query(query, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator())
                 {
                     while (rows.MoveNext())
                     {
                         object[] row = rows.Current;
                         // Column 0 holds the stored JSON for one document; column 1 supplies the
                         // extra value set on it below.
-                        var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(DecimalValueConverter.gpr(row[0], null), JsonSettingsFactory.dra());
+                        var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(Convert.ToString(row[0], null), JsonSettingsFactory.Create());
                         // The extra value is applied before the document is yielded, so callers
                         // always receive it already set.
-                        bdc.gzd(document, ValueConverter.gpp(row[1]));
+                        document.DocumentId = Convert.ToInt32(row[1]);
                         yield return document;
                     }
                 }
@@ -42,20 +42,20 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceTagSourceInstanceCacheDocument> ReadTagSourceInstanceCacheDocument(CancellationToken cancellationToken)
         {
-            using (DisposableFactory.dum(StringTable.dat(494), null))
-            using (SqlCeConnection connection = ConnectionOpener.gnf(this, cancellationToken))
+            using (DisposableFactory.Create(StringTable.Get(494), null))
+            using (SqlCeConnection connection = this.OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                var query = StringTable.dat(440);
-                using (IEnumerator<object[]> rows = DbRowSource.gpl(CommandFactory.gpj(connection, query, Array.Empty<KeyValuePair<string, object>>())))
+                var query = StringTable.Get(440);
+                using (IEnumerator<object[]> rows = connection.Query(query, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator())
                 {
                     while (rows.MoveNext())
                     {
                         object[] row = rows.Current;
                         // Column 0 is converted by a different helper than in the non-cache
                         // reader, so the two readers are not interchangeable.
-                        var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>(ij.dkc(row[0]), JsonSettingsFactory.dra());
-                        bdi.gzp(document, ValueConverter.gpp(row[1]));
+                        var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>(Convert.ToString(row[0], null), JsonSettingsFactory.Create());
+                        document.TagSourceInstanceId = Convert.ToInt32(row[1]);
                         yield return document;
                     }
                 }

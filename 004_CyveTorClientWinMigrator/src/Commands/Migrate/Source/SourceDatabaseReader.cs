@@ -5,15 +5,12 @@ using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Finkit.ManicTime.Shared.Database;
-using CyveTor.Client.Win.Migrator.Commands.Exceptions;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.PinnedTags;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
 using Newtonsoft.Json;
-using Shared.Storage;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -638,7 +635,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 cancellationToken.ThrowIfCancellationRequested();
 
                 string sql = @"
-                    SELECT@count = COUNT(*)
+                    SELECT COUNT(*)
                     FROM[Activities]
                     WHERE(TimelineID = @TimelineID)
 
@@ -891,7 +888,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     u.UserKey as UserKey,
                     ts.TimelineID as TimelineId,
                     ts.GroupByTags as GroupByTags,
-                    IfNull((Select Convert(String(English variable char(1000)), FolderKey) From Folders Where FolderId = tu.FolderId), '') as TimelineKey,
+                    IfNull((Select Convert(nvarchar(1000), FolderKey) From Folders Where FolderId = tu.FolderId), '') as TimelineKey,
                     ts.ComputedValues as ComputedValues,
                     ts.BrowserState as BrowserState,
                     ts.TimelineColorFilters as TimelineColorFilters,

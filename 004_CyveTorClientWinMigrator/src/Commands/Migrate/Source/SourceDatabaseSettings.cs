@@ -1,3 +1,5 @@
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
 	/// <summary>
@@ -9,6 +11,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		public string DatabaseId { get; }
 		public string InstanceName { get; }
 		public bool? IsDefaultInstanceName { get; }
+		public string TagShortcuts { get; set; }
+		public bool? TagShortcutsAreDefault { get; set; }
+		public SourceTagShortcut[] TagShortcutList { get; set; }
 		public SourceDatabaseSettings(string databaseId, string instanceName, bool? isDefaultInstanceName)
 		{
 			DatabaseId = databaseId;

@@ -1,3 +1,5 @@
+using System;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -5,7 +7,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class SourceGroup
     {
-        public int GroupId { get; }
+        public int GroupId { get; set; }
         public string DisplayName { get; }
         public int Color { get; }
         public byte[] Icon16 { get; }
@@ -15,6 +17,64 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         public string Key { get; }
         public bool DeleteWhenNotUsed { get; }
         public bool SkipColor { get; }
+        public string GroupKey { get; set; }
+        public string Name { get; set; }
+        public string ShortName { get; }
+        public GroupClassificationType Classification { get; }
+        public string TimelineId { get; }
+        public DateTime DateFromUtc { get; set; }
+        public DateTime DateToUtc { get; set; }
+        public long StartTime { get; }
+        public long EndTime { get; }
+        public int ParentGroupId { get; set; }
+        public string PluginLabelBackColor { get; set; }
+        public int Type { get; set; }
+        public string PluginLabel { get; set; }
+        public string PluginData { get; set; }
+        public int ServerType { get; set; }
+        public TimeSpan? GroupListedTime { get; set; }
+        public DateTime GroupListedTimeCreated { get; set; }
+        public DateTime GroupListedTimeNextRecalc { get; set; }
+        public bool IsSynchronized { get; set; }
+        public bool IsShared { get; set; }
+        public DateTime? CreatedTimestampUTC { get; set; }
+        public DateTime? DeletedTimestampUTC { get; set; }
+        public int ServerGroupId { get; set; }
+        public string ServerUrl { get; set; }
+        public int ServerTimelineId { get; set; }
+        public string ServerTimelineKey { get; set; }
+        public int ServerUserId { get; set; }
+        public string ServerUserKey { get; set; }
+        public string TimelineFolderKey { get; set; }
+        public string UserName { get; set; }
+
+        public SourceGroup()
+        {
+        }
+
+        public SourceGroup(int groupId, string name, int color, DateTime dateFromUtc, DateTime dateToUtc, bool isShared, string groupKey, string textData, long startTime, long endTime)
+        {
+            GroupId = groupId;
+            Name = name;
+            Color = color;
+            DateFromUtc = dateFromUtc;
+            DateToUtc = dateToUtc;
+            IsShared = isShared;
+            GroupKey = groupKey;
+            TextData = textData;
+            StartTime = startTime;
+            EndTime = endTime;
+        }
+
+        public SourceGroup(int groupId, string name, string shortName, GroupClassificationType classification, int color, string timelineId)
+        {
+            GroupId = groupId;
+            Name = name;
+            ShortName = shortName;
+            Classification = classification;
+            Color = color;
+            TimelineId = timelineId;
+        }
 
         public SourceGroup(
             int groupId, 

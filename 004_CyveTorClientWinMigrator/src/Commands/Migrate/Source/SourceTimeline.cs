@@ -6,7 +6,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class SourceTimeline
     {
-        public int TimelineId { get; }
+        public int TimelineId { get; set; }
         public string TypeName { get; }
         public string DisplayName { get; }
         public int DisplayOrder { get; }
@@ -15,6 +15,15 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         public string SourceAddress { get; }
         public int UpdateInterval { get; }
         public string TextData { get; }
+        public string Name { get; set; }
+        public string DataDirectory { get; set; }
+        public int TimelineType { get; set; }
+        public int TimelineImportanceType { get; set; }
+        public string FolderKey { get; set; }
+
+        public SourceTimeline()
+        {
+        }
 
         public SourceTimeline(
             int timelineId, 

@@ -10,7 +10,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
     {
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         // via json
-        public int ServerId { get; set; }
+        public long ServerId { get; set; }
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         // via json
@@ -32,5 +32,35 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         // via json
         public ApproveServerTagsType ApproveServerTagsType { get; set; }
+
+        public string AccessToken { get; set; }
+
+        public string RefreshToken { get; set; }
+
+        public string Name { get; set; }
+
+        public int CreateTimeUtc { get; set; }
+
+        public string ServerAddress { get; set; }
+
+        public string ServerName { get; set; }
+
+        public int Port { get; set; }
+
+        public ApproveServerTagsType ApproveTagSetup { get; set; }
+
+        public SourceServer()
+        {
+        }
+
+        public SourceServer(long serverId, string url, string username, string accessToken, string refreshToken, string name)
+        {
+            ServerId = serverId;
+            Url = url;
+            Username = username;
+            AccessToken = accessToken;
+            RefreshToken = refreshToken;
+            Name = name;
+        }
     }
 }

@@ -11,6 +11,24 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
         public bool IsPaused { get; set; }
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
-        public int ServerId { get; set; }
+        public long ServerId { get; set; }
+
+        public long Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Data { get; set; }
+
+        public SourceServerDocument()
+        {
+        }
+
+        public SourceServerDocument(long id, long serverId, string name, string data)
+        {
+            Id = id;
+            ServerId = serverId;
+            Name = name;
+            Data = data;
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         // via json
-        public int ServerId { get; set; }
+        public long? ServerId { get; set; }
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         // via json
@@ -26,5 +26,31 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         // via json
         public string UpdateStateKey { get; set; }
+
+        public long Id { get; set; }
+
+        public string Name { get; set; }
+
+        public int CreationTimeUtc { get; set; }
+
+        public int CreatedByUserId { get; set; }
+
+        public int ProfileId { get; set; }
+
+        public string ShareId { get; set; }
+
+        public string UserId { get; set; }
+
+        public SourceTimelineShare()
+        {
+        }
+
+        public SourceTimelineShare(long id, string name, string serverTimelineId, long? serverId)
+        {
+            Id = id;
+            Name = name;
+            ServerTimelineId = serverTimelineId;
+            ServerId = serverId;
+        }
     }
 }

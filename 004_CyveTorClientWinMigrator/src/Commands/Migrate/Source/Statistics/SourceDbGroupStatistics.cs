@@ -1,5 +1,7 @@
 // ReSharper disable InconsistentNaming
 // ReSharper disable ClassNeverInstantiated.Global
+using System;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
     /// <summary>
@@ -12,5 +14,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         public string Operator { get; set; }
+        public DateTime Timestamp { get; set; }
+
+        public string Hash { get; set; }
+
+        public int Timestamps { get; set; }
+
+        public SourceDbGroupStatisticsGroup Group { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 // ReSharper disable InconsistentNaming
 // ReSharper disable ClassNeverInstantiated.Global
+using System;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
     /// <summary>
@@ -19,5 +21,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         public int? FolderId { get; set; }
+        public string GroupKey { get; set; }
+
+        public int Id { get; set; }
+
+        public string Description { get; set; }
+
+        public string Query { get; set; }
+
+        public DateTime Date { get; set; }
     }
 }

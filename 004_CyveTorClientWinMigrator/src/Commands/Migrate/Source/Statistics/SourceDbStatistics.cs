@@ -1,5 +1,7 @@
 // ReSharper disable InconsistentNaming
 // ReSharper disable ClassNeverInstantiated.Global
+using System;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
     /// <summary>
@@ -28,5 +30,20 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         public int? TimelineId { get; set; }
+        public DateTime Timestamp { get; set; }
+
+        public string Hash { get; set; }
+
+        public int Id { get; set; }
+
+        public string Tags { get; set; }
+
+        public int GroupId { get; set; }
+
+        public int Breakdown { get; set; }
+
+        public bool ShowNull { get; set; }
+
+        public int Order { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 // ReSharper disable InconsistentNaming
 // ReSharper disable ClassNeverInstantiated.Global
+using System;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
     /// <summary>
@@ -19,5 +21,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         public int? FolderId { get; set; }
+        public DateTime Timestamp { get; set; }
+
+        public string Hash { get; set; }
+
+        public int Timestamps { get; set; }
+
+        public int GroupCount { get; set; }
+
+        public SourceDbGroupStatisticsGroup Group { get; set; }
+
+        public DateTime Date { get; set; }
     }
 }

@@ -8,5 +8,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
     {
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
         public int ServerId { get; set; }
+
+        public string RemoteUniqueId { get; set; }
     }
 }

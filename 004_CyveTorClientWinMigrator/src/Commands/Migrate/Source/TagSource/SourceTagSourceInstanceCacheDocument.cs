@@ -1,6 +1,8 @@
 // ReSharper disable InconsistentNaming
 // ReSharper disable ClassNeverInstantiated.Global
 // ReSharper disable InconsistentNaming
+using System;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 {
     /// <summary>
@@ -16,6 +18,30 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public string Timestamp { get; set; }
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
-        public int TagSourceInstanceId { get; set; }
+        public long TagSourceInstanceId { get; set; }
+
+        public long TagSetId { get; set; }
+
+        public DateTime? StartDate { get; set; }
+
+        public DateTime? EndDate { get; set; }
+
+        public string CacheData { get; set; }
+
+        public int? InstanceVersion { get; set; }
+
+        public SourceTagSourceInstanceCacheDocument()
+        {
+        }
+
+        public SourceTagSourceInstanceCacheDocument(long tagSourceInstanceId, long tagSetId, DateTime? startDate, DateTime? endDate, string cacheData, int? instanceVersion)
+        {
+            TagSourceInstanceId = tagSourceInstanceId;
+            TagSetId = tagSetId;
+            StartDate = startDate;
+            EndDate = endDate;
+            CacheData = cacheData;
+            InstanceVersion = instanceVersion;
+        }
     }
 }

@@ -3,7 +3,7 @@
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 {
     /// <summary>
-    /// A tag source instance; SerializedSettings holds its settings as a string, to be read
+    /// A tag source instance; SettingsJson holds its settings as a string, to be read
     /// separately, for example as SourceServerTagSourceSettings.
     /// </summary>
     public class SourceTagSourceInstanceDocument
@@ -21,9 +21,26 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public bool IsApprovedTagSource { get; set; }
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
-        public string SerializedSettings { get; set; }
+        public string SettingsJson { get; set; }
 
         // ReSharper disable once UnusedAutoPropertyAccessor.Global
-        public int DocumentId { get; set; }
+        public long DocumentId { get; set; }
+
+        public long? SourceId { get; set; }
+
+        public int InstanceVersion { get; set; }
+
+        public SourceTagSourceInstanceDocument()
+        {
+        }
+
+        public SourceTagSourceInstanceDocument(long documentId, long? sourceId, string serviceProviderId, int instanceVersion, string settingsJson)
+        {
+            DocumentId = documentId;
+            SourceId = sourceId;
+            ServiceProviderId = serviceProviderId;
+            InstanceVersion = instanceVersion;
+            SettingsJson = settingsJson;
+        }
     }
 }
