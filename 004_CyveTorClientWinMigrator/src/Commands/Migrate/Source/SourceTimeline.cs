@@ -1,18 +1,21 @@
+using System;
+using System.Collections.Generic;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
-    /// Timeline record as read from the source database; all values are set once in the constructor
-    /// and are read-only afterwards.
+    /// Timeline record as read from the source database.
     /// </summary>
     public class SourceTimeline
     {
         public int TimelineId { get; set; }
         public string TypeName { get; }
         public string DisplayName { get; }
-        public int DisplayOrder { get; }
+        public int DisplayOrder { get; set; }
         public string GenericTypeName { get; }
         public string SourceTypeName { get; }
-        public string SourceAddress { get; }
+        public string SourceAddress { get; set; }
         public int UpdateInterval { get; }
         public string TextData { get; }
         public string Name { get; set; }
@@ -20,9 +23,30 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         public int TimelineType { get; set; }
         public int TimelineImportanceType { get; set; }
         public string FolderKey { get; set; }
+        public int DirectoryOrder { get; set; }
+        public TimelinePluginEnum Plugin { get; set; }
+        public string SchemaName { get; set; }
+        public string TimelineKey { get; set; }
+        public string ClientKey { get; set; }
+        public DateTime CreatedAt { get; set; }
+        public DateTime Start { get; set; }
+        public long Length { get; set; }
+        public string Data { get; set; }
+        public string State { get; set; }
 
         public SourceTimeline()
         {
+        }
+
+        /// <summary>
+        /// Values of the view timeline made from this timeline under the given key; false when its plugin's
+        /// settings cannot be carried over.
+        /// </summary>
+        public bool TryGetViewTimelineValues(string timelineKey, MigrationInfo migrationInfo, out string name, out string state, out string type, out Dictionary<string, object> customData)
+        {
+            name = Name;
+            state = State;
+            return TimelinePluginsHelper.MigrateTargetValues(this, timelineKey, migrationInfo, out _, out _, out type, out customData);
         }
 
         public SourceTimeline(
