@@ -413,9 +413,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                             {
                                 if (currentState == -5 || currentState == 1)
                                 {
-                                    // Releases the row reader through a helper rather than a local
-                                    // method. It is expected to lower the state to -4 like the
-                                    // other enumerators do.
+                                    // Lowers the state to -4 like the other enumerators do.
                                     ClearRowEnumerator();
                                 }
                             }

@@ -52,8 +52,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     while (rows.MoveNext())
                     {
                         object[] row = rows.Current;
-                        // Column 0 is converted by a different helper than in the non-cache
-                        // reader, so the two readers are not interchangeable.
                         var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>(Convert.ToString(row[0], null), JsonSettingsFactory.Create());
                         document.TagSourceInstanceId = Convert.ToInt32(row[1]);
                         yield return document;
