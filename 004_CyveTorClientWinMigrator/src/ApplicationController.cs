@@ -26,16 +26,16 @@ namespace CyveTor.Client.Win.Migrator
 
         public async Task<int> RunAsync(CancellationToken cancellationToken)
         {
-            // Only an empty parsed result reaches the startup services. Any other result is logged
-            // and ends with exit code 1 without starting anything.
+            // An empty parsed result (no command, or one not known) starts nothing and ends with
+            // exit code 1. Any other result is logged and reaches the startup services.
             if (this.commandLineParserResult.ToString() == "")
             {
                 this.startupServiceRegistry.NotifyExiting();
+                return 1;
             }
             else
             {
                 Logger.Info("Starting " + this.commandLineParserResult);
-                return 1;
             }
 
             try

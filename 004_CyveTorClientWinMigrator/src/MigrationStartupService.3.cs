@@ -15,14 +15,14 @@ partial class MigrationStartupService : IStartupService
         var migrationInfo = new MigrationInfo();
 
         await MigrateTagShortcutsAsync(cancellationToken).ConfigureAwait(false);
-        await MigrateTagCombinationsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateTagSourcesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await LoadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
-        await MigrateTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
-        await SaveStatisticsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await CopyTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await CopyStatisticsAsync(cancellationToken).ConfigureAwait(false);
 
         // Reached only when every step above finished. An exception in any awaited step skips
         // this, so the migration stays not completed.
-        MigrationStatus.SetCompleted(true);
+        MigrationResult.Completed = true;
 
         return default(StartupServiceStartResult);
     }

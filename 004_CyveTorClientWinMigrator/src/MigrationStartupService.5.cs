@@ -20,7 +20,7 @@ internal partial class MigrationStartupService : IStartupService
   /// </summary>
   private async Task MigrateAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
   {
-    await CopyTagCombinationsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+    await MigrateTagSourcesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
     await CopyStatisticsAsync(cancellationToken).ConfigureAwait(false);
 
@@ -28,7 +28,7 @@ internal partial class MigrationStartupService : IStartupService
 
     await CopyTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
-    await CopyTagShortcutsAsync(cancellationToken).ConfigureAwait(false);
+    await MigrateTagShortcutsAsync(cancellationToken).ConfigureAwait(false);
   }
 
   private async Task CopyStatisticsAsync(CancellationToken cancellationToken)
@@ -77,7 +77,7 @@ internal partial class MigrationStartupService : IStartupService
       // mode is skipped and the rest are still copied.
       if (lastActiveTag != null)
       {
-        await lastActiveTagDatabase.SaveAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.UpdateLastActiveTagControllerAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
       }
 
       LastStopwatchTag lastStopwatchTag = sourceDatabaseReader.GetLastStopwatchTag(cancellationToken);
@@ -85,21 +85,21 @@ internal partial class MigrationStartupService : IStartupService
       if (lastStopwatchTag != null)
       {
         // The stopwatch, timer and pomodoro values all go into the same store as the active tag.
-        await lastActiveTagDatabase.SaveAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.UpdateLastStopwatchTagAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
       }
 
       LastTimerDurations lastTimerDurations = sourceDatabaseReader.GetLastTimerDurations(cancellationToken);
 
       if (lastTimerDurations != null)
       {
-        await lastActiveTagDatabase.SaveAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.UpdateLastTimerDurationsAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
       }
 
       LastPomodoroTag lastPomodoroTag = sourceDatabaseReader.GetLastPomodoroTag(cancellationToken);
 
       if (lastPomodoroTag != null)
       {
-        await lastActiveTagDatabase.SaveAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.UpdateLastPomodoroTagAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
       }
     }
   }

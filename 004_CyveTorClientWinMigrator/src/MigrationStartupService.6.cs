@@ -76,7 +76,7 @@ internal partial class MigrationStartupService : IStartupService
 				var savedDocument = await tagSourceInstanceDatabase.SaveAsync(document, token).ConfigureAwait(false);
 				// Map the old tag id to the id the new store assigned on save; Add throws on a
 				// duplicate old id, which stops the whole tag migration.
-				tagIdMap.Add(tagId, savedDocument.Id);
+				tagIdMap.Add(tagId, savedDocument.TagSourceInstanceId);
 			}
 
 			// Combination lists are read only after every instance is saved, so the map is
@@ -84,7 +84,7 @@ internal partial class MigrationStartupService : IStartupService
 			var combinationLists = sourceDatabaseReader.GetTagCombinationLists(tagIdMap, token);
 
 			foreach (var combinationList in combinationLists)
-				await tagCombinationListDatabase.SaveAsync(combinationList, token).ConfigureAwait(false);
+				await tagCombinationListDatabase.SaveTagCombinationListAsync(combinationList, token).ConfigureAwait(false);
 		}
 	}
 }

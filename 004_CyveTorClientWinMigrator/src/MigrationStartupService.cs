@@ -82,18 +82,18 @@ internal partial class MigrationStartupService : IStartupService
         this.migrationState = migrationState;
         // The target SQL database is opened from the database path in the current global settings
         // snapshot, so that setting must be in place before this service is constructed; the
-        // repair flag from the configuration is passed to both this database and the source reader
-        // below.
+        // repair flag from the configuration is passed to this database, the password to the source
+        // reader below.
         sqlDatabase = SqlDatabaseFactory.GetDatabase(
             databaseProvider,
             ConnectionStringFactory2.Create(
-                SettingsAdapter.GetSnapshot(globalAppSettings).Get<string>(GlobalSettingsNames.DatabasePath),
+                globalAppSettings.GetSnapshot().Get<string>(GlobalSettingsNames.DatabasePath),
                 ConfigurationMapper.GetIsDatabaseRepair(migrateConfig)));
         // The source reader uses the input path resolved from the configuration, which can differ
         // from the target database path read above.
         sourceDatabaseReader = SourceReaderFactory.Create(
             SourcePathResolver.GetInputPath(migrateConfig),
-            ConfigurationMapper.GetIsDatabaseRepair(migrateConfig));
+            ConfigurationMapper.GetPassword(migrateConfig));
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ namespace CyveTor.Client.Win.Migrator;
 /// Registers the migration targets; each database type is a single instance, so every command in
 /// one run shares the same connection state.
 /// </summary>
-public class MigratorModule : Module
+public class MigratorModule : Autofac.Module
 {
     protected override void Load(ContainerBuilder builder)
     {

@@ -28,5 +28,10 @@ namespace CyveTor.Client.Win.Migrator.CommandLineParsing
             _command = command;
             _parameters = parameters;
         }
+
+        public override string ToString()
+        {
+            return _command;
+        }
     }
 }

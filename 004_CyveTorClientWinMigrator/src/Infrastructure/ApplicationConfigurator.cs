@@ -22,6 +22,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
         /// into a single registration.
         /// </summary>
         private readonly Dictionary<object, List<Type>> instances = new Dictionary<object, List<Type>>();
+        private readonly List<IModule> modules = new List<IModule>();
         private bool isConfigured;
 
         public ApplicationConfigurator WithAssembly(Assembly assembly)
@@ -30,6 +31,12 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             if (this.assemblies.Contains(assembly))
                 throw new InvalidOperationException(string.Format("Assembly {0} was already added.", assembly));
             this.assemblies.Add(assembly);
+            return this;
+        }
+
+        public ApplicationConfigurator WithModule(IModule module)
+        {
+            this.modules.Add(module);
             return this;
         }
 
@@ -85,6 +92,8 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             builder.RegisterStartupServices();
             // Assembly scanning comes last, after the explicit registrations.
             this.RegisterComponents(builder);
+            // Modules come after the scan, so their registrations win over the scanned ones.
+            this.modules.Each(module => builder.RegisterModule(module));
             container = builder.Build(ContainerBuildOptions.None);
             this.isConfigured = true;
             return new AutofacServiceLocator(container);

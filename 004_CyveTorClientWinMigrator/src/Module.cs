@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.AppSettings;
+using CyveTor.Client.Win.Migrator;
+using CyveTor.Client.Win.Migrator.AppSettings;
+using CyveTor.Client.Win.Migrator.CommandLineParsing;
+using CyveTor.Client.Win.Migrator.Infrastructure;
+
+/// <summary>
+/// The migrator's start: parses the command line, builds the container and runs the command.
+/// </summary>
+public static class Module
+{
+    private const string MigrateCommand = "migrate";
+
+    public static async Task<int> Run(string[] args, CancellationToken cancellationToken)
+    {
+        var commandLine = CommandLineParser.Parse(args, MigrateConfiguration.Parameters);
+        if (commandLine == null || !string.Equals(commandLine.Command, MigrateCommand, StringComparison.OrdinalIgnoreCase))
+        {
+            Logger.Info(commandLine == null
+                ? "No command given. Usage: migrate --source <old database> --target <new database> [--password <password>] [--repair]"
+                : "Unknown command: " + commandLine.Command);
+            commandLine = new CommandLineParserResult(string.Empty, new Dictionary<string, string>());
+        }
+
+        var configuration = new MigrateConfiguration(commandLine);
+        var globalAppSettings = new GlobalAppSettings();
+        globalAppSettings.Set(GlobalSettingsNames.DatabasePath, configuration.TargetPath);
+
+        var serviceLocator = new ApplicationConfigurator()
+            .WithAssembly(typeof(Module).Assembly)
+            .WithInstance(commandLine)
+            .WithInstance(configuration)
+            .WithInstance(globalAppSettings)
+            .WithModule(new MigratorModule())
+            .Configure();
+        try
+        {
+            return await serviceLocator.GetInstance<ApplicationController>().RunAsync(cancellationToken).ConfigureAwait(false);
+        }
+        catch (Exception exception)
+        {
+            Logger.Info((exception.GetBaseException() ?? exception).Message);
+            return 1;
+        }
+    }
+}
