@@ -29,7 +29,11 @@ public static class Module
 
         var configuration = new MigrateConfiguration(commandLine);
         var globalAppSettings = new GlobalAppSettings();
-        globalAppSettings.Set(GlobalSettingsNames.DatabasePath, configuration.TargetPath);
+        using (var updater = await globalAppSettings.CreateUpdaterAsync(cancellationToken).ConfigureAwait(false))
+        {
+            updater.Set(GlobalSettingsNames.DatabasePath, configuration.TargetPath);
+            await updater.SaveAsync(cancellationToken).ConfigureAwait(false);
+        }
 
         var serviceLocator = new ApplicationConfigurator()
             .WithAssembly(typeof(Module).Assembly)

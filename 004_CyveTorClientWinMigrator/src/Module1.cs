@@ -32,7 +32,7 @@ public class MigratorModule : Autofac.Module
         // settings rather than one frozen at first use.
         builder.Register<IGlobalAppSettingsSnapshot>(c => {
             return c.Resolve<GlobalAppSettings>()
-            .ToSnapshot();
+            .GetSnapshot();
         });
         // The document database is built once from the SQLite provider and sequence, so all
         // targets share one database and one id sequence.

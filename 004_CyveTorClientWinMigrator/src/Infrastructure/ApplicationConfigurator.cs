@@ -1,5 +1,6 @@
 using Autofac;
 using Autofac.Builder;
+using Autofac.Core;
 using Finkit.ManicTime.Shared.Helpers;
 using Finkit.ManicTime.Shared.Ioc;
 using Finkit.ManicTime.Shared.StartupServices;
