@@ -25,10 +25,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
         }
 
         /// <summary>
-        /// Despite the Update name, this always calls CreateAsync, so each call writes through the
+        /// Always calls CreateAsync, so each call writes through the
         /// create path rather than modifying an existing document.
         /// </summary>
-        public async Task UpdateLastActiveTagControllerAsync(LastActiveTagController lastActiveTagController, CancellationToken cancellationToken)
+        public async Task SaveAsync(LastActiveTagController lastActiveTagController, CancellationToken cancellationToken)
         {
             // ConfigureAwait(false) keeps the continuation off the caller's synchronization
             // context.
@@ -36,19 +36,19 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
                 .ConfigureAwait(false);
         }
 
-        public async Task UpdateLastStopwatchTagAsync(LastStopwatchTag lastStopwatchTag, CancellationToken cancellationToken)
+        public async Task SaveAsync(LastStopwatchTag lastStopwatchTag, CancellationToken cancellationToken)
         {
             await _db.CreateAsync(lastStopwatchTag, cancellationToken)
                 .ConfigureAwait(false);
         }
 
-        public async Task UpdateLastPomodoroTagAsync(LastPomodoroTag lastPomodoroTag, CancellationToken cancellationToken)
+        public async Task SaveAsync(LastPomodoroTag lastPomodoroTag, CancellationToken cancellationToken)
         {
             await _db.CreateAsync(lastPomodoroTag, cancellationToken)
                 .ConfigureAwait(false);
         }
 
-        public async Task UpdateLastTimerDurationsAsync(LastTimerDurations lastTimerDurations, CancellationToken cancellationToken)
+        public async Task SaveAsync(LastTimerDurations lastTimerDurations, CancellationToken cancellationToken)
         {
             await _db.CreateAsync(lastTimerDurations, cancellationToken)
                 .ConfigureAwait(false);

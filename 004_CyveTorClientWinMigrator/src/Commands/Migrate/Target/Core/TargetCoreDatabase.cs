@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
 using Shared.Storage.Databases.Sql.Timelines.Dto;
 using Shared.Storage.DocumentDb;
 using Shared.Storage.Databases;
@@ -21,6 +22,33 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
     {
         private readonly SqlDocumentDatabase _documentDb;
         private readonly ISqlTimelineDatabaseProvider _timelineDatabaseProvider;
+
+        public TargetCoreDatabase(SqlDocumentDatabase documentDb, ISqlTimelineDatabaseProvider timelineDatabaseProvider)
+        {
+            _documentDb = documentDb;
+            _timelineDatabaseProvider = timelineDatabaseProvider;
+            _documentDb.Configure(DocumentConfiguration.Create<SourceTagShortcut>().HasName("TagShortcuts"));
+        }
+
+        /// <summary>
+        /// Stores each shortcut as its own document; a null list stores nothing.
+        /// </summary>
+        public async Task SaveTagShortcutsAsync(IDatabaseTransaction transaction, SourceTagShortcut[] tagShortcuts, CancellationToken cancellationToken)
+        {
+            using (SqlTrace.Method())
+            {
+                foreach (var tagShortcut in tagShortcuts ?? new SourceTagShortcut[0])
+                    await _documentDb.CreateAsync(transaction, tagShortcut, cancellationToken).ConfigureAwait(false);
+            }
+        }
+
+        public Task<int> ExecuteAsync(IDatabaseTransaction transaction, string sql, int value, CancellationToken cancellationToken)
+        {
+            using (SqlTrace.Method())
+            {
+                return transaction.ExecuteQueryAsync(sql, new[] { DbQueryParameter.Create("@value", value) }, cancellationToken);
+            }
+        }
 
         public async Task<SqlChangeLog> GetChangeLogAsync(IDatabaseTransaction transaction, string changeLogKey, CancellationToken cancellationToken)
         {
@@ -144,28 +172,21 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             int value, 
             CancellationToken cancellationToken)
         {
-            // Repeats until the stored LastSequence is no longer below @value, so the counter only
+            // Updates only while the stored LastSequence is below @value, so the counter only
             // ever rises: with value 10 and a stored 7 it becomes 10, while a stored 12 is left
             // alone. When no row has this name, the comparison with NULL is never true and nothing
             // is updated.
             const string updatesequenceQuery = @"
-                DECLARE @newSequence INT = @value
-                WHILE @newSequence > (SELECT LastSequence FROM Sequence WHERE Name = @name)
-                BEGIN
 		            UPDATE Sequence
 		            SET
-			            LastSequence = @newSequence
+			            LastSequence = @value
 		            WHERE
-			            Name = @name
-                END";
+			            Name = @name AND LastSequence < @value";
 
-            // A counter is only created for positive values, so a value of zero or less with no
-            // existing row leaves the Sequence table unchanged.
+            // A counter is only created for positive values and only when no row has this name, so
+            // a value of zero or less with no existing row leaves the Sequence table unchanged.
             const string insertSequenceQuery = @"
-                IF @value > 0
-                BEGIN
-                    INSERT INTO Sequence VALUES (@name, @value)
-                END";
+                    INSERT OR IGNORE INTO Sequence SELECT @name, @value WHERE @value > 0";
 
             var updatedRows = await transaction.ExecuteQueryAsync(updatesequenceQuery, new[]
             {
@@ -174,8 +195,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             }, cancellationToken).ConfigureAwait(false);
 
             // A nonzero count means a row with this name already exists and was raised; zero also
-            // occurs when the existing counter is already at or above the value, so the insert
-            // below runs in that case as well.
+            // occurs when the existing counter is already at or above the value, and the insert
+            // below then leaves that row as it is.
             if (updatedRows != 0)
                 return;
 

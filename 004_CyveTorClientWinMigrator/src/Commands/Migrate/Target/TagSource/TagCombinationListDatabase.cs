@@ -40,7 +40,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         /// Always creates a new document and returns the object from the database, which carries
         /// the id and timestamp it assigned.
         /// </summary>
-        public async Task<TagCombinationListDto> SaveTagCombinationListAsync(TagCombinationListDto tagCombinationListDto, CancellationToken cancellationToken)
+        public async Task<TagCombinationListDto> SaveAsync(TagCombinationListDto tagCombinationListDto, CancellationToken cancellationToken)
         {
             return await this.documentDatabase.CreateAsync(tagCombinationListDto, cancellationToken).ConfigureAwait(false);
         }

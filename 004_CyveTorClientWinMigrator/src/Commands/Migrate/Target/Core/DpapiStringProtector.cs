@@ -1,0 +1,29 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
+{
+    public interface IDocumentDatabase
+    {
+        string Protect(string value);
+
+        string Unprotect(string protectedValue);
+    }
+
+    /// <summary>
+    /// Protects strings for the current user: only the same user can read them back.
+    /// </summary>
+    public class DpapiStringProtector : IDocumentDatabase
+    {
+        public string Protect(string value)
+        {
+            return value == null ? null : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
+        }
+
+        public string Unprotect(string protectedValue)
+        {
+            return protectedValue == null ? null : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(protectedValue), null, DataProtectionScope.CurrentUser));
+        }
+    }
+}

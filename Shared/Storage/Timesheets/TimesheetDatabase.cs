@@ -1,0 +1,34 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Shared.Storage.DocumentDb;
+
+namespace Shared.Storage.Timesheets
+{
+	public class TimesheetDatabase
+	{
+		readonly DocumentDatabase _db;
+
+		public TimesheetDatabase(DocumentDatabase documentDatabase)
+		{
+			_db = documentDatabase;
+			_db.Configure(DocumentConfiguration.Create<Timesheet>()
+				.HasName("Timesheets")
+				.IdConvention(t => t.TimesheetId, (t, id) => t.TimesheetId = id)
+				.CreateIndex(t => t.ViewKey, isUnique: false)
+				.BindMetadata((t, metadata) =>
+				{
+					t.Timestamp = metadata.Timestamp;
+					t.UpdatedUtcTime = metadata.UpdatedUtcTime;
+					return t;
+				}));
+		}
+
+		/// <summary>
+		/// Creates a timesheet that was never stored and updates one that was.
+		/// </summary>
+		public Task<Timesheet> SaveAsync(Timesheet timesheet, CancellationToken cancellationToken)
+		{
+			return timesheet.TimesheetId == 0 ? _db.CreateAsync(timesheet, cancellationToken) : _db.UpdateAsync(timesheet, cancellationToken);
+		}
+	}
+}
