@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shared.Storage.Databases;
+using Shared.Storage.Databases.Sql.Timelines.Dto;
 using Shared.Storage.Sqlite;
 using Shared.Storage.Sqlite.Sequences;
 
@@ -31,6 +32,7 @@ namespace Shared.Storage.DocumentDb
 		{
 			_provider = provider;
 			_sequence = sequence;
+			Configure(ChangeLogDto.Configuration);
 		}
 
 		public Task<IEnumerable<T>> GetAsync<T>(IDatabaseTransaction transaction, DocumentQuery query, CancellationToken cancellationToken)

@@ -1,0 +1,8 @@
+namespace Shared.Storage.Databases.Sql.Timelines
+{
+	public enum ChangeState
+	{
+		Synced,
+		SyncPending
+	}
+}
