@@ -9,7 +9,11 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Finkit.ManicTime.Shared.DeviceInformation;
 using Shared.Storage.AppSettings;
+using Shared.Storage.Databases.Sql.Timelines;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 using Shared.Storage.DocumentDb;
 using Shared.Storage.Sqlite.DocumentDb;
 using Shared.Storage.Sqlite.Sequences;
@@ -40,6 +44,23 @@ public class MigratorModule : Autofac.Module
             return c.Resolve<SqliteDocumentDatabaseProvider>()
             .CreateDatabase(c.Resolve<SqliteSequence>());
         })
+        .As<DocumentDatabase>()
+        .SingleInstance();
+        builder.RegisterType<SqliteDocumentDatabaseProvider>()
+        .SingleInstance();
+        builder.RegisterType<SqliteSequence>()
+        .SingleInstance();
+        builder.RegisterType<SqlTimelineDatabase>()
+        .As<ISqlTimelineDatabaseProvider>()
+        .SingleInstance();
+        builder.RegisterType<SqliteTimelineService>()
+        .As<ITimelineService>()
+        .SingleInstance();
+        builder.RegisterType<SqliteChangeLogEntityKeyIndexDatabase>()
+        .As<IChangeLogEntityKeyIndexDatabase>()
+        .SingleInstance();
+        builder.RegisterType<DeviceInfoReader>()
+        .As<IDeviceInfoReader>()
         .SingleInstance();
         builder.RegisterType<TargetCoreDatabase>()
         .SingleInstance();
