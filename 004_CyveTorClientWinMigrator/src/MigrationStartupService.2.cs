@@ -66,12 +66,12 @@ internal partial class MigrationStartupService : IStartupService
                 var folderLookup = new FolderLookup();
                 string[] sourceDocumentFoldersWithTimezone = new[]
                 {
-                    FolderKeyResolver.Resolve(DocumentFolderKeys.WebSites),
-                    FolderKeyResolver.Resolve(DocumentFolderKeys.Files),
+                    DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites),
+                    DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files),
                 };
                 // ToDictionary throws on a duplicate key, so two source folders with the same key
                 // stop the migration.
-                folderLookup.foldersById = FolderReader2.Read(sourceDatabaseReader, sourceDocumentFoldersWithTimezone, ct)
+                folderLookup.foldersById = sourceDatabaseReader.GetFolders(sourceDocumentFoldersWithTimezone, ct)
                     .ToDictionary(DelegateCache.Instance.FolderOrder);
                 string[] missingFoldersWithTimezone = sourceDocumentFoldersWithTimezone
                     .Where(folderLookup.AllFoldersNamed)
@@ -81,7 +81,7 @@ internal partial class MigrationStartupService : IStartupService
                 // first.
                 if (missingFoldersWithTimezone.Any())
                 {
-                    throw ExceptionFactory.Create(StringTable.Get(7604) + string.Join(StringTable.Get(7613), missingFoldersWithTimezone) + StringTable.Get(7584));
+                    throw new InvalidOperationException(StringTable.Get(7604) + string.Join(StringTable.Get(7613), missingFoldersWithTimezone) + StringTable.Get(7584));
                 }
 
                 var result = new List<Change>();
@@ -93,7 +93,7 @@ internal partial class MigrationStartupService : IStartupService
                 // read in.
                 foreach (SourceFolder folder in sourceDocumentFoldersWithTimezone.Select(folderLookup.FindFolder))
                 {
-                    FolderChangeWriter.Write(tableName, FolderKeyProvider.GetId(folder), idFilter.idMap, folderLookup.foldersById, result, ref idSequence, ref hasSeed);
+                    FolderChangeWriter.Write(tableName, folder.FolderId, idFilter.idMap, folderLookup.foldersById, result, ref idSequence, ref hasSeed);
                 }
                 return result.ToArray();
             }
@@ -103,13 +103,13 @@ internal partial class MigrationStartupService : IStartupService
                 var groupFinder = new GroupFinder();
                 string[] sourceComputerUsageGroupWithTimezone = new[]
                 {
-                    GroupKeyResolver.Resolve(ComputerUsageKeys.Active),
-                    GroupKeyResolver.Resolve(ComputerUsageKeys.Away),
-                    GroupKeyResolver.Resolve(ComputerUsageKeys.SessionLocked),
-                    GroupKeyResolver.Resolve(ComputerUsageKeys.PowerOff),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Active),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Away),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.SessionLocked),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.PowerOff),
                 };
                 // A duplicate group key makes ToDictionary throw.
-                groupFinder.GroupsById = GroupReader.Read(sourceDatabaseReader, sourceComputerUsageGroupWithTimezone, ct)
+                groupFinder.GroupsById = sourceDatabaseReader.GetGroups(sourceComputerUsageGroupWithTimezone, ct)
                     .ToDictionary(DelegateCache.Instance.GroupOrder);
                 string[] missingGroupsWithTimezone = sourceComputerUsageGroupWithTimezone
                     .Where(groupFinder.AllGroupsNamed)
@@ -117,7 +117,7 @@ internal partial class MigrationStartupService : IStartupService
                     .ToArray();
                 if (missingGroupsWithTimezone.Any())
                 {
-                    throw ExceptionFactory.Create(StringTable.Get(7596) + string.Join(StringTable.Get(7613), missingGroupsWithTimezone) + StringTable.Get(7584));
+                    throw new InvalidOperationException(StringTable.Get(7596) + string.Join(StringTable.Get(7613), missingGroupsWithTimezone) + StringTable.Get(7584));
                 }
 
                 var result = new List<Change>();
@@ -136,14 +136,14 @@ internal partial class MigrationStartupService : IStartupService
                 // empty.
                 if (timezoneFolderIds.Any())
                 {
-                    folderById.AddRange(FolderReader.Read(sourceDatabaseReader, timezoneFolderIds, ct).ToDictionary(DelegateCache.Instance.FolderSortOrder));
+                    folderById.AddRange(sourceDatabaseReader.GetFolders(timezoneFolderIds, ct).ToDictionary(DelegateCache.Instance.FolderSortOrder));
                 }
 
                 // Groups are matched in the order of the key array, sharing one id sequence and
                 // seed flag.
                 foreach (SourceGroup group in sourceComputerUsageGroupWithTimezone.Select(groupFinder.FirstGroupNamed))
                 {
-                    ChangeMatcher.Match(tableName, schema, GroupKeyProvider.GetId(group), idFilter.idMap, sourceToTargetChanges,
+                    ChangeMatcher.Match(tableName, schema, group.GroupId, idFilter.idMap, sourceToTargetChanges,
                         sourceToTargetChangeTimezoneName, groupFinder.GroupsById, folderById, result, targetToSourceTimezone, ref idSequence, ref hasSeed);
                 }
                 return result.ToArray();
@@ -165,7 +165,7 @@ internal partial class MigrationStartupService : IStartupService
         using (DisposableFactory.Create(StringTable.Get(7572), null))
         {
             var folderIdFilter = new FolderIdFilter();
-            SourceFolder[] folders = FolderListReader.Read(sourceDatabaseReader, sourceId, ct).ToArray();
+            SourceFolder[] folders = sourceDatabaseReader.GetFolders(sourceId, ct).ToArray();
             folderIdFilter.FolderIds = folders
                 .Select(DelegateCache.Instance.FolderRankOrder)
                 .Distinct()
@@ -180,7 +180,7 @@ internal partial class MigrationStartupService : IStartupService
             var result = new List<Change>();
             foreach (SourceFolder folder in folders)
             {
-                FolderChangeWriter.Write(tableName, FolderKeyProvider.GetId(folder), idMapFilter.IdMap,
+                FolderChangeWriter.Write(tableName, folder.FolderId, idMapFilter.IdMap,
                     folders.Where(folderIdFilter.MatchesFolder).ToDictionary(DelegateCache.Instance.FolderWeightOrder),
                     result, ref idSequence, ref hasSeed);
             }

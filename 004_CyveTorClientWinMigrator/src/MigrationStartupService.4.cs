@@ -8,6 +8,7 @@ using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -26,7 +27,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			MigrationState state = new MigrationState();
 			state.Options = options;
-			MigrationLog.Write(StringTable.Get(8011), ToStringHelper.Convert(SchemaIdentity.Get(TimelineKeyReader.Read(state.Options.Timeline))));
+			ErrorLogger.Log(StringTable.Get(8011) + " " + state.Options.Timeline.TimelineKey);
 			// An empty timeline returns null, before any change log is loaded or progress scope is
 			// created.
 			if (activityCount == 0)
@@ -36,42 +37,42 @@ internal partial class MigrationStartupService : IStartupService
 
 			// The progress total grows with the number of batches, for example 1000 activities in
 			// chunks of 100 gives 10 times the scale value.
-			state.Progress = ProgressScopeFactory.Create(progressReport, activityCount, StateCodes.GetScale(3) * activityCount / chunkSize);
-			SqlChangeLog changeLog = await targetCoreDatabase.LoadChangeLogAsync(state.Options.Transaction, TimelineIdReader.Read(state.Options.Timeline), state.Options.CancellationToken).ConfigureAwait(false);
+			state.Progress = progressReport.GetReporter(activityCount, StateCodes.GetScale(3) * activityCount / chunkSize);
+			SqlChangeLog changeLog = await targetCoreDatabase.GetChangeLogAsync(state.Options.Transaction, state.Options.Timeline.PublicChangeLogKey, state.Options.CancellationToken).ConfigureAwait(false);
 
 			Dictionary<int, int> timelineIdMap = new Dictionary<int, int>();
 			Dictionary<int, int> groupIdMap = new Dictionary<int, int>();
 			Dictionary<int, int> roundIdMap = new Dictionary<int, int>();
 			Dictionary<int, string> nameMap = new Dictionary<int, string>();
-			Dictionary<string, int> keyIdMap = new Dictionary<string, int>(DictionaryFactory2.Create());
+			Dictionary<string, int> keyIdMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 			Dictionary<string, int> reverseKeyIdMap = new Dictionary<string, int>();
 			state.ChangeLog = changeLog;
-			state.ChangeBuffer = ChangeBufferFactory.Create();
-			state.EntityKeys = EntityKeyListFactory.Create();
+			state.ChangeBuffer = new ConcurrentQueue<Change>();
+			state.EntityKeys = new List<EntityKeyItem>();
 			state.PendingCount = 0;
 			state.ChangeCount = 0;
 			Action<Change> changeHandler = new Action<Change>(state.HandleChange);
 
-			Change[] initialChanges = CreateInitialChanges(SchemaNameReader.Read(sourceTimeline), TimelineKeyReader.Read(state.Options.Timeline), timelineIdMap, groupIdMap, nameMap, keyIdMap, state.Options.CancellationToken);
+			Change[] initialChanges = CreateInitialChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, timelineIdMap, groupIdMap, nameMap, keyIdMap, state.Options.CancellationToken);
 			Change firstInitialChange = initialChanges.FirstOrDefault();
-			RandomSequence firstSequence = firstInitialChange == null ? null : ChangeSequenceReader.Read(firstInitialChange);
+			RandomSequence firstSequence = firstInitialChange == null ? null : firstInitialChange.Id;
 			Change lastInitialChange = initialChanges.LastOrDefault();
-			RandomSequence lastSequence = lastInitialChange == null ? null : ChangeSequenceReader.Read(lastInitialChange);
+			RandomSequence lastSequence = lastInitialChange == null ? null : lastInitialChange.Id;
 			int maxChangeId = initialChanges.Any() ? initialChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeOrder)) : 0;
 			EnumerableHelper.Each(initialChanges, changeHandler);
 
 			// Secondary changes continue from the last sequence and highest order of the initial
 			// changes, so their ordering follows on from the initial ones.
-			Change[] secondaryChanges = CreateSecondaryChanges(SchemaNameReader.Read(sourceTimeline), SourceTimelineIdReader.Read(sourceTimeline), timelineIdMap, lastSequence, maxChangeId, state.Options.CancellationToken);
+			Change[] secondaryChanges = CreateSecondaryChanges(sourceTimeline.SchemaName, sourceTimeline.TimelineId, timelineIdMap, lastSequence, maxChangeId, state.Options.CancellationToken);
 			// When there are no initial changes, the range starts at the first secondary change
 			// instead.
 			if (firstSequence == null)
 			{
 				Change firstSecondaryChange = secondaryChanges.FirstOrDefault();
-				firstSequence = firstSecondaryChange == null ? null : ChangeSequenceReader.Read(firstSecondaryChange);
+				firstSequence = firstSecondaryChange == null ? null : firstSecondaryChange.Id;
 			}
 			Change lastSecondaryChange = secondaryChanges.LastOrDefault();
-			RandomSequence secondaryLastSequence = lastSecondaryChange == null ? null : ChangeSequenceReader.Read(lastSecondaryChange);
+			RandomSequence secondaryLastSequence = lastSecondaryChange == null ? null : lastSecondaryChange.Id;
 			// If there are no secondary changes, the last sequence from the initial changes is
 			// kept.
 			lastSequence = secondaryLastSequence ?? lastSequence;
@@ -82,7 +83,7 @@ internal partial class MigrationStartupService : IStartupService
 			Task pendingTask = null;
 			try
 			{
-				foreach (SourceActivity[] activities in EnumerableHelper.Batch<SourceActivity>(sourceDatabaseReader.ReadActivities(SourceTimelineIdReader.Read(sourceTimeline), state.Options.CancellationToken), StateCodes.Get(17)))
+				foreach (SourceActivity[] activities in EnumerableHelper.Batch<SourceActivity>(sourceDatabaseReader.GetActivities(sourceTimeline.TimelineId, state.Options.CancellationToken), StateCodes.Get(17)))
 				{
 					// The read step scope covers only fetching the next batch, so it is closed as
 					// soon as a batch arrives and reopened after the save task is started.
@@ -90,12 +91,12 @@ internal partial class MigrationStartupService : IStartupService
 					readStep = null;
 					using (DisposableFactory.Create(StringTable.Get(7970), null))
 					{
-						Change[] activityChanges = CreateActivityChanges(SchemaNameReader.Read(sourceTimeline), TimelineKeyReader.Read(state.Options.Timeline), activities, timelineIdMap, groupIdMap, roundIdMap, nameMap, keyIdMap, reverseKeyIdMap, idMap, lastSequence, maxChangeId, state.Options.CancellationToken);
+						Change[] activityChanges = CreateActivityChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, activities, timelineIdMap, groupIdMap, roundIdMap, nameMap, keyIdMap, reverseKeyIdMap, idMap, lastSequence, maxChangeId, state.Options.CancellationToken);
 						// The first sequence is set only once, and only if no earlier change
 						// supplied one, while the last sequence and highest order move forward
 						// with every batch.
-						firstSequence = firstSequence ?? EntityIdGetter.Get(activityChanges.First());
-						lastSequence = EntityIdGetter.Get(activityChanges.Last());
+						firstSequence = firstSequence ?? activityChanges.First().Id;
+						lastSequence = activityChanges.Last().Id;
 						maxChangeId = activityChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeRankOrder));
 						EnumerableHelper.Each(activityChanges, changeHandler);
 					}
@@ -138,25 +139,25 @@ internal partial class MigrationStartupService : IStartupService
 			{
 				// The final flush writes whatever is still in the change buffer, so changes from a
 				// last partial batch are not lost.
-				Tuple<int, int> counts = await FlushChangesAsync(state.Options.Transaction, state.ChangeBuffer, state.PendingCount, ChangeLogIdReader.Read(state.ChangeLog), ChangeLogKeyReader.Read(ChangeLogReader.Read(state.ChangeLog)), true, state.Options.CancellationToken).ConfigureAwait(false);
-				state.PendingCount = CountReader.Read(counts);
+				Tuple<int, int> counts = await FlushChangesAsync(state.Options.Transaction, state.ChangeBuffer, state.PendingCount, state.ChangeLog.Id, state.ChangeLog.ChangeLog.ChangeLogKey, true, state.Options.CancellationToken).ConfigureAwait(false);
+				state.PendingCount = counts.Item1;
 			}
-			ProgressReporter.Report(state.Progress, activityCount);
+			state.Progress(activityCount);
 
 			// The change log's sequence range and order are updated only when at least one change
 			// was produced.
 			if (firstSequence != null)
 			{
-				SqlChangeLog updatedChangeLog = SqlChangeLogConverter.Convert(ChangeLogOrderSetter.Apply(ChangeLogSequenceSetter.Apply(ChangeLogReader.Read(state.ChangeLog), firstSequence, lastSequence, null), maxChangeId), ChangeLogIdReader.Read(state.ChangeLog));
+				SqlChangeLog updatedChangeLog = new SqlChangeLog(state.ChangeLog.Id, ChangeLogOrderSetter.Apply(ChangeLogSequenceSetter.Apply(state.ChangeLog.ChangeLog, firstSequence, lastSequence, null), maxChangeId));
 				state.ChangeLog = await targetCoreDatabase.UpdateChangeLogAsync(state.Options.Transaction, updatedChangeLog, state.Options.CancellationToken).ConfigureAwait(false);
 			}
 			// The pending count left after the final flush is passed to one last statement on the
 			// change log's table.
 			if (state.PendingCount > 0)
 			{
-				await targetCoreDatabase.ExecuteAsync(state.Options.Transaction, FormatHelper.Format(StringTable.Get(7937), ChangeLogKeyReader.Read(ChangeLogReader.Read(state.ChangeLog)), StringTable.Get(8179)), state.PendingCount, state.Options.CancellationToken).ConfigureAwait(false);
+				await targetCoreDatabase.ExecuteAsync(state.Options.Transaction, string.Format(StringTable.Get(7937), state.ChangeLog.ChangeLog.ChangeLogKey, StringTable.Get(8179)), state.PendingCount, state.Options.CancellationToken).ConfigureAwait(false);
 			}
-			return Tuple.Create(ChangeLogReader.Read(state.ChangeLog), EntityKeyArrayConverter.Convert(state.EntityKeys));
+			return Tuple.Create(state.ChangeLog.ChangeLog, state.EntityKeys.ToArray());
 		}
 	}
 }

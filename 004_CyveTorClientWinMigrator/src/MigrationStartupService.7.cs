@@ -7,15 +7,17 @@ internal partial class MigrationStartupService : IStartupService
 {
     internal sealed partial class GroupFinder
     {
+        internal Dictionary<int, SourceGroup> GroupsById;
+
         /// <summary>
-        /// Returns true when there are no groups at all, since All is vacuously true on an empty
-        /// set. The name comparison is ordinal and case-sensitive.
+        /// True when no group carries the name, so the name is reported as missing. The name
+        /// comparison is ordinal and case-sensitive.
         /// </summary>
         internal bool AllGroupsNamed(string name)
         {
             GroupNameFilter filter = new GroupNameFilter();
             filter.Name = name;
-            return GroupsById.Values.All(filter.Matches);
+            return !GroupsById.Values.Any(filter.Matches);
         }
 
         /// <summary>
@@ -40,7 +42,7 @@ internal partial class MigrationStartupService : IStartupService
         internal bool Matches(SourceGroup group)
         {
             // A null Name matches only groups whose name is also null.
-            return group.Name == Name;
+            return group.GroupKey == Name;
         }
     }
 
@@ -52,7 +54,7 @@ internal partial class MigrationStartupService : IStartupService
         {
             // Same ordinal, case-sensitive comparison as GroupNameFilter, but written as
             // string.Equals.
-            return string.Equals(group.Name, LookupName);
+            return string.Equals(group.GroupKey, LookupName);
         }
     }
 
@@ -62,7 +64,7 @@ internal partial class MigrationStartupService : IStartupService
 
         internal bool HasMappedId(int id)
         {
-            return !IdMap.ContainsKey(id);
+            return IdMap.ContainsKey(id);
         }
     }
 
@@ -74,7 +76,7 @@ internal partial class MigrationStartupService : IStartupService
         internal bool MatchesFolder(SourceFolder folder)
         {
             // Linear scan of the array, so each call costs time proportional to the number of IDs.
-            return FolderIds.Contains(folder.Id);
+            return FolderIds.Contains(folder.FolderId);
         }
     }
 
@@ -94,7 +96,7 @@ internal partial class MigrationStartupService : IStartupService
 
         internal void AddGroupList(SourceGroupList groupList)
         {
-            GroupListsById.Add(groupList.Id, groupList);
+            GroupListsById.Add(groupList.GroupListId, groupList);
         }
 
         internal bool HasGroupList(int id)
@@ -109,7 +111,7 @@ internal partial class MigrationStartupService : IStartupService
 
         internal void AddGroup(SourceGroup group)
         {
-            GroupsById.Add(group.Id, group);
+            GroupsById.Add(group.GroupId, group);
         }
 
         internal bool HasGroup(int id)
@@ -124,7 +126,7 @@ internal partial class MigrationStartupService : IStartupService
 
         internal void AddFolder(SourceFolder folder)
         {
-            FoldersById.Add(folder.Id, folder);
+            FoldersById.Add(folder.FolderId, folder);
         }
 
         internal bool HasFolder(int id)
