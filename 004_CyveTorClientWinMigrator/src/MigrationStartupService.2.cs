@@ -17,10 +17,10 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (DisposableFactory.Create(StringTable.Get(7476), null))
         {
-            int? totalDataTimestamp = SourceRevisionReader.Read(sourceDatabaseReader, StringTable.Get(7462), ct);
+            int? totalDataTimestamp = sourceDatabaseReader.GetSequenceValue(StringTable.Get(7462), ct);
             // A null or zero timestamp leaves targetSettings exactly as the caller passed it in.
             if (totalDataTimestamp == null || totalDataTimestamp == 0) return;
-            targetSettings = SettingsMerger.With(targetSettings, StringTable.Get(7444), totalDataTimestamp.Value);
+            targetSettings = targetSettings.With(StringTable.Get(7444), totalDataTimestamp.Value);
         }
     }
 
@@ -44,8 +44,8 @@ internal partial class MigrationStartupService : IStartupService
             SettingsServerDto[] otherTargetSettingsDtos = targetSettingsDtos.Except(new[] { trackingRulesSettings }).ToArray();
 
             // Tracking rules are merged before the other settings.
-            targetSettings = SettingsMerger.With(targetSettings, StringTable.Get(7677), trackingRulesSettings);
-            targetSettings = SettingsMerger.With(targetSettings, StringTable.Get(7652), otherTargetSettingsDtos);
+            targetSettings = targetSettings.With(StringTable.Get(7677), trackingRulesSettings);
+            targetSettings = targetSettings.With(StringTable.Get(7652), otherTargetSettingsDtos);
         }
     }
 

@@ -30,7 +30,7 @@ partial class MigrationStartupService : IStartupService
     private static IEnumerable<SourceTimeline> OrderTimelines(IEnumerable<SourceTimeline> timelines)
     {
         // DirectoryOrder only breaks ties between timelines with equal Order.
-        return timelines.OrderBy(t => t.Order).ThenBy(t => t.DirectoryOrder);
+        return timelines.OrderBy(t => t.DisplayOrder).ThenBy(t => t.DirectoryOrder);
     }
 
     private async Task MigrateTagShortcutsAsync(CancellationToken cancellationToken)

@@ -49,10 +49,10 @@ internal partial class MigrationStartupService : IStartupService
 
 			// Each copy step fills the same settings object in turn, and the object is saved once
 			// only after all four have run.
-			CopySourceSettings(migrationInfo, ref settings, token);
-			CopyTrackerSettings(ref settings, token);
-			CopyViewSettings(ref settings, token);
-			CopyApplicationSettings(ref settings, token);
+			ApplyTargetSettings(migrationInfo, ref settings, token);
+			LoadSourceSettings(ref settings, token);
+			ApplyTagShortcutSettings(ref settings, token);
+			ApplyPinnedTagSettings(ref settings, token);
 
 			await settingsDatabase.SaveAsync(settings, token).ConfigureAwait(false);
 		}

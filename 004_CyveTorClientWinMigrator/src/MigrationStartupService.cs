@@ -9,7 +9,6 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
@@ -109,12 +108,12 @@ internal partial class MigrationStartupService : IStartupService
         // finish, including when cancellation or a load failure throws.
         using (DisposableFactory.Create("MigrateCommandHandler.MigrateTargetTables", null))
         {
-            var shortcuts = TagShortcutLoader.Load(sourceDatabaseReader, cancellationToken);
+            var shortcuts = sourceDatabaseReader.GetTagShortcuts(cancellationToken).ToArray();
             // Any() enumerates the loaded shortcuts; a null result would throw here rather than
             // being skipped as in the pinned tag step.
             if (shortcuts.Any())
             {
-                dynamicSettings = SettingsMerger.Set(dynamicSettings, "S_TagShortcuts", shortcuts);
+                dynamicSettings = dynamicSettings.With("S_TagShortcuts", shortcuts);
             }
         }
     }
@@ -130,10 +129,10 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (DisposableFactory.Create("MigrateCommandHandler.MigrateUserSettings", null))
         {
-            var pinnedTags = PinnedTagLoader.Load(sourceDatabaseReader, cancellationToken);
+            var pinnedTags = sourceDatabaseReader.GetPinnedTags(cancellationToken);
             if (pinnedTags != null)
             {
-                dynamicSettings = SettingsMerger.Set(dynamicSettings, "S_PinnedTags", pinnedTags);
+                dynamicSettings = dynamicSettings.With("S_PinnedTags", pinnedTags);
             }
         }
     }

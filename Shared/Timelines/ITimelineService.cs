@@ -9,6 +9,11 @@ namespace Shared.Storage.Timelines
 		Task<Timeline[]> GetTimelinesAsync(CancellationToken cancellationToken);
 
 		/// <summary>
+		/// Stores the timeline with its change logs.
+		/// </summary>
+		Task SaveTimelineAsync(Timeline timeline, CancellationToken cancellationToken);
+
+		/// <summary>
 		/// Deletes the undo change logs the timeline marks as unused, then saves the timeline.
 		/// </summary>
 		Task DeleteUnusedChangeLogsAsync(Timeline timeline, CancellationToken cancellationToken);
