@@ -40,7 +40,7 @@ public class MigratorModule : Module
             return c.Resolve<SqliteDocumentDatabaseProvider>()
             .CreateDatabase(c.Resolve<SqliteSequence>());
         })
-        .SingleInstance();
+        .AsSelf().As<DocumentDatabase>().SingleInstance();
         builder.RegisterType<TargetCoreDatabase>()
         .SingleInstance();
         builder.RegisterType<StatisticsDatabase>()

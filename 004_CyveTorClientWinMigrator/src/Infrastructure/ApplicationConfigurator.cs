@@ -81,7 +81,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             // assigned it, so components can depend on IContainer. ExternallyOwned keeps the
             // container from disposing itself.
             builder.Register<IContainer>(_ => container).As<IContainer>().ExternallyOwned().SingleInstance();
-            builder.RegisterType<SqliteDatabaseProvider>().AsSelf().As<ISqliteDatabaseProvider>().SingleInstance();
+            builder.RegisterType<SqliteSqlDatabaseProvider>().AsSelf().SingleInstance();
             builder.RegisterStartupServices();
             // Assembly scanning comes last, after the explicit registrations.
             this.RegisterComponents(builder);
