@@ -17,9 +17,12 @@ namespace TimelineStorage
 					return 0;
 				case "constraints":
 					return Constraints.Run(args.Skip(1).ToArray());
+				case "gc":
+					return GarbageCollection.Run(args.Skip(1).ToArray());
 				default:
 					Console.WriteLine("Usage: TimelineStorage.exe records");
 					Console.WriteLine("       TimelineStorage.exe constraints [--max-environments N] [--allowed-schemas A,B]");
+					Console.WriteLine("       TimelineStorage.exe gc <database file> [--interval seconds]");
 					return 2;
 			}
 		}
