@@ -15,8 +15,8 @@ namespace Shared.Storage.DocumentDb
 {
 	/// <summary>
 	/// Keeps each document type in its own table, one row per document: id, key, timestamp,
-	/// update time, the document as JSON, and a column per indexed member. Tables are created on
-	/// first use. Calls with a transaction run in it; calls without one run in the transaction
+	/// update time, the document as JSON, and a column per indexed member. Tables are created when
+	/// missing. Calls with a transaction run in it; calls without one run in the transaction
 	/// open on the database, if any.
 	/// </summary>
 	public class SqlDocumentDatabase : DocumentDatabase
@@ -26,7 +26,6 @@ namespace Shared.Storage.DocumentDb
 
 		readonly SqliteSqlDatabaseProvider _provider;
 		readonly SqliteSequence _sequence;
-		readonly HashSet<(SqliteDatabase, string)> _tables = new HashSet<(SqliteDatabase, string)>();
 
 		public SqlDocumentDatabase(SqliteSqlDatabaseProvider provider, SqliteSequence sequence)
 		{
@@ -143,20 +142,17 @@ namespace Shared.Storage.DocumentDb
 			return configuration.Bind == null ? document : configuration.Bind(document, metadata);
 		}
 
+		/// <summary>
+		/// Creates the table when it is missing, also after a rolled back transaction dropped it.
+		/// </summary>
 		SqliteDatabase GetDatabase<T>(DocumentConfiguration<T> configuration)
 		{
 			var database = _provider.Database;
-			lock (_tables)
-			{
-				if (_tables.Add((database, configuration.Name)))
-				{
-					var table = configuration.Name;
-					var indexColumns = configuration.Indexes.SelectMany(i => i.Item1).Distinct();
-					database.Execute("CREATE TABLE IF NOT EXISTS [" + table + "] (Id INTEGER NOT NULL UNIQUE, Key TEXT NOT NULL PRIMARY KEY, Timestamp TEXT NOT NULL, UpdatedUtcTime TEXT NOT NULL, Json TEXT NOT NULL" + string.Concat(indexColumns.Select(c => ", [ix_" + c + "]")) + ")", null);
-					foreach (var index in configuration.Indexes)
-						database.Execute("CREATE " + (index.Item2 ? "UNIQUE " : "") + "INDEX IF NOT EXISTS [IX_" + table + "_" + string.Join("_", index.Item1) + "] ON [" + table + "] (" + string.Join(", ", index.Item1.Select(c => "[ix_" + c + "]")) + ")", null);
-				}
-			}
+			var table = configuration.Name;
+			var indexColumns = configuration.Indexes.SelectMany(i => i.Item1).Distinct();
+			database.Execute("CREATE TABLE IF NOT EXISTS [" + table + "] (Id INTEGER NOT NULL UNIQUE, Key TEXT NOT NULL PRIMARY KEY, Timestamp TEXT NOT NULL, UpdatedUtcTime TEXT NOT NULL, Json TEXT NOT NULL" + string.Concat(indexColumns.Select(c => ", [ix_" + c + "]")) + ")", null);
+			foreach (var index in configuration.Indexes)
+				database.Execute("CREATE " + (index.Item2 ? "UNIQUE " : "") + "INDEX IF NOT EXISTS [IX_" + table + "_" + string.Join("_", index.Item1) + "] ON [" + table + "] (" + string.Join(", ", index.Item1.Select(c => "[ix_" + c + "]")) + ")", null);
 			return database;
 		}
 	}
