@@ -1,15 +1,8 @@
-using System.Collections.Generic;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using Shared.Storage.DocumentDb;
 
 namespace Shared.Storage.QuickBooksSettings
 {
-	/// <summary>
-	/// The QuickBooks export settings, every member kept as stored.
-	/// </summary>
-	public class QuickBooksExportSettings
+	public class QuickBooksExportSettings : JsonValuesDocument
 	{
-		[JsonExtensionData]
-		public IDictionary<string, JToken> Values { get; set; }
 	}
 }

@@ -1,15 +1,8 @@
-using System.Collections.Generic;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using Shared.Storage.DocumentDb;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
 {
-    /// <summary>
-    /// The active tag controller's state, every member kept as stored.
-    /// </summary>
-    public class LastActiveTagController
+    public class LastActiveTagController : JsonValuesDocument
     {
-        [JsonExtensionData]
-        public IDictionary<string, JToken> Values { get; set; }
     }
 }

@@ -1,15 +1,8 @@
-using System.Collections.Generic;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using Shared.Storage.DocumentDb;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
 {
-    /// <summary>
-    /// The timer's last durations, every member kept as stored.
-    /// </summary>
-    public class LastTimerDurations
+    public class LastTimerDurations : JsonValuesDocument
     {
-        [JsonExtensionData]
-        public IDictionary<string, JToken> Values { get; set; }
     }
 }
