@@ -40,7 +40,7 @@ public class MigratorModule : Module
             return c.Resolve<SqliteDocumentDatabaseProvider>()
             .CreateDatabase(c.Resolve<SqliteSequence>());
         })
-        .AsSelf().As<DocumentDatabase>().SingleInstance();
+        .SingleInstance();
         builder.RegisterType<TargetCoreDatabase>()
         .SingleInstance();
         builder.RegisterType<StatisticsDatabase>()
