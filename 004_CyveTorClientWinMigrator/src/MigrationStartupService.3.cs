@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
 using Finkit.ManicTime.Logging;
 using Finkit.ManicTime.Shared.StartupServices;
 
@@ -37,7 +38,7 @@ partial class MigrationStartupService : IStartupService
     {
         using (Log.BeginOperation("Tag shortcuts migration", null))
         {
-            var databaseSettings = sourceDatabaseReader.ReadDatabaseSettings(cancellationToken);
+            var databaseSettings = sourceDatabaseReader.GetDatabaseSettings(cancellationToken);
             // Null settings end this step early, so neither the app setting nor the list is
             // written.
             if (databaseSettings == null)

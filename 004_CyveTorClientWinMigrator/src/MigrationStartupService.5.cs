@@ -37,7 +37,7 @@ internal partial class MigrationStartupService : IStartupService
     {
       Log.WriteLine(LogLevels.Info, "Copy statistics");
 
-      StatisticsGroupDto[] sourceStatisticsGroupDtos = sourceDatabaseReader.GetStatisticsGroups(cancellationToken);
+      StatisticsGroupDto[] sourceStatisticsGroupDtos = TargetConverter.Convert(sourceDatabaseReader.ReadAllTagStatisticsGroup(cancellationToken), sourceDatabaseReader.ReadAllTagStatistics(cancellationToken));
 
       // Groups are saved one at a time, each awaited before the next. An empty source array copies
       // nothing.
@@ -54,7 +54,7 @@ internal partial class MigrationStartupService : IStartupService
     {
       Log.WriteLine(LogLevels.Info, "Copy timesheets");
 
-      Timesheet[] sourceTimesheets = sourceDatabaseReader.GetTimesheets(migrationInfo, cancellationToken);
+      Timesheet[] sourceTimesheets = TargetConverter.Convert(sourceDatabaseReader.GetTimesheets(cancellationToken), migrationInfo);
 
       // Each timesheet is saved on its own, so a failure partway through leaves the earlier
       // timesheets already in the new store.
@@ -71,35 +71,35 @@ internal partial class MigrationStartupService : IStartupService
     {
       Log.WriteLine(LogLevels.Info, "Copy last active tag");
 
-      LastActiveTagController lastActiveTag = sourceDatabaseReader.GetLastActiveTag(cancellationToken);
+      LastActiveTagController lastActiveTag = TargetConverter.Convert(sourceDatabaseReader.GetLastActiveTagController(cancellationToken));
 
       // Each of the four reads may return null, which means nothing was stored for that mode. That
       // mode is skipped and the rest are still copied.
       if (lastActiveTag != null)
       {
-        await lastActiveTagDatabase.UpdateLastActiveTagControllerAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.SaveAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
       }
 
-      LastStopwatchTag lastStopwatchTag = sourceDatabaseReader.GetLastStopwatchTag(cancellationToken);
+      LastStopwatchTag lastStopwatchTag = TargetConverter.Convert(sourceDatabaseReader.GetLastStopwatchTag(cancellationToken));
 
       if (lastStopwatchTag != null)
       {
         // The stopwatch, timer and pomodoro values all go into the same store as the active tag.
-        await lastActiveTagDatabase.UpdateLastStopwatchTagAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.SaveAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
       }
 
-      LastTimerDurations lastTimerDurations = sourceDatabaseReader.GetLastTimerDurations(cancellationToken);
+      LastTimerDurations lastTimerDurations = TargetConverter.Convert(sourceDatabaseReader.GetLastTimerDurations(cancellationToken));
 
       if (lastTimerDurations != null)
       {
-        await lastActiveTagDatabase.UpdateLastTimerDurationsAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.SaveAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
       }
 
-      LastPomodoroTag lastPomodoroTag = sourceDatabaseReader.GetLastPomodoroTag(cancellationToken);
+      LastPomodoroTag lastPomodoroTag = TargetConverter.Convert(sourceDatabaseReader.GetLastPomodoroTag(cancellationToken));
 
       if (lastPomodoroTag != null)
       {
-        await lastActiveTagDatabase.UpdateLastPomodoroTagAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+        await lastActiveTagDatabase.SaveAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
       }
     }
   }

@@ -13,7 +13,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7807)));
 
-			var recentSearches = sourceDatabaseReader.GetRecentSearches(migration, token);
+			var recentSearches = TargetConverter.Convert(sourceDatabaseReader.GetRecentSearches(token), migration);
 
 			// A null result means nothing to migrate, so the step ends without writing to the new
 			// store.
@@ -30,7 +30,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7731)));
 
-			var quickBooksSettings = sourceDatabaseReader.GetQuickBooksSettings(token);
+			var quickBooksSettings = TargetConverter.Convert(sourceDatabaseReader.GetQuickBooksExportSettings(token));
 
 			if (quickBooksSettings == null)
 				return;
@@ -65,7 +65,7 @@ internal partial class MigrationStartupService : IStartupService
 			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7910)));
 
 			var tagIdMap = new Dictionary<int, int>();
-			var instanceDocuments = sourceDatabaseReader.GetTagSourceInstances(migrationInfo, token);
+			var instanceDocuments = TargetConverter.GetTagSourceInstances(sourceDatabaseReader, migrationInfo, token);
 
 			// Instances are saved one at a time, in order, because each new id is needed for the
 			// map.
@@ -81,10 +81,10 @@ internal partial class MigrationStartupService : IStartupService
 
 			// Combination lists are read only after every instance is saved, so the map is
 			// complete when they are remapped to the new ids.
-			var combinationLists = sourceDatabaseReader.GetTagCombinationLists(tagIdMap, token);
+			var combinationLists = TargetConverter.GetTagCombinationLists(sourceDatabaseReader, tagIdMap, token);
 
 			foreach (var combinationList in combinationLists)
-				await tagCombinationListDatabase.SaveTagCombinationListAsync(combinationList, token).ConfigureAwait(false);
+				await tagCombinationListDatabase.SaveAsync(combinationList, token).ConfigureAwait(false);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using Finkit.ManicTime.Logging;
 using Shared.Logging;
 
 /// <summary>
@@ -9,7 +8,7 @@ public static class DisposableFactory
 {
     public static IDisposable Create(string name, object state)
     {
-        return Log.BeginOperation(name, state);
+        return Finkit.ManicTime.Logging.Log.BeginOperation(name, state);
     }
 }
 

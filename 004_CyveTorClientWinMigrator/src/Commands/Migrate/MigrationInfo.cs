@@ -38,6 +38,22 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
         /// </summary>
         public Dictionary<int, ViewTimeline> SourceTimelineIdToTargetTimelineMap => _sourceTimelineIdToTargetTimelineMap;
 
+        /// <summary>
+        /// The view timelines migrated so far.
+        /// </summary>
+        public MigrationInfo CurrentLocation => this;
+
+        public IEnumerable<ViewTimeline> ViewTimelines => _sourceTimelineIdToTargetTimelineMap.Values;
+
+        /// <summary>
+        /// The new id of the primary server, null without one.
+        /// </summary>
+        public string GetRemoteUniqueId()
+        {
+            string serverId;
+            return _primarySourceServerId.HasValue && _sourceServerIdToTargetServerIdMap.TryGetValue(_primarySourceServerId.Value, out serverId) ? serverId : null;
+        }
+
         public void SetPrimaryServer(int? primarySourceServerId)
         {
             PrimarySourceServerId = primarySourceServerId;

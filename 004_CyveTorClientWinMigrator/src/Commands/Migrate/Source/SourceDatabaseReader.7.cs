@@ -63,7 +63,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             {
                 // Columns are read by index below, so a column added or moved here must be matched
                 // in the row[] mapping.
-                string sql = $"SELECT StatisticsId, Name, Tags, StatisticsGroupId, Breakdown, ShowNull, Order FROM Statistics";
+                string sql = $"SELECT StatisticsId, Name, Tags, StatisticsGroupId, Breakdown, ShowNull, [Order] FROM Statistics";
 
                 foreach (object[] row in connection.Query(sql))
                 {
