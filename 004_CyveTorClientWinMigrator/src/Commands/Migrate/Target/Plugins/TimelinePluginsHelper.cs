@@ -33,7 +33,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
             // only has to overwrite what it actually changes. Properties stay null for plugins
             // with no settings.
             viewTimelineKey = timelineKey;
-            sourceAddress = sourceTimeline.Address;
+            sourceAddress = sourceTimeline.SourceAddress;
             schemaName = sourceTimeline.SchemaName;
             properties = null;
 

@@ -1,5 +1,4 @@
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.AutoTagTimeline.Dto;
-using ManicTime.Shared.Storage;
 using System;
 using System.Collections.Generic;
 

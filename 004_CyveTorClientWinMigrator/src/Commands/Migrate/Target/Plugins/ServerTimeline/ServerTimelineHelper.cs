@@ -15,7 +15,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
             )
         {
             // The original address is assigned first, so every false return leaves it unchanged.
-            sourceAddress = sourceTimeline.Address;
+            sourceAddress = sourceTimeline.SourceAddress;
             // The address must be exactly "<serverId> <key>". For example, "12 abc" gives server
             // 12 and key "abc". Any other word count fails.
             var addressWords = sourceAddress.Split(' ');
@@ -31,7 +31,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
                 return false;
 
             // The numeric server id must map to a known source, whose address replaces the id.
-            if (!SourcesManager.TryFindSourceByServerId(migrationInfo, serverId, out serverAddress))
+            if (!migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(serverId, out serverAddress))
                 return false;
 
             var expectedKey = addressWords[1];
@@ -41,7 +41,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
             timelineKey = expectedKey;
 
             // a timeline with this key already exists in the current location
-            if (migrationInfo.CurrentLocation.ViewTimelines.Any(x => x.LegacyKey == expectedKey))
+            if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(x => x.LegacyKey == expectedKey))
                 return false;
 
             // For example, "12 abc" becomes "<server address> abc".
