@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
@@ -6,7 +7,7 @@ namespace Shared.Storage.DocumentDb
 {
 	public abstract class DocumentDatabase
 	{
-		readonly ConcurrentDictionary<System.Type, object> _configurations = new ConcurrentDictionary<System.Type, object>();
+		readonly ConcurrentDictionary<Type, object> _configurations = new ConcurrentDictionary<Type, object>();
 
 		public void Configure<T>(DocumentConfiguration<T> configuration)
 		{
