@@ -20,10 +20,15 @@ partial class MigrationStartupService : IStartupService
         await LoadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await CopyTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await CopyStatisticsAsync(cancellationToken).ConfigureAwait(false);
+        await CopyActiveTagAsync(cancellationToken).ConfigureAwait(false);
+        await MigrateRecentSearchesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateQuickBooksSettingsAsync(cancellationToken).ConfigureAwait(false);
+        await MigrateDynamicSettingsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
         // Reached only when every step above finished. An exception in any awaited step skips
         // this, so the migration stays not completed.
         MigrationResult.Completed = true;
+        progressReport.ReportCompleted();
 
         return default(StartupServiceStartResult);
     }

@@ -44,6 +44,7 @@ public class MigratorModule : Autofac.Module
             return c.Resolve<SqliteDocumentDatabaseProvider>()
             .CreateDatabase(c.Resolve<SqliteSequence>());
         })
+        .AsSelf()
         .As<DocumentDatabase>()
         .SingleInstance();
         builder.RegisterType<SqliteDocumentDatabaseProvider>()

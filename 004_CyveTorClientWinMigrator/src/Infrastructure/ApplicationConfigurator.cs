@@ -103,7 +103,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
         private void RegisterComponents(ContainerBuilder containerBuilder)
         {
             foreach (Assembly assembly in this.assemblies)
-                containerBuilder.RegisterAssemblyTypes(assembly);
+                containerBuilder.RegisterAssemblyTypes(assembly).Where(type => type.GetConstructors().Length > 0).PreserveExistingDefaults();
         }
     }
 }
