@@ -51,7 +51,7 @@ internal partial class MigrationStartupService : IStartupService
                     }
 
                     var activityCount = sourceDatabaseReader.CountActivities(sourceTimeline.TimelineId, cancellationToken);
-                    var migrated = await MigrateTimelineAsync(timeline, transaction, cancellationToken, activityCount, StateCodes.Get(17), sourceTimeline, new Dictionary<int, int>()).ConfigureAwait(false);
+                    var migrated = await MigrateTimelineAsync(timeline, transaction, cancellationToken, activityCount, StateCodes.Get(17), sourceTimeline, sourceDatabaseReader.GetActivityGroupIds(sourceTimeline.TimelineId, cancellationToken)).ConfigureAwait(false);
                     if (migrated != null)
                     {
                         await changeLogEntityKeyIndex.AddAsync(transaction, migrated.Item1.ChangeLogKey, migrated.Item2, cancellationToken).ConfigureAwait(false);
@@ -64,7 +64,7 @@ internal partial class MigrationStartupService : IStartupService
 
     private static ChangeLogSchema GetSchema(string schemaName)
     {
-        return new[] { ChangeLogSchemas.Document, ChangeLogSchemas.ComputerUsage }.FirstOrDefault(s => s.Type.Name == schemaName)
+        return new[] { ChangeLogSchemas.Document, ChangeLogSchemas.ComputerUsage }.FirstOrDefault(s => s.Type.Name == schemaName || s.TableName == schemaName)
             ?? new ChangeLogSchema(schemaName, schemaName);
     }
 
@@ -83,7 +83,7 @@ internal partial class MigrationStartupService : IStartupService
 
     /// <summary>
     /// One change per activity, each a new entity that refers to its group's entity when the
-    /// group was migrated with the timeline.
+    /// group was migrated with the timeline; idMap gives each activity's old group.
     /// </summary>
     private Change[] CreateActivityChanges(string schemaName, string timelineKey, SourceActivity[] activities, Dictionary<int, int> timelineIdMap,
         Dictionary<int, int> groupIdMap, Dictionary<int, int> roundIdMap, Dictionary<int, string> nameMap, Dictionary<string, int> keyIdMap,
@@ -93,10 +93,10 @@ internal partial class MigrationStartupService : IStartupService
         foreach (var activity in activities)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            int groupEntityId;
-            var groupId = activity.GroupId.HasValue && groupIdMap.TryGetValue(activity.GroupId.Value, out groupEntityId) ? groupEntityId : (int?)null;
+            int sourceGroupId, groupEntityId;
+            var groupId = idMap.TryGetValue(activity.ActivityId, out sourceGroupId) && groupIdMap.TryGetValue(sourceGroupId, out groupEntityId) ? groupEntityId : (int?)null;
             lastSequence = ChangeContent.NextSequence(lastSequence);
-            idMap[activity.ActivityId] = ++maxChangeId;
+            ++maxChangeId;
             changes.Add(new Change(lastSequence, maxChangeId, ChangeContent.Create(new
             {
                 ChangeId = lastSequence.Value,

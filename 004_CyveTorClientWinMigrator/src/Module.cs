@@ -8,6 +8,7 @@ using CyveTor.Client.Win.Migrator;
 using CyveTor.Client.Win.Migrator.AppSettings;
 using CyveTor.Client.Win.Migrator.CommandLineParsing;
 using CyveTor.Client.Win.Migrator.Infrastructure;
+using Shared.Logging;
 
 /// <summary>
 /// The migrator's start: parses the command line, builds the container and runs the command.
@@ -15,6 +16,7 @@ using CyveTor.Client.Win.Migrator.Infrastructure;
 public static class Module
 {
     private const string MigrateCommand = "migrate";
+    public const string SettingsFileSuffix = ".settings.json";
 
     public static async Task<int> Run(string[] args, CancellationToken cancellationToken)
     {
@@ -28,7 +30,8 @@ public static class Module
         }
 
         var configuration = new MigrateConfiguration(commandLine);
-        var globalAppSettings = new GlobalAppSettings();
+        // The new settings are kept beside the new database.
+        var globalAppSettings = new GlobalAppSettings(configuration.TargetPath == null ? null : configuration.TargetPath + SettingsFileSuffix);
         using (var updater = await globalAppSettings.CreateUpdaterAsync(cancellationToken).ConfigureAwait(false))
         {
             updater.Set(GlobalSettingsNames.DatabasePath, configuration.TargetPath);
@@ -48,7 +51,7 @@ public static class Module
         }
         catch (Exception exception)
         {
-            Logger.Info((exception.GetBaseException() ?? exception).Message);
+            Log.WriteLine(LogLevels.Error, exception.GetBaseException().Message);
             return 1;
         }
     }

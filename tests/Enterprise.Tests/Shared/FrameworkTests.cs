@@ -81,6 +81,7 @@ namespace Enterprise.Tests.Shared
 				return Task.FromResult(new[] { Timeline.CreateMaster("t", "t", null, "e", 1, null, ChangeLogSchemas.Document, new ChangeLog("t", 0, null, null), null, null, null) });
 			}
 
+			public Task SaveTimelineAsync(Timeline timeline, CancellationToken cancellationToken) => throw new NotSupportedException();
 			public Task DeleteUnusedChangeLogsAsync(Timeline timeline, CancellationToken cancellationToken) => throw new NotSupportedException();
 			public Task CollectGarbageAsync(TimeSpan minAge, TimeSpan maxDuration, int maxRows, CancellationToken cancellationToken) => throw new NotSupportedException();
 		}

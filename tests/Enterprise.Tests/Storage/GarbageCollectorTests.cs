@@ -68,6 +68,7 @@ namespace Enterprise.Tests.Storage
 			}
 
 			public Task<Timeline[]> GetTimelinesAsync(CancellationToken cancellationToken) => _inner.GetTimelinesAsync(cancellationToken);
+			public Task SaveTimelineAsync(Timeline timeline, CancellationToken cancellationToken) => _inner.SaveTimelineAsync(timeline, cancellationToken);
 			public Task DeleteUnusedChangeLogsAsync(Timeline timeline, CancellationToken cancellationToken) => _inner.DeleteUnusedChangeLogsAsync(timeline, cancellationToken);
 
 			public Task CollectGarbageAsync(TimeSpan minAge, TimeSpan maxDuration, int maxRows, CancellationToken cancellationToken)

@@ -19,7 +19,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			TextData = textData;
 		}
 
-		public int ActivityId { get; }
+		public int ActivityId { get; set; }
 		public string DisplayName { get; }
 		public int? GroupId { get; }
 		public int? GroupListId { get; }

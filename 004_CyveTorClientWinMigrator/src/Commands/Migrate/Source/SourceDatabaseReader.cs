@@ -78,15 +78,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     while (vreader.Read())
                     {
-                        yield return new SourceTimeline
+                        yield return WithTextData(new SourceTimeline
                         {
                             TimelineId = GetInt(vreader, "TimelineId"),
                             Name = GetString(vreader, "Name"),
                             DataDirectory = GetString(vreader, "DataDirectory"),
                             TimelineType = GetInt(vreader, "TimelineType"),
                             TimelineImportanceType = GetInt(vreader, "TimelineImportanceType"),
-                            FolderKey = GetString(vreader, "FolderKey")
-                        };
+                            FolderKey = GetString(vreader, "FolderKey"),
+                            SchemaName = GetString(vreader, "DataDirectory"),
+                            TimelineKey = GetString(vreader, "FolderKey")
+                        }, cancellationToken);
                     }
                 }
             }
@@ -684,6 +686,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     {
                         SourceActivity v = new SourceActivity();
 
+                        v.ActivityId = GetInt(vreader, "ActivityId");
                         v.DateFromUtc = GetDateTime(vreader, "DateFrom", DateTimeKind.Utc);
                         v.DateToUtc = GetDateTime(vreader, "DateTo", DateTimeKind.Utc);
 

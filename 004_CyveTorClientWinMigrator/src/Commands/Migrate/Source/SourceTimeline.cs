@@ -17,7 +17,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         public string SourceTypeName { get; }
         public string SourceAddress { get; set; }
         public int UpdateInterval { get; }
-        public string TextData { get; }
+        public string TextData { get; set; }
         public string Name { get; set; }
         public string DataDirectory { get; set; }
         public int TimelineType { get; set; }

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
+{
+    public partial class SourceDatabaseReader
+    {
+        /// <summary>
+        /// A plugin timeline keeps its settings in CoreDocuments under the timeline's key, as JSON
+        /// whose Plugin member names the plugin; a plain timeline has no such row.
+        /// </summary>
+        private SourceTimeline WithTextData(SourceTimeline timeline, CancellationToken cancellationToken)
+        {
+            using (var connection = OpenConnection(cancellationToken))
+            {
+                timeline.TextData = connection.ExecuteScalar<string>("SELECT TextData FROM CoreDocuments WHERE [Key] = @Key", new KeyValuePair<string, object>("@Key", timeline.FolderKey));
+            }
+
+            TimelinePluginEnum plugin;
+            timeline.Plugin = timeline.TextData != null && Enum.TryParse(JObject.Parse(timeline.TextData).Value<string>("Plugin"), out plugin) ? plugin : TimelinePluginEnum.None;
+            return timeline;
+        }
+
+        /// <summary>
+        /// The group of each of the timeline's activities, by activity id.
+        /// </summary>
+        public Dictionary<int, int> GetActivityGroupIds(int timelineId, CancellationToken cancellationToken)
+        {
+            using (DisposableFactory.Create(nameof(GetActivityGroupIds), null))
+            using (var connection = OpenConnection(cancellationToken))
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                return connection.Query("SELECT ActivityId, ActivityGroupID FROM Activities WHERE TimelineID = @TimelineID AND ActivityGroupID IS NOT NULL", new KeyValuePair<string, object>("@TimelineID", timelineId))
+                    .ToDictionary(row => Convert.ToInt32(row[0]), row => Convert.ToInt32(row[1]));
+            }
+        }
+    }
+}
