@@ -41,7 +41,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
             timelineKey = expectedKey;
 
             // a timeline with this key already exists in the current location
-            if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(x => x.LegacyKey == expectedKey))
+            if (migrationInfo.CurrentLocation.ViewTimelines.Any(x => x.LegacyKey == expectedKey))
                 return false;
 
             // For example, "12 abc" becomes "<server address> abc".
