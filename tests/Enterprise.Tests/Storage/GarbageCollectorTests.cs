@@ -59,15 +59,16 @@ namespace Enterprise.Tests.Storage
 		/// </summary>
 		class FailingOnceTimelineService : ITimelineService
 		{
-			readonly ITimelineService _inner;
+			readonly SqliteTimelineService _inner;
 			int _calls;
 
-			public FailingOnceTimelineService(ITimelineService inner)
+			public FailingOnceTimelineService(SqliteTimelineService inner)
 			{
 				_inner = inner;
 			}
 
 			public Task<Timeline[]> GetTimelinesAsync(CancellationToken cancellationToken) => _inner.GetTimelinesAsync(cancellationToken);
+			public Task SaveTimelineAsync(Timeline timeline, CancellationToken cancellationToken) => _inner.SaveTimelineAsync(timeline, cancellationToken);
 			public Task DeleteUnusedChangeLogsAsync(Timeline timeline, CancellationToken cancellationToken) => _inner.DeleteUnusedChangeLogsAsync(timeline, cancellationToken);
 
 			public Task CollectGarbageAsync(TimeSpan minAge, TimeSpan maxDuration, int maxRows, CancellationToken cancellationToken)
