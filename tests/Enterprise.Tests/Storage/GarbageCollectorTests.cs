@@ -59,10 +59,10 @@ namespace Enterprise.Tests.Storage
 		/// </summary>
 		class FailingOnceTimelineService : ITimelineService
 		{
-			readonly ITimelineService _inner;
+			readonly SqliteTimelineService _inner;
 			int _calls;
 
-			public FailingOnceTimelineService(ITimelineService inner)
+			public FailingOnceTimelineService(SqliteTimelineService inner)
 			{
 				_inner = inner;
 			}
