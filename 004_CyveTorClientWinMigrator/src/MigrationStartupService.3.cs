@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
 using Finkit.ManicTime.Logging;
 using Finkit.ManicTime.Shared.StartupServices;
 
@@ -15,14 +16,19 @@ partial class MigrationStartupService : IStartupService
         var migrationInfo = new MigrationInfo();
 
         await MigrateTagShortcutsAsync(cancellationToken).ConfigureAwait(false);
-        await MigrateTagCombinationsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateTagSourcesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await LoadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
-        await MigrateTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
-        await SaveStatisticsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await CopyTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await CopyStatisticsAsync(cancellationToken).ConfigureAwait(false);
+        await CopyActiveTagAsync(cancellationToken).ConfigureAwait(false);
+        await MigrateRecentSearchesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateQuickBooksSettingsAsync(cancellationToken).ConfigureAwait(false);
+        await MigrateDynamicSettingsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
         // Reached only when every step above finished. An exception in any awaited step skips
         // this, so the migration stays not completed.
-        MigrationStatus.SetCompleted(true);
+        MigrationResult.Completed = true;
+        progressReport.ReportCompleted();
 
         return default(StartupServiceStartResult);
     }
@@ -30,14 +36,14 @@ partial class MigrationStartupService : IStartupService
     private static IEnumerable<SourceTimeline> OrderTimelines(IEnumerable<SourceTimeline> timelines)
     {
         // DirectoryOrder only breaks ties between timelines with equal Order.
-        return timelines.OrderBy(t => t.Order).ThenBy(t => t.DirectoryOrder);
+        return timelines.OrderBy(t => t.DisplayOrder).ThenBy(t => t.DirectoryOrder);
     }
 
     private async Task MigrateTagShortcutsAsync(CancellationToken cancellationToken)
     {
         using (Log.BeginOperation("Tag shortcuts migration", null))
         {
-            var databaseSettings = sourceDatabaseReader.ReadDatabaseSettings(cancellationToken);
+            var databaseSettings = sourceDatabaseReader.GetDatabaseSettings(cancellationToken);
             // Null settings end this step early, so neither the app setting nor the list is
             // written.
             if (databaseSettings == null)

@@ -13,7 +13,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7807)));
 
-			var recentSearches = sourceDatabaseReader.GetRecentSearches(migration, token);
+			var recentSearches = TargetConverter.Convert(sourceDatabaseReader.GetRecentSearches(token), migration);
 
 			// A null result means nothing to migrate, so the step ends without writing to the new
 			// store.
@@ -30,7 +30,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7731)));
 
-			var quickBooksSettings = sourceDatabaseReader.GetQuickBooksSettings(token);
+			var quickBooksSettings = TargetConverter.Convert(sourceDatabaseReader.GetQuickBooksExportSettings(token));
 
 			if (quickBooksSettings == null)
 				return;
@@ -49,10 +49,10 @@ internal partial class MigrationStartupService : IStartupService
 
 			// Each copy step fills the same settings object in turn, and the object is saved once
 			// only after all four have run.
-			CopySourceSettings(migrationInfo, ref settings, token);
-			CopyTrackerSettings(ref settings, token);
-			CopyViewSettings(ref settings, token);
-			CopyApplicationSettings(ref settings, token);
+			ApplyTargetSettings(migrationInfo, ref settings, token);
+			LoadSourceSettings(ref settings, token);
+			ApplyTagShortcutSettings(ref settings, token);
+			ApplyPinnedTagSettings(ref settings, token);
 
 			await settingsDatabase.SaveAsync(settings, token).ConfigureAwait(false);
 		}
@@ -65,7 +65,7 @@ internal partial class MigrationStartupService : IStartupService
 			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7910)));
 
 			var tagIdMap = new Dictionary<int, int>();
-			var instanceDocuments = sourceDatabaseReader.GetTagSourceInstances(migrationInfo, token);
+			var instanceDocuments = TargetConverter.GetTagSourceInstances(sourceDatabaseReader, migrationInfo, token);
 
 			// Instances are saved one at a time, in order, because each new id is needed for the
 			// map.
@@ -76,12 +76,12 @@ internal partial class MigrationStartupService : IStartupService
 				var savedDocument = await tagSourceInstanceDatabase.SaveAsync(document, token).ConfigureAwait(false);
 				// Map the old tag id to the id the new store assigned on save; Add throws on a
 				// duplicate old id, which stops the whole tag migration.
-				tagIdMap.Add(tagId, savedDocument.Id);
+				tagIdMap.Add(tagId, savedDocument.TagSourceInstanceId);
 			}
 
 			// Combination lists are read only after every instance is saved, so the map is
 			// complete when they are remapped to the new ids.
-			var combinationLists = sourceDatabaseReader.GetTagCombinationLists(tagIdMap, token);
+			var combinationLists = TargetConverter.GetTagCombinationLists(sourceDatabaseReader, tagIdMap, token);
 
 			foreach (var combinationList in combinationLists)
 				await tagCombinationListDatabase.SaveAsync(combinationList, token).ConfigureAwait(false);

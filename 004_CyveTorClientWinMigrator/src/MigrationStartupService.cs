@@ -9,7 +9,6 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
@@ -82,18 +81,18 @@ internal partial class MigrationStartupService : IStartupService
         this.migrationState = migrationState;
         // The target SQL database is opened from the database path in the current global settings
         // snapshot, so that setting must be in place before this service is constructed; the
-        // repair flag from the configuration is passed to both this database and the source reader
-        // below.
+        // repair flag from the configuration is passed to this database, the password to the source
+        // reader below.
         sqlDatabase = SqlDatabaseFactory.GetDatabase(
             databaseProvider,
             ConnectionStringFactory2.Create(
-                SettingsAdapter.GetSnapshot(globalAppSettings).Get<string>(GlobalSettingsNames.DatabasePath),
+                globalAppSettings.GetSnapshot().Get<string>(GlobalSettingsNames.DatabasePath),
                 ConfigurationMapper.GetIsDatabaseRepair(migrateConfig)));
         // The source reader uses the input path resolved from the configuration, which can differ
         // from the target database path read above.
         sourceDatabaseReader = SourceReaderFactory.Create(
             SourcePathResolver.GetInputPath(migrateConfig),
-            ConfigurationMapper.GetIsDatabaseRepair(migrateConfig));
+            ConfigurationMapper.GetPassword(migrateConfig));
     }
 
     /// <summary>
@@ -109,12 +108,12 @@ internal partial class MigrationStartupService : IStartupService
         // finish, including when cancellation or a load failure throws.
         using (DisposableFactory.Create("MigrateCommandHandler.MigrateTargetTables", null))
         {
-            var shortcuts = TagShortcutLoader.Load(sourceDatabaseReader, cancellationToken);
+            var shortcuts = sourceDatabaseReader.GetTagShortcuts(cancellationToken).ToArray();
             // Any() enumerates the loaded shortcuts; a null result would throw here rather than
             // being skipped as in the pinned tag step.
             if (shortcuts.Any())
             {
-                dynamicSettings = SettingsMerger.Set(dynamicSettings, "S_TagShortcuts", shortcuts);
+                dynamicSettings = dynamicSettings.With("S_TagShortcuts", shortcuts);
             }
         }
     }
@@ -130,10 +129,10 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (DisposableFactory.Create("MigrateCommandHandler.MigrateUserSettings", null))
         {
-            var pinnedTags = PinnedTagLoader.Load(sourceDatabaseReader, cancellationToken);
+            var pinnedTags = sourceDatabaseReader.GetPinnedTags(cancellationToken);
             if (pinnedTags != null)
             {
-                dynamicSettings = SettingsMerger.Set(dynamicSettings, "S_PinnedTags", pinnedTags);
+                dynamicSettings = dynamicSettings.With("S_PinnedTags", pinnedTags);
             }
         }
     }

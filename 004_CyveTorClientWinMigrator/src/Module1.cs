@@ -9,7 +9,11 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Finkit.ManicTime.Shared.DeviceInformation;
 using Shared.Storage.AppSettings;
+using Shared.Storage.Databases.Sql.Timelines;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 using Shared.Storage.DocumentDb;
 using Shared.Storage.Sqlite.DocumentDb;
 using Shared.Storage.Sqlite.Sequences;
@@ -22,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator;
 /// Registers the migration targets; each database type is a single instance, so every command in
 /// one run shares the same connection state.
 /// </summary>
-public class MigratorModule : Module
+public class MigratorModule : Autofac.Module
 {
     protected override void Load(ContainerBuilder builder)
     {
@@ -32,7 +36,7 @@ public class MigratorModule : Module
         // settings rather than one frozen at first use.
         builder.Register<IGlobalAppSettingsSnapshot>(c => {
             return c.Resolve<GlobalAppSettings>()
-            .ToSnapshot();
+            .GetSnapshot();
         });
         // The document database is built once from the SQLite provider and sequence, so all
         // targets share one database and one id sequence.
@@ -40,6 +44,24 @@ public class MigratorModule : Module
             return c.Resolve<SqliteDocumentDatabaseProvider>()
             .CreateDatabase(c.Resolve<SqliteSequence>());
         })
+        .AsSelf()
+        .As<DocumentDatabase>()
+        .SingleInstance();
+        builder.RegisterType<SqliteDocumentDatabaseProvider>()
+        .SingleInstance();
+        builder.RegisterType<SqliteSequence>()
+        .SingleInstance();
+        builder.RegisterType<SqlTimelineDatabase>()
+        .As<ISqlTimelineDatabaseProvider>()
+        .SingleInstance();
+        builder.RegisterType<SqliteTimelineService>()
+        .As<ITimelineService>()
+        .SingleInstance();
+        builder.RegisterType<SqliteChangeLogEntityKeyIndexDatabase>()
+        .As<IChangeLogEntityKeyIndexDatabase>()
+        .SingleInstance();
+        builder.RegisterType<DeviceInfoReader>()
+        .As<IDeviceInfoReader>()
         .SingleInstance();
         builder.RegisterType<TargetCoreDatabase>()
         .SingleInstance();

@@ -1,5 +1,6 @@
 using Autofac;
 using Autofac.Builder;
+using Autofac.Core;
 using Finkit.ManicTime.Shared.Helpers;
 using Finkit.ManicTime.Shared.Ioc;
 using Finkit.ManicTime.Shared.StartupServices;
@@ -22,6 +23,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
         /// into a single registration.
         /// </summary>
         private readonly Dictionary<object, List<Type>> instances = new Dictionary<object, List<Type>>();
+        private readonly List<IModule> modules = new List<IModule>();
         private bool isConfigured;
 
         public ApplicationConfigurator WithAssembly(Assembly assembly)
@@ -30,6 +32,12 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             if (this.assemblies.Contains(assembly))
                 throw new InvalidOperationException(string.Format("Assembly {0} was already added.", assembly));
             this.assemblies.Add(assembly);
+            return this;
+        }
+
+        public ApplicationConfigurator WithModule(IModule module)
+        {
+            this.modules.Add(module);
             return this;
         }
 
@@ -81,10 +89,12 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             // assigned it, so components can depend on IContainer. ExternallyOwned keeps the
             // container from disposing itself.
             builder.Register<IContainer>(_ => container).As<IContainer>().ExternallyOwned().SingleInstance();
-            builder.RegisterType<SqliteDatabaseProvider>().AsSelf().As<ISqliteDatabaseProvider>().SingleInstance();
+            builder.RegisterType<SqliteSqlDatabaseProvider>().AsSelf().SingleInstance();
             builder.RegisterStartupServices();
             // Assembly scanning comes last, after the explicit registrations.
             this.RegisterComponents(builder);
+            // Modules come after the scan, so their registrations win over the scanned ones.
+            this.modules.Each(module => builder.RegisterModule(module));
             container = builder.Build(ContainerBuildOptions.None);
             this.isConfigured = true;
             return new AutofacServiceLocator(container);
@@ -93,7 +103,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
         private void RegisterComponents(ContainerBuilder containerBuilder)
         {
             foreach (Assembly assembly in this.assemblies)
-                containerBuilder.RegisterAssemblyTypes(assembly);
+                containerBuilder.RegisterAssemblyTypes(assembly).Where(type => type.GetConstructors().Length > 0).PreserveExistingDefaults();
         }
     }
 }

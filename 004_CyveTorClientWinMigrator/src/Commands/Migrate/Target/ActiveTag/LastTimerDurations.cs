@@ -1,0 +1,8 @@
+using Shared.Storage.DocumentDb;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
+{
+    public class LastTimerDurations : JsonValuesDocument
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Shared.Storage.DocumentDb;
+
+namespace Shared.Storage.QuickBooksSettings
+{
+	public class QuickBooksExportSettings : JsonValuesDocument
+	{
+	}
+}
