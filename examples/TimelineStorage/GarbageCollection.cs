@@ -18,8 +18,8 @@ using Shared.Storage.Timelines.Locking;
 namespace TimelineStorage
 {
 	/// <summary>
-	/// Runs the timeline garbage collector on a database file until one pass has deleted the undo
-	/// logs marked unused, and prints the timelines before and after. A file without timelines
+	/// Runs the timeline garbage collector on a database file for one interval, and on until a pass
+	/// has deleted the undo logs marked unused, and prints the timelines before and after. A file without timelines
 	/// first gets one with an unused undo log.
 	/// </summary>
 	static class GarbageCollection
@@ -62,8 +62,10 @@ namespace TimelineStorage
 
 					var controller = container.Resolve<StartupServiceController>();
 					Console.WriteLine("collector started: {0}", controller.StartAsync(CancellationToken.None).Result);
+					// Waits at least one interval, so one pass runs also when nothing is marked.
+					var firstPass = TimeSpan.FromSeconds(settings.GetSnapshot().Get<int>("timeline.database.garbageCollectorInterval") + 0.5);
 					var stopwatch = Stopwatch.StartNew();
-					while (stopwatch.Elapsed < TimeSpan.FromSeconds(30) && timelineService.GetTimelinesAsync(CancellationToken.None).Result.Any(t => t.UndoChangeLogUnusedUtcTimes.Any()))
+					while (stopwatch.Elapsed < TimeSpan.FromSeconds(30) && (stopwatch.Elapsed < firstPass || timelineService.GetTimelinesAsync(CancellationToken.None).Result.Any(t => t.UndoChangeLogUnusedUtcTimes.Any())))
 						Thread.Sleep(100);
 					controller.ExitAsync(TimeSpan.FromSeconds(10), CancellationToken.None).Wait();
 					Console.WriteLine("collector stopped");
