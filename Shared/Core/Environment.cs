@@ -51,27 +51,13 @@ namespace Finkit.ManicTime.Shared.TimeSheet
 
 namespace Finkit.ManicTime.Shared.Views
 {
-	using System.Threading;
-
-	/// <summary>
-	/// Runs operations on the UI thread's synchronization context once the host has set it, else
-	/// on the calling thread.
-	/// </summary>
 	public class ThreadsDispatcher
 	{
 		public static readonly ThreadsDispatcher UIOperation = new ThreadsDispatcher();
 
-		public SynchronizationContext Context { get; set; }
-
 		public T Invoke<T>(Func<T> operation)
 		{
-			var context = Context;
-			if (context == null || context == SynchronizationContext.Current)
-				return operation();
-
-			var result = default(T);
-			context.Send(_ => result = operation(), null);
-			return result;
+			return operation();
 		}
 	}
 }

@@ -21,9 +21,7 @@ namespace Finkit.ManicTime.Shared.DocumentTracking
 
 	public enum DocumentCacheOption
 	{
-		Inherited,
-		Cache,
-		NoCache
+		Inherited
 	}
 
 	[AttributeUsage(AttributeTargets.Class, Inherited = false)]

@@ -43,19 +43,8 @@ namespace Shared.Storage.Timelines
 		public DateTime UtcTime { get; }
 	}
 
-	/// <summary>
-	/// The last change a device has sent for a timeline.
-	/// </summary>
 	public class DeviceUpdateState
 	{
-		public DeviceUpdateState(RandomSequence lastChangeId, DateTime utcTime)
-		{
-			LastChangeId = lastChangeId;
-			UtcTime = utcTime;
-		}
-
-		public RandomSequence LastChangeId { get; }
-		public DateTime UtcTime { get; }
 	}
 }
 

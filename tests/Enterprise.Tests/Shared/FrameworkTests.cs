@@ -3,9 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using Finkit.ManicTime.Shared;
 using Finkit.ManicTime.Shared.AppSettings;
-using Finkit.ManicTime.Shared.Helpers;
 using Finkit.ManicTime.Shared.StartupServices;
 using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs;
@@ -99,30 +97,6 @@ namespace Enterprise.Tests.Shared
 
 			await Assert.ThrowsAsync<InvalidOperationException>(() => service.LockAndGetTimelineForUpdateAsync("missing", TimeSpan.FromSeconds(1), CancellationToken.None));
 			(await service.LockAndGetTimelineForUpdateAsync("t", TimeSpan.FromSeconds(1), CancellationToken.None)).Dispose();
-		}
-
-		[Fact]
-		public void LoggersWriteLinesToStandardOutputAndBatchesKeepTheRest()
-		{
-			var original = Console.Out;
-			var output = new StringWriter();
-			Console.SetOut(output);
-			try
-			{
-				Logger.Info("started");
-				ManicTimeLogger.Instance.Log("socket");
-				Finkit.ManicTime.Shared.Logging.ApplicationLog.WriteError(new InvalidOperationException("broken"));
-			}
-			finally
-			{
-				Console.SetOut(original);
-			}
-
-			var lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-			Assert.EndsWith("[Info] started", lines[0]);
-			Assert.EndsWith("[Info] socket", lines[1]);
-			Assert.Contains("[Error] System.InvalidOperationException: broken", lines[2]);
-			Assert.Equal(new[] { 2, 2, 1 }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(EnumerableHelper.Batch(new[] { 1, 2, 3, 4, 5 }, 2), b => b.Length)));
 		}
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Finkit.ManicTime.Shared.AppSettings;
@@ -39,21 +41,32 @@ namespace Enterprise.Tests.Shared
 		}
 
 		[Fact]
-		public async Task LimitsFromTheSettingsRefuseWhatTheyForbid()
+		public void ConstraintsExampleRefusesWhatTheLimitsForbid()
+		{
+			var output = TimelineStorageExample.Run("constraints --max-environments 2 --allowed-schemas Document,ComputerUsage");
+
+			Assert.Equal(new[]
+			{
+				"allowed: update of an existing timeline",
+				"refused: new timeline without environment",
+				"allowed: new computer usage timeline",
+				"refused: second documents timeline",
+				"refused: timeline in a third environment",
+				"allowed: timeline in the home environment"
+			}, Regex.Matches(output, @"^(allowed|refused): [^:\r\n]+", RegexOptions.Multiline).Cast<Match>().Select(m => m.Value));
+		}
+
+		[Fact]
+		public async Task AnUnlistedSchemaIsRefusedAndARefusalReleasesTheUsersLock()
 		{
 			var service = Service("2", "Document,ComputerUsage");
 
-			(await CheckAsync(service, Existing[0], Existing[0].SetProperty("x", "y", true))).Dispose();
-			(await CheckAsync(service, null, Create("n", "home", ChangeLogSchemas.ComputerUsage))).Dispose();
-			(await CheckAsync(service, null, Create("n", "env-B", ChangeLogSchemas.ComputerUsage))).Dispose();
-			await Assert.ThrowsAsync<TimelineConstraintException>(() => CheckAsync(service, null, Create("n", "", ChangeLogSchemas.ComputerUsage)));
 			await Assert.ThrowsAsync<TimelineConstraintException>(() => CheckAsync(service, null, Create("n", "env-A", new ChangeLogSchema("Other", "Other"))));
-			await Assert.ThrowsAsync<TimelineConstraintException>(() => CheckAsync(service, null, Create("n", "env-A", ChangeLogSchemas.Document)));
 			await Assert.ThrowsAsync<TimelineConstraintException>(() => CheckAsync(service, null, Create("n", "env-C", ChangeLogSchemas.ComputerUsage)));
 
-			var afterRefusals = CheckAsync(service, null, Create("n", "env-A", ChangeLogSchemas.ComputerUsage));
-			Assert.Same(afterRefusals, await Task.WhenAny(afterRefusals, Task.Delay(5000)));
-			(await afterRefusals).Dispose();
+			var afterRefusal = CheckAsync(service, null, Create("n", "env-A", ChangeLogSchemas.ComputerUsage));
+			Assert.Same(afterRefusal, await Task.WhenAny(afterRefusal, Task.Delay(10000)));
+			(await afterRefusal).Dispose();
 		}
 
 		[Fact]

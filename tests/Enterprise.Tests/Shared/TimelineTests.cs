@@ -1,5 +1,5 @@
-using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Finkit.ManicTime.Shared.SystemInformation;
 using Shared.Storage;
 using Shared.Storage.Timelines;
@@ -19,35 +19,21 @@ namespace Enterprise.Tests.Shared
 		}
 
 		[Fact]
-		public void TimelineRecordsChangeAsTheJobDescribes()
+		public void RecordsExampleWalksThroughTheChangesOfAMasterAndAReplica()
 		{
-			var master = Timeline.CreateMaster("t1", "p1", "s1", "env-A", 1, null, ChangeLogSchemas.Document, Log("public"), TimelineUpdateProtocol.Incremental, Device, new[] { TimelineProperty.Create("Color", "blue", true) });
-			var replica = Timeline.CreateReplica("t2", "p1", "env-B", 1, "Laptop", ChangeLogSchemas.ComputerUsage, Log("public"), Log("private"), Device, null);
-			Assert.Equal("Documents", master.GetDisplayName());
-			Assert.Equal("Laptop", replica.GetDisplayName());
-			Assert.Equal("desk-1", master.GetDeviceDisplayName(null));
-			Assert.Null(replica.SingleInstanceKey);
+			var output = TimelineStorageExample.Run("records");
 
-			var first = RandomSequence.CreateNew();
-			var updated = master.UpdateChangeLog(Log("public", new CommitedRange(first, first.Next()), entityId: 4));
-			Assert.NotSame(master, updated);
-			Assert.Same(updated, updated.UpdateChangeLog(Log("public", new CommitedRange(new RandomSequence(first.Value), first.Next()), entityId: 4)));
-			Assert.Equal(4, updated.EntityId);
-			Assert.Equal(first, updated.GetFirstChangeId());
-			Assert.Equal(first.Next(), updated.GetLastChangeId());
-
-			updated = updated.SetUndoChangeLogs(new[] { Log("undo") });
-			Assert.Throws<InvalidOperationException>(() => updated.UpdateChangeLog(Log("other")));
-			var marked = updated.MarkUndoChangeLogAsUnused("undo");
-			Assert.True(marked.UndoChangeLogUnusedUtcTimes.ContainsKey("undo"));
-			Assert.False(updated.UndoChangeLogUnusedUtcTimes.ContainsKey("undo"));
-			Assert.False(marked.ClearUnduChangeLogUnusedTime("undo").UndoChangeLogUnusedUtcTimes.ContainsKey("undo"));
-
-			var withProperty = updated.SetProperty("COLOR", "red", false);
-			Assert.Equal("red", withProperty.Properties["color"].Value);
-			Assert.Single(withProperty.Properties);
-			Assert.Empty(withProperty.DeleteProperty("Color").Properties);
-			Assert.Equal("blue", updated.Properties["Color"].Value);
+			Assert.Matches(@"master timeline-1: Documents, device \S", output);
+			Assert.Contains("replica timeline-2: Work laptop, private log private-2", output);
+			var ids = Regex.Match(output, @"public log updated: entity id 3, first change (\d+), last change (\d+)");
+			Assert.Equal(long.Parse(ids.Groups[1].Value) + 2, long.Parse(ids.Groups[2].Value));
+			Assert.Contains("same update again returns the same record: True", output);
+			Assert.Contains("unknown log refused: Change log state not found: undo-unknown", output);
+			Assert.Contains("undo-1 marked unused at ", output);
+			Assert.Contains("undo-1 mark cleared: True", output);
+			Assert.Contains("properties: color=red, Owner=team", output);
+			Assert.Contains("after deleting COLOR: Owner=team", output);
+			Assert.Contains("change logs: public-1, undo-1", output);
 		}
 
 		[Fact]
