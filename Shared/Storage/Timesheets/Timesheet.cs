@@ -3,7 +3,7 @@ using System;
 namespace Shared.Storage.Timesheets
 {
 	/// <summary>
-	/// A saved timesheet view. TimesheetId 0 marks one that was never stored.
+	/// A saved timesheet view.
 	/// </summary>
 	public class Timesheet
 	{

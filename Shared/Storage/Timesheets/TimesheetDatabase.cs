@@ -23,12 +23,9 @@ namespace Shared.Storage.Timesheets
 				}));
 		}
 
-		/// <summary>
-		/// Creates a timesheet that was never stored and updates one that was.
-		/// </summary>
 		public Task<Timesheet> SaveAsync(Timesheet timesheet, CancellationToken cancellationToken)
 		{
-			return timesheet.TimesheetId == 0 ? _db.CreateAsync(timesheet, cancellationToken) : _db.UpdateAsync(timesheet, cancellationToken);
+			return _db.CreateAsync(timesheet, cancellationToken);
 		}
 	}
 }

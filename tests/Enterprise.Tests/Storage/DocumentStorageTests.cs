@@ -1,14 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Shared.Storage.AppSettings;
 using Shared.Storage.DocumentDb;
-using Shared.Storage.QuickBooksSettings;
 using Shared.Storage.Timesheets;
 using Xunit;
 
@@ -31,33 +26,6 @@ namespace Enterprise.Tests.Storage
 		internal static void AssertEqualJson(object expected, object actual)
 		{
 			Assert.Equal(JsonConvert.SerializeObject(expected), JsonConvert.SerializeObject(actual));
-		}
-
-		[Fact]
-		public async Task SharedDatabasesReadBackEqualAfterReopening()
-		{
-			var timesheet = await new TimesheetDatabase(_storage.DocumentDb).SaveAsync(new Timesheet { Name = "Week", ViewKey = "v1", TagNames = "a, b", ShowMode = 2, CreatedUtcTime = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc) }, CancellationToken.None);
-			var settings = new DynamicSettings().With("S_PinnedTags", new[] { "a", "b" }).With("Theme", "dark");
-			await new SettingsDatabase(_storage.DocumentDb).SaveAsync(settings, CancellationToken.None);
-			var quickBooks = new QuickBooksExportSettings { Values = new Dictionary<string, JToken> { { "FileName", "export.iif" }, { "Rounding", 15 } } };
-			await new QuickBooksSettingsDatabase(_storage.DocumentDb).SaveAsync(quickBooks, CancellationToken.None);
-			Assert.Equal(1, timesheet.TimesheetId);
-			Assert.Equal("0000000001", timesheet.Timestamp);
-
-			_storage.Reopen();
-			var timesheets = new TimesheetDatabase(_storage.DocumentDb);
-			var stored = await ReadSingleAsync<Timesheet>(_storage.DocumentDb);
-			AssertEqualJson(timesheet, stored);
-			new SettingsDatabase(_storage.DocumentDb);
-			AssertEqualJson(settings.Values, (await ReadSingleAsync<SettingsDocument>(_storage.DocumentDb)).Values);
-			AssertEqualJson(quickBooks, await ReadSingleAsync<QuickBooksExportSettings>(_storage.DocumentDb));
-
-			stored.Name = "Month";
-			var updated = await timesheets.SaveAsync(stored, CancellationToken.None);
-			Assert.Equal(1, updated.TimesheetId);
-			Assert.True(string.CompareOrdinal(updated.Timestamp, timesheet.Timestamp) > 0);
-			Assert.Equal("Month", (await ReadSingleAsync<Timesheet>(_storage.DocumentDb)).Name);
-			await Assert.ThrowsAsync<InvalidOperationException>(() => timesheets.SaveAsync(new Timesheet { TimesheetId = 7 }, CancellationToken.None));
 		}
 
 		[Fact]

@@ -7,8 +7,12 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Finkit.ManicTime.Shared;
 using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
+using Shared.Storage.AppSettings;
+using Shared.Storage.QuickBooksSettings;
+using Shared.Storage.Timesheets;
 using Xunit;
 using static Enterprise.Tests.Storage.DocumentStorageTests;
 
@@ -45,11 +49,17 @@ namespace Enterprise.Tests.Storage
 			var instance = await new TagSourceInstanceDatabase(db).SaveAsync(new TagSourceInstanceDocument { ServiceProviderId = "server", Name = "Tags", StartingTags = new[] { "x" }, Settings = settings }, ct);
 			var list = await new TagCombinationListDatabase(db).SaveAsync(new TagCombinationListDto { CacheTimestamp = "c", TagCombinations = new[] { new TagCombinationDto(new[] { "a" }, "n") } }, ct);
 			var searches = await new RecentSearchesDatabase(db).SaveAsync(new RecentSearches { Searches = new[] { new RecentSearch { SearchText = "report", TimelineKey = "t1" } } }, ct);
+			var timesheet = await new TimesheetDatabase(db).SaveAsync(new Timesheet { Name = "Week", ViewKey = "v1", TagNames = "a, b", ShowMode = 2, CreatedUtcTime = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc) }, ct);
+			var userSettings = new DynamicSettings().With("S_PinnedTags", new[] { "a", "b" }).With("Theme", "dark");
+			await new SettingsDatabase(db).SaveAsync(userSettings, ct);
+			var quickBooks = new QuickBooksExportSettings { Values = new Dictionary<string, JToken> { { "FileName", "export.iif" }, { "Rounding", 15 } } };
+			await new QuickBooksSettingsDatabase(db).SaveAsync(quickBooks, ct);
 
 			Assert.Equal(1, group.StatisticsGroupId);
 			Assert.Equal(1, instance.TagSourceInstanceId);
 			Assert.Equal(DateTimeKind.Utc, instance.UpdatedUtcTime.Kind);
 			Assert.Equal(1, list.TagCombinationListId);
+			Assert.Equal(1, timesheet.TimesheetId);
 			Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}$", list.Timestamp);
 			Assert.True(string.CompareOrdinal(group.Timestamp, instance.Timestamp) < 0);
 
@@ -58,6 +68,8 @@ namespace Enterprise.Tests.Storage
 			new StatisticsDatabase(db);
 			var instances = new TagSourceInstanceDatabase(db);
 			new TagCombinationListDatabase(db);
+			new TimesheetDatabase(db);
+			new SettingsDatabase(db);
 			AssertEqualJson(group, await ReadSingleAsync<StatisticsGroupDto>(db));
 			AssertEqualJson(controller, await ReadSingleAsync<LastActiveTagController>(db));
 			AssertEqualJson(new LastStopwatchTag(new[] { "a", "b" }, "stopwatch"), await ReadSingleAsync<LastStopwatchTag>(db));
@@ -66,6 +78,9 @@ namespace Enterprise.Tests.Storage
 			AssertEqualJson(instance, await ReadSingleAsync<TagSourceInstanceDocument>(db));
 			AssertEqualJson(list, await ReadSingleAsync<TagCombinationListDto>(db));
 			AssertEqualJson(searches, await ReadSingleAsync<RecentSearches>(db));
+			AssertEqualJson(timesheet, await ReadSingleAsync<Timesheet>(db));
+			AssertEqualJson(userSettings.Values, (await ReadSingleAsync<SettingsDocument>(db)).Values);
+			AssertEqualJson(quickBooks, await ReadSingleAsync<QuickBooksExportSettings>(db));
 
 			var updated = await new StatisticsDatabase(db).SaveAsync(group.Update("Play", 1, 2, null, 3, group.Statistics), ct);
 			Assert.Equal(1, updated.StatisticsGroupId);

@@ -7,8 +7,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
     public interface IDocumentDatabase
     {
         string Protect(string value);
-
-        string Unprotect(string protectedValue);
     }
 
     /// <summary>
@@ -19,11 +17,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         public string Protect(string value)
         {
             return value == null ? null : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
-        }
-
-        public string Unprotect(string protectedValue)
-        {
-            return protectedValue == null ? null : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(protectedValue), null, DataProtectionScope.CurrentUser));
         }
     }
 }
