@@ -172,7 +172,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             int value, 
             CancellationToken cancellationToken)
         {
-            // Updates only while the stored LastSequence is below @value, so the counter only
+            // Updates only when the stored LastSequence is below @value, so the counter only
             // ever rises: with value 10 and a stored 7 it becomes 10, while a stored 12 is left
             // alone. When no row has this name, the comparison with NULL is never true and nothing
             // is updated.
