@@ -172,7 +172,8 @@ internal partial class MigrationStartupService : IStartupService
                 .Distinct()
                 .Where(idMapFilter.HasMappedId)
                 .ToArray();
-            // Without any folder id found in the change map, no changes are written.
+            // Only folders not yet in the change map are written; without any, no changes are
+            // written.
             if (!folderIdFilter.FolderIds.Any())
             {
                 return new Change[0];

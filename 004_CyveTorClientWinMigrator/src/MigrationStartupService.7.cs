@@ -64,7 +64,7 @@ internal partial class MigrationStartupService : IStartupService
 
         internal bool HasMappedId(int id)
         {
-            return IdMap.ContainsKey(id);
+            return !IdMap.ContainsKey(id);
         }
     }
 

@@ -28,6 +28,7 @@ namespace Enterprise.Tests.Migrator
             Folder(db, 30, "tf-30", "Empty", 2, null);
             Folder(db, 21, DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites), "Web sites", 3, 20);
             Folder(db, 22, DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files), "Files", 3, 20);
+            Folder(db, 23, "folder-23", "Mail", 3, 20);
             var groups = new[] { ComputerUsageKeys.Active, ComputerUsageKeys.Away, ComputerUsageKeys.SessionLocked, ComputerUsageKeys.PowerOff };
             for (var i = 0; i < groups.Length; i++)
                 Folder(db, 11 + i, ComputerUsageKeys.GetKeyHashFromKey(groups[i]), "Group " + i, 2, 10);
@@ -131,11 +132,12 @@ namespace Enterprise.Tests.Migrator
             Assert.Equal(FullMigration.Day.AddMinutes(5), (DateTime)activities[0]["End"]);
             Assert.Equal(new int?[] { 1, 2, 1 }, activities.Take(3).Select(a => (int?)a["GroupId"]));
             var calendar = Contents(timelines["Calendar"]);
-            Assert.Equal(new[] { "Web sites", "Files" }, calendar.Take(2).Select(c => (string)c["Name"]));
+            Assert.Equal(new[] { "Web sites", "Files", "Mail", null }, calendar.Select(c => (string)c["Name"]));
             Assert.Equal(FullMigration.Day, (DateTime)calendar.Last()["Start"]);
             Assert.Empty(Contents(timelines["Empty"]));
             var viewTimeline = _full.Documents("ViewTimeline").Single(v => (string)v["Name"] == "Calendar");
             Assert.Equal(new[] { "cal-1", "Work" }, viewTimeline["CustomData"].Values<JProperty>().Select(p => (string)p.Value));
+            Assert.Contains("[Info] 3" + Environment.NewLine, _full.Output);
         }
 
         private JObject[] Contents(JObject timeline)
