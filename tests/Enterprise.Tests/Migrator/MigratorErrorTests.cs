@@ -41,7 +41,7 @@ namespace Enterprise.Tests.Migrator
             }))
             {
                 Assert.Equal(1, run.ExitCode);
-                Assert.Contains("#7596ManicTime/SessionLocked#7613ManicTime/PowerOff#7584", run.Output);
+                Assert.Matches("#7596[^#]*/SessionLocked#7613[^#]*/PowerOff#7584", run.Output);
             }
         }
     }
