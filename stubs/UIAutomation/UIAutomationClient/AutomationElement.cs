@@ -35,17 +35,14 @@ namespace System.Windows.Automation
 
         public AutomationElement FindFirst(TreeScope scope, Condition condition)
         {
-            if ((scope & TreeScope.Element) != 0 && condition.Matches(this))
-                return this;
-
             foreach (var child in Children)
             {
-                if ((scope & TreeScope.Children) != 0 && condition.Matches(child))
+                if (condition.Matches(child))
                     return child;
 
-                if ((scope & TreeScope.Descendants) != 0)
+                if (scope == TreeScope.Descendants)
                 {
-                    var found = child.FindFirst(TreeScope.Subtree, condition);
+                    var found = child.FindFirst(scope, condition);
                     if (found != null)
                         return found;
                 }

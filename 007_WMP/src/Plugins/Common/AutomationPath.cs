@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows.Automation;
 
 namespace Plugins.Common
@@ -40,14 +39,6 @@ namespace Plugins.Common
                 return element.Current.Name;
             }
             catch (ElementNotAvailableException)
-            {
-                return null;
-            }
-            catch (InvalidOperationException)
-            {
-                return null;
-            }
-            catch (COMException)
             {
                 return null;
             }
