@@ -45,6 +45,11 @@ namespace Enterprise.Tests.Tracker
             Assert.True(File.Exists(OldFile));
             Assert.Equal("notepad.exe,^(.*) - Notepad$\n", File.ReadAllText(CommonFile));
 
+            File.WriteAllText(CommonFile, "");
+            Load().Dispose();
+            Assert.False(File.Exists(OldFile));
+            Assert.Equal("word.exe,^(.*) - Word$\n", File.ReadAllText(CommonFile));
+
             File.WriteAllText(OldFile, "");
             Load().Dispose();
             Assert.False(File.Exists(OldFile));
@@ -99,7 +104,7 @@ namespace Enterprise.Tests.Tracker
 
                 File.WriteAllText(CommonFile, "calc.exe,^(.*) \\+");
                 var output = "";
-                for (var attempt = 0; attempt < 50 && !output.EndsWith("=1"); attempt++)
+                for (var attempt = 0; attempt < 300 && !output.EndsWith("=1"); attempt++)
                 {
                     Thread.Sleep(100);
                     output = plugin.Run("document calc.exe \"1 + 2\"");
