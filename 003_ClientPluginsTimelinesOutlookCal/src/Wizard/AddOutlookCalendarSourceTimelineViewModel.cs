@@ -163,7 +163,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			}
 			if (State.EditedTimeline != null)
 			{
-				// Edit mode selects every listed calendar whose OutlookId the timeline already
+				// Edit mode selects every listed calendar whose OutlookCalendarId the timeline already
 				// stores; stored calendars no longer listed are dropped on save.
 				EnumerableHelper.Each(OutlookCalendars.Where(IsEditedCalendar), x => x.IsSelected = true);
 				this.Title = string.IsNullOrEmpty(State.EditedTimeline.Title) ? Resources.DefaultTimeline_Title : State.EditedTimeline.Title;
@@ -188,7 +188,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			// the default colour.
 			if (State.EditedTimeline != null)
 			{
-				// SingleOrDefault throws if the timeline stores the same OutlookId twice.
+				// SingleOrDefault throws if the timeline stores the same OutlookCalendarId twice.
 				var outlookCalendar = OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).SingleOrDefault(x => x.OutlookCalendarId == outlookId);
 				if (outlookCalendar != null)
 				{

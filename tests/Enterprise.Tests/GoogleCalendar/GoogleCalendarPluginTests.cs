@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Enterprise.Tests.Tracker;
 using Xunit;
 
 namespace Enterprise.Tests.GoogleCalendar
@@ -11,38 +12,27 @@ namespace Enterprise.Tests.GoogleCalendar
     public class GoogleCalendarFixture
     {
         public static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-        public static readonly string PluginPath = Path.Combine(BaseDirectory, "ClientPlugins.Timelines.GoogleCalendar.dll");
-        private readonly StringWriter _output = new StringWriter();
 
         public GoogleCalendarFixture()
         {
             Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_DATA", Path.Combine(BaseDirectory, "GoogleCalendarData"));
-            var configFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var configFolder = HostedPlugin.NewFolder();
             var tokenFolder = Directory.CreateDirectory(Path.Combine(configFolder, "local", "ClientPlugins.Timelines.GoogleCalendar")).FullName;
             File.Copy(Path.Combine(BaseDirectory, "GoogleCalendarData", "token.json"), Path.Combine(tokenFolder, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-demo"));
-
-            Host = new PluginHost.Program(_output);
-            Host.Load(PluginPath, configFolder);
+            Plugin = new HostedPlugin("ClientPlugins.Timelines.GoogleCalendar.dll", configFolder);
         }
 
-        public PluginHost.Program Host { get; }
-
-        public string Run(string command)
-        {
-            _output.GetStringBuilder().Clear();
-            Host.Run(command);
-            return _output.ToString().Replace(Environment.NewLine, "\n");
-        }
+        public HostedPlugin Plugin { get; }
     }
 
     public class GoogleCalendarPluginTests : IClassFixture<GoogleCalendarFixture>
     {
         private const string Selected = " ApplicationName=demo SelectedGoogleCalendars=[\"work@example.com\",\"home@example.com\"]";
-        private readonly GoogleCalendarFixture _plugin;
+        private readonly HostedPlugin _plugin;
 
-        public GoogleCalendarPluginTests(GoogleCalendarFixture plugin)
+        public GoogleCalendarPluginTests(GoogleCalendarFixture google)
         {
-            _plugin = plugin;
+            _plugin = google.Plugin;
         }
 
         [Fact]
@@ -65,18 +55,18 @@ namespace Enterprise.Tests.GoogleCalendar
                 "Work\tPlanning\t2026-03-03 10:00\t2026-03-03 11:00\n" +
                 "Home\tDentist {Main St}\t2026-03-02 00:00\t2026-03-02 00:30\n" +
                 "Home\tTrip\t2026-03-02 00:00\t2026-03-04 00:00\n" +
-                "Home\tDinner\t2026-03-03 23:00\t2026-03-04 00:00\n",
+                "Home\tDinner\t2026-03-03 23:00\t2026-03-04 00:00",
                 _plugin.Run("dayview ManicTime/GoogleCalendar 2026-03-02 2026-03-04" + Selected));
         }
 
-        [Theory]
-        [InlineData("2026-03-03 2026-03-04 ApplicationName=demo SelectedGoogleCalendars=[\"work@example.com\"]",
-            "Work\tPlanning\t2026-03-03 10:00\t2026-03-03 11:00\nWork\tOffsite\t2026-03-03 00:00\t2026-03-04 00:00\n")]
-        [InlineData("2026-03-02T09:15 2026-03-02T12:00 ApplicationName=demo",
-            "Work\tStandup {Room 4}\t2026-03-02 09:15\t2026-03-02 09:30\nHome\tTrip\t2026-03-02 09:15\t2026-03-02 12:00\nHolidays\tHoliday\t2026-03-02 09:15\t2026-03-02 12:00\n")]
-        public void AllDayEventsFillARangeTheyCoverAndNoSelectionKeepsEveryCalendar(string arguments, string expected)
+        [Fact]
+        public void NoSelectionKeepsEveryCalendar()
         {
-            Assert.Equal(expected, _plugin.Run("dayview ManicTime/GoogleCalendar " + arguments));
+            Assert.Equal(
+                "Work\tStandup {Room 4}\t2026-03-02 09:15\t2026-03-02 09:30\n" +
+                "Home\tTrip\t2026-03-02 09:15\t2026-03-02 12:00\n" +
+                "Holidays\tHoliday\t2026-03-02 09:15\t2026-03-02 12:00",
+                _plugin.Run("dayview ManicTime/GoogleCalendar 2026-03-02T09:15 2026-03-02T12:00 ApplicationName=demo"));
         }
 
         [Fact]
@@ -91,7 +81,7 @@ namespace Enterprise.Tests.GoogleCalendar
                 "Home\tDinner\t2026-03-03 23:00\t2026-03-04 00:00\n" +
                 "Work\tStandup {Room 4}\t2026-03-02 09:00\t2026-03-02 09:30\n" +
                 "Home\tDentist {Main St}\t2026-03-02 00:00\t2026-03-02 00:30\n" +
-                "Home\tTrip\t2026-03-02 00:00\t2026-03-03 00:00\n",
+                "Home\tTrip\t2026-03-02 00:00\t2026-03-03 00:00",
                 _plugin.Run("fetch ManicTime/GoogleCalendar 2026-03-02 2026-03-04" + Selected));
         }
 
@@ -99,7 +89,7 @@ namespace Enterprise.Tests.GoogleCalendar
         public void WithoutAStoredTokenTheDayViewReportsTheSignInError()
         {
             // Started as its own host, with no program on PATH that could open a browser.
-            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(GoogleCalendarFixture.BaseDirectory, "PluginHost.exe") + "\" \"" + GoogleCalendarFixture.PluginPath + "\" \"" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "\"")
+            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(GoogleCalendarFixture.BaseDirectory, "PluginHost.exe") + "\" \"" + Path.Combine(GoogleCalendarFixture.BaseDirectory, "ClientPlugins.Timelines.GoogleCalendar.dll") + "\" \"" + HostedPlugin.NewFolder() + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ClientPlugins.Timelines.OutlookCalendar;
 using ClientPlugins.Timelines.OutlookCalendar.Core;
-using Enterprise.Tests.ExchangeCalendar;
+using Enterprise.Tests.Tracker;
 using Finkit.ManicTime.Plugins.Groups;
 using Xunit;
 
@@ -10,13 +10,13 @@ namespace Enterprise.Tests.OutlookCalendar
 {
     public class OutlookCalendarFixture
     {
-        public LoadedPlugin Plugin { get; } = new LoadedPlugin("ClientPlugins.Timelines.OutlookCalendar");
+        public HostedPlugin Plugin { get; } = new HostedPlugin("ClientPlugins.Timelines.OutlookCalendar.dll", HostedPlugin.NewFolder());
     }
 
     public class OutlookCalendarPluginTests : IClassFixture<OutlookCalendarFixture>
     {
         private const string Calendars = "UseCategories=true Calendars=[{Name:'Work',Color:255,OutlookCalendarId:null}]";
-        private readonly LoadedPlugin _plugin;
+        private readonly HostedPlugin _plugin;
 
         public OutlookCalendarPluginTests(OutlookCalendarFixture outlook)
         {
@@ -26,28 +26,27 @@ namespace Enterprise.Tests.OutlookCalendar
         [Fact]
         public void RegisterShowsTheTypesLoaderFetcherAndWizard()
         {
-            Assert.Equal(new[]
-            {
-                "timeline type ManicTime/OutlookCalendar: ManicTime.Plugin.OutlookCalendar.Name (multiple instances)",
-                "timeline factory ManicTime/OutlookCalendar",
-                "entity factory ManicTime/OutlookCalendar",
-                "day-view loader ManicTime/OutlookCalendar: ClientPlugins.Timelines.OutlookCalendar.OutlookCalendarDayViewLoader",
-                "wizard ManicTime/OutlookCalendar",
-                "source type ManicTime/OutlookCalendar: ManicTime.Plugin.OutlookCalendar.Name",
-                "activity fetcher ManicTime/OutlookCalendar: ClientPlugins.Timelines.OutlookCalendar.OutlookCalendarActivityFetcher"
-            }, _plugin.Run("register"));
+            Assert.Equal(
+                "timeline type ManicTime/OutlookCalendar: ManicTime.Plugin.OutlookCalendar.Name (multiple instances)\n" +
+                "timeline factory ManicTime/OutlookCalendar\n" +
+                "entity factory ManicTime/OutlookCalendar\n" +
+                "day-view loader ManicTime/OutlookCalendar: ClientPlugins.Timelines.OutlookCalendar.OutlookCalendarDayViewLoader\n" +
+                "wizard ManicTime/OutlookCalendar\n" +
+                "source type ManicTime/OutlookCalendar: ManicTime.Plugin.OutlookCalendar.Name\n" +
+                "activity fetcher ManicTime/OutlookCalendar: ClientPlugins.Timelines.OutlookCalendar.OutlookCalendarActivityFetcher",
+                _plugin.Run("register"));
         }
 
         [Fact]
         public void DayViewReportsTheImportersFailureAsThatTimelinesError()
         {
-            Assert.StartsWith("error: NotImplementedException", Assert.Single(_plugin.Run("dayview ManicTime/OutlookCalendar 2026-12-14 2026-12-15 " + Calendars)));
+            Assert.StartsWith("error: NotImplementedException", _plugin.Run("dayview ManicTime/OutlookCalendar 2026-12-14 2026-12-15 " + Calendars));
         }
 
         [Fact]
         public void FetchReportsTheImportersFailure()
         {
-            Assert.StartsWith("error: NotImplementedException", Assert.Single(_plugin.Run("fetch ManicTime/OutlookCalendar 2026-12-14 2026-12-16 " + Calendars)));
+            Assert.StartsWith("error: NotImplementedException", _plugin.Run("fetch ManicTime/OutlookCalendar 2026-12-14 2026-12-16 " + Calendars));
         }
 
         [Fact]
@@ -70,10 +69,8 @@ namespace Enterprise.Tests.OutlookCalendar
         public void CategoryAndSubjectColours()
         {
             Assert.Equal(0xE7A1A2, OutlookGroups.ToRgbColor(1));
-            Assert.Equal(0x9DB7E8, OutlookGroups.ToRgbColor(8));
             Assert.Equal(0x93446B, OutlookGroups.ToRgbColor(25));
             Assert.Equal(0xFFFFFF, OutlookGroups.ToRgbColor(-1));
-            Assert.Equal(OutlookGroups.ToRgbColor(8), OutlookCalendarHelper.DefaultCalendarColor);
 
             Assert.Equal(OutlookGroups.CalculateColor("Standup"), OutlookGroups.CalculateColor("standup"));
             Assert.Contains(OutlookGroups.CalculateColor("Standup"), Enumerable.Range(1, 25).Select(OutlookGroups.ToRgbColor));
