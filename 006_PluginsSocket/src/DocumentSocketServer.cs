@@ -97,7 +97,7 @@ namespace Plugins.Socket
                     Console.WriteLine("Document socket server listening on port " + (_port + offset));
                     return;
                 }
-                catch (Exception exception) when (exception is SocketException || exception.InnerException is SocketException)
+                catch (InvalidOperationException exception) when (exception.InnerException is SocketException)
                 {
                     _websocketServer = null;
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -49,25 +50,34 @@ namespace Enterprise.Tests.Host
 
         public int Port => int.Parse(Regex.Match(LoadOutput, @"listening on port (\d+)").Groups[1].Value);
 
+        /// <summary>
+        /// Runs the command again until its output holds the expected text or half a minute has passed.
+        /// </summary>
         public string Run(string command, string expected = null)
         {
-            for (var attempt = 0; ; attempt++)
+            var watch = Stopwatch.StartNew();
+            while (true)
             {
                 _output.GetStringBuilder().Clear();
                 Host.Run(command);
                 var text = _output.ToString();
-                if (expected == null || text.Contains(expected) || attempt == 50)
+                if (expected == null || text.Contains(expected) || watch.Elapsed > TimeSpan.FromSeconds(30))
                     return text;
-                Thread.Sleep(100);
+                Thread.Sleep(50);
             }
         }
 
-        public void Send(string message)
+        /// <summary>
+        /// Sends the message as the browser extension does and runs the command while the connection stays open, as
+        /// the server drops a message whose connection closes before it is handled.
+        /// </summary>
+        public string SendAndRun(string message, string command, string expected)
         {
             using (var socket = new WebSocket("ws://127.0.0.1:" + Port + "/manic"))
             {
                 socket.Connect();
                 socket.Send(message);
+                return Run(command, expected);
             }
         }
 
@@ -77,6 +87,11 @@ namespace Enterprise.Tests.Host
         }
     }
 
+    /// <summary>
+    /// Runs alone: the fixture reads the port from the console, which other tests redirect.
+    /// </summary>
+    [CollectionDefinition(nameof(SocketPluginTests), DisableParallelization = true)]
+    [Collection(nameof(SocketPluginTests))]
     public class SocketPluginTests : IClassFixture<SocketPluginFixture>
     {
         private readonly SocketPluginFixture _plugin;
@@ -112,24 +127,18 @@ namespace Enterprise.Tests.Host
         [Fact]
         public void BrowserMessageBecomesTheWebSiteDocument()
         {
-            _plugin.Send("{\"ProcessName\":\"Chrome.exe\",\"Title\":\"Example page\",\"Url\":\"https://example.com/a/b?q=1\"}");
-
             Assert.Equal("Plugins.Socket.SocketDocumentRetreiver: ApplicationName=example.com LongName=https://example.com/a/b?q=1 Type=WebSite Path=Example page" + Environment.NewLine,
-                _plugin.Run("document chrome.exe \"any title\"", "example.com"));
+                _plugin.SendAndRun("{\"ProcessName\":\"Chrome.exe\",\"Title\":\"Example page\",\"Url\":\"https://example.com/a/b?q=1\"}", "document chrome.exe \"any title\"", "q=1"));
             Assert.EndsWith(": none" + Environment.NewLine, _plugin.Run("document firefox.exe page"));
 
-            _plugin.Send("{\"ProcessName\":\"chrome.exe\",\"Title\":\"New tab\"}");
-            Assert.EndsWith(": none" + Environment.NewLine, _plugin.Run("document chrome.exe page", "none"));
+            Assert.EndsWith(": none" + Environment.NewLine, _plugin.SendAndRun("{\"ProcessName\":\"chrome.exe\",\"Title\":\"New tab\"}", "document chrome.exe page", "none"));
         }
 
         [Fact]
         public void PrivateWindowIsIgnored()
         {
-            _plugin.Send("{\"ProcessName\":\"chrome.exe\",\"Title\":\"t\",\"Url\":\"https://example.com/\",\"IsPrivate\":true}");
-            Assert.EndsWith(": Ignore" + Environment.NewLine, _plugin.Run("status chrome.exe", "Ignore"));
-
-            _plugin.Send("{\"ProcessName\":\"chrome.exe\",\"Title\":\"t\",\"Url\":\"https://example.com/\",\"IsPrivate\":false}");
-            Assert.EndsWith(": Active" + Environment.NewLine, _plugin.Run("status chrome.exe", "Active"));
+            Assert.EndsWith(": Ignore" + Environment.NewLine, _plugin.SendAndRun("{\"ProcessName\":\"chrome.exe\",\"Title\":\"t\",\"Url\":\"https://example.com/\",\"IsPrivate\":true}", "status chrome.exe", "Ignore"));
+            Assert.EndsWith(": Active" + Environment.NewLine, _plugin.SendAndRun("{\"ProcessName\":\"chrome.exe\",\"Title\":\"t\",\"Url\":\"https://example.com/\",\"IsPrivate\":false}", "status chrome.exe", "Active"));
         }
     }
 }
