@@ -41,7 +41,6 @@ namespace Finkit.ManicTime.Client.Views
     {
         private bool _isBusy;
         private bool _canCancel;
-        private MessageButtons? _suppressedButton;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -75,6 +74,8 @@ namespace Finkit.ManicTime.Client.Views
 
         public abstract bool IsLastPage { get; }
 
+        public MessageButtons? SuppressedButton { get; private set; }
+
         protected ITranslator Translator => KeyTranslator.Instance;
 
         public virtual void OnViewLoaded(bool isReloaded)
@@ -85,23 +86,13 @@ namespace Finkit.ManicTime.Client.Views
 
         public abstract WizardModel<TState> GetNextPage();
 
-        /// <summary>
-        /// Returns false when the page suppressed the Cancel button's action, so the wizard stays open.
-        /// </summary>
-        public bool Cancel()
-        {
-            _suppressedButton = null;
-            OnCancel();
-            return _suppressedButton != MessageButtons.Cancel;
-        }
-
         protected virtual void OnCancel()
         {
         }
 
         protected void SuppressButtonAction(MessageButtons button)
         {
-            _suppressedButton = button;
+            SuppressedButton = button;
         }
 
         protected void HandleException(Exception exception)

@@ -1,6 +1,5 @@
 // Stands in for the desktop client's common UI helpers, help topics and password encryptor.
 using System;
-using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Input;
 
@@ -20,7 +19,6 @@ namespace Finkit.ManicTime.Common
 
     public enum MessageButtons
     {
-        Ok,
         Cancel
     }
 }
@@ -78,19 +76,16 @@ namespace Finkit.ManicTime.Common.Servers.Repositories
         string DecryptPassword(string encryptedPassword);
     }
 
-    /// <summary>
-    /// Encrypts for the current user; the text is Base64.
-    /// </summary>
     public class PasswordEncryptor : IPasswordEncryptor
     {
         public string EncryptPassword(string password)
         {
-            return password == null ? null : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+            return password == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(password));
         }
 
         public string DecryptPassword(string encryptedPassword)
         {
-            return encryptedPassword == null ? null : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(encryptedPassword), null, DataProtectionScope.CurrentUser));
+            return encryptedPassword == null ? null : Encoding.UTF8.GetString(Convert.FromBase64String(encryptedPassword));
         }
     }
 }

@@ -31,14 +31,11 @@ namespace Finkit.ManicTime.Plugins.Timelines
     /// </summary>
     public class Timeline
     {
-        private readonly Func<Timeline, string> _getDefaultDisplayName;
-
         public Timeline(TimelineType timelineType, string typeName, string genericTypeName, Func<Timeline, string> getDefaultDisplayName)
         {
             TimelineType = timelineType;
             TimelineTypeName = typeName;
             GenericTypeName = genericTypeName;
-            _getDefaultDisplayName = getDefaultDisplayName;
         }
 
         public TimelineType TimelineType { get; }
@@ -49,11 +46,9 @@ namespace Finkit.ManicTime.Plugins.Timelines
 
         public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
 
-        public TimelineOwner Owner { get; set; } = new TimelineOwner { DisplayName = Environment.UserName };
+        public TimelineOwner Owner { get; } = new TimelineOwner { DisplayName = Environment.UserName };
 
         public string Title { get; set; }
-
-        public string DisplayName => string.IsNullOrEmpty(Title) ? _getDefaultDisplayName(this) : Title;
 
         public TimeSpan RefreshInterval { get; set; }
 
