@@ -1,6 +1,5 @@
 // Stands in for System.Data.SqlServerCe.SqlCeConnection: opens the database file with SQLite.
 using System.Data.Common;
-using System.IO;
 using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe

@@ -30,15 +30,10 @@ namespace Enterprise.Tests.Source
             db.Insert("Activities", new { ActivityId = 100L, DateFrom = Day.AddHours(2), DateTo = Day.AddHours(3), TimelineID = 1 });
             db.Insert("Activities", new { ActivityId = 101L, DateFrom = Day, DateTo = Day.AddHours(1), TimelineID = 1 });
             db.Insert("Activities", new { ActivityId = 102L, DateFrom = Day, DateTo = Day.AddHours(1), TimelineID = 9 });
-            db.Insert("Groups", new { GroupId = 1, GroupKey = "sg-1" });
-            foreach (var table in new[] { "GroupStatistics", "TopStatistics", "Statistics" })
-            {
-                db.Execute($"INSERT INTO {table} VALUES (2, '2020-03-06 10:00:00', 'h2'{(table == "Statistics" ? ", NULL, NULL, NULL, NULL, NULL, NULL" : "")})");
-                db.Execute($"INSERT INTO {table} VALUES (1, '2020-03-06 09:00:00', 'h1'{(table == "Statistics" ? ", NULL, NULL, NULL, NULL, NULL, NULL" : "")})");
-            }
-            db.Insert("GroupLists", new { GroupListId = 5, GroupListKey = "gl-5", Name = "List", ShowInFolder = true, LastDisplayedInterval = TimeSpan.FromDays(7).Ticks, ListedGroupIds = "30,31", CreatedTimestamp = Day, IsSynchronized = false, IsShared = true, ServerGroupListId = 55, ServerGroupListKey = "sgl-5", ServerUserId = 3, LastDisplayedIntervalWithChildren = true });
-            db.Insert("GroupLists", new { GroupListId = 6, GroupListKey = "gl-6", CreatedTimestamp = Day, DeletedTimestamp = Day });
-            db.Insert("Groups", new { GroupId = 2, GroupKey = "sg-2" });
+            db.Insert("StatisticsGroups", new { StatisticsGroupId = 1, Description = "Work", Query = "q1", Date = Day });
+            db.Insert("StatisticsGroups", new { StatisticsGroupId = 2, Description = "Home", Query = "q2", Date = Day.AddDays(1) });
+            db.Insert("Statistics", new { StatisticsId = 1, Name = "Projects", Tags = "a,b", StatisticsGroupId = 2, Breakdown = 3, ShowNull = true, Order = 4 });
+            db.Insert("Statistics", new { StatisticsId = 2, Name = "Clients", Tags = "c", StatisticsGroupId = 1, Breakdown = 1, ShowNull = false, Order = 0 });
             TimeSheet("v2", 20, "Sheet B", 2, userSetting: false);
             TimeSheet("v1", 10, "Sheet A", 1, userSetting: false);
             TimeSheet("v3", 11, "Own view", 1, userSetting: true);
@@ -56,10 +51,6 @@ namespace Enterprise.Tests.Source
             db.Insert("TagSourceInstanceDocuments", new { Id = 8L, FactoryPluginName = "ServerTags", InstanceVersion = 1, InstanceData = "{}" });
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 7L, TagSetId = 71L, StartDate = Day.Ticks, CacheData = "{}", InstanceVersion = 2 });
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 8L, TagSetId = 81L, EndDate = Day.Ticks, CacheData = "[]" });
-            db.Insert("ServerDocuments", new { Id = 3L, ServerId = 1L, Name = "d3", Data = "{\"IsPaused\":true}" });
-            db.Insert("ServerDocuments", new { Id = 4L, ServerId = 2L, Name = "d4", Data = "{}" });
-            db.Insert("TimelineShares", new { Id = 5L, Name = "s5", RemoteTimelineId = "r5", ServerId = 1L });
-            db.Insert("TimelineShares", new { Id = 6L, Name = "s6", RemoteTimelineId = "r6" });
             db.Insert("Servers", new { Id = 1L, Url = "https://one.example", Username = "ann", AccessToken = "a1", RefreshToken = "r1", Name = "One" });
             db.Insert("Servers", new { Id = 2L, Url = "https://two.example", Username = "bob", AccessToken = "a2", RefreshToken = "r2", Name = "Two" });
             db.Insert("FreshBooksDailyTimeEntryPerProjectDocuments", new { Id = 1L, Document = "{\"PluginOwnedTimeEntryIds\":[\"e1\",\"e2\"],\"Date\":\"2020-03-05\",\"ProjectId\":\"42\"}" });

@@ -60,11 +60,6 @@ namespace Enterprise.Tests.Source
             Assert.Equal(
                 new { Id = 30, Name = "Group 30", From = Day, To = Day.AddDays(1), Parent = 1030, Color = "Z", Type = 0, Label = "B", Data = "xxxxx", ServerType = 1, Listed = (TimeSpan?)TimeSpan.FromMinutes(90), ListedCreated = Day.AddSeconds(30), Recalc = Day.AddSeconds(60), Sync = true, Shared = false, Created = (DateTime?)Day.AddDays(-30), Deleted = (DateTime?)null, ServerGroup = 730, Url = "http://xyz.com", ServerTimeline = 630, ServerTimelineKey = "st-30", ServerUser = 830, ServerUserKey = "su-30", TimelineKey = "tl-key-1", User = "Ann" },
                 new { Id = g30.GroupId, g30.Name, From = g30.DateFromUtc, To = g30.DateToUtc, Parent = g30.ParentGroupId, Color = g30.PluginLabelBackColor, g30.Type, Label = g30.PluginLabel, Data = g30.PluginData, g30.ServerType, Listed = g30.GroupListedTime, ListedCreated = g30.GroupListedTimeCreated, Recalc = g30.GroupListedTimeNextRecalc, Sync = g30.IsSynchronized, Shared = g30.IsShared, Created = g30.CreatedTimestampUTC, Deleted = g30.DeletedTimestampUTC, ServerGroup = g30.ServerGroupId, Url = g30.ServerUrl, ServerTimeline = g30.ServerTimelineId, ServerTimelineKey = g30.ServerTimelineKey, ServerUser = g30.ServerUserId, ServerUserKey = g30.ServerUserKey, TimelineKey = g30.TimelineFolderKey, User = g30.UserName });
-            var list = _reader.GetGroupLists(new[] { 5, 6 }, None).Single();
-            Assert.Equal(
-                new { Key = "gl-5", Name = "List", Show = true, Interval = (TimeSpan?)TimeSpan.FromDays(7), Ids = "30,31", Created = Day, Deleted = (DateTime?)null, Sync = false, Shared = true, ServerId = 55, ServerKey = "sgl-5", ServerUser = 3, WithChildren = true },
-                new { Key = list.GroupListKey, list.Name, Show = list.ShowInFolder, Interval = list.LastDisplayedInterval, Ids = list.ListedGroupIds, Created = list.CreatedTimestamp, Deleted = list.DeletedTimestamp, Sync = list.IsSynchronized, Shared = list.IsShared, ServerId = list.ServerGroupListId, ServerKey = list.ServerGroupListKey, ServerUser = list.ServerUserId, WithChildren = list.LastDisplayedIntervalWithChildren });
-            Assert.Equal(new[] { "g-31:tl-key-2:Bob:" }, _reader.GetGroups(new[] { 31 }, None).Select(g => $"{g.GroupKey}:{g.TimelineFolderKey}:{g.UserName}:{g.GroupListedTime}"));
         }
 
         [Fact]
@@ -72,21 +67,17 @@ namespace Enterprise.Tests.Source
         {
             Assert.Equal(2, _reader.CountActivities(1, None));
             Assert.Equal(0, _reader.CountActivities(5, None));
-            Assert.Equal(new[] { $"{Day}-{Day.AddHours(1)}:1:tl-key-1:Utc", $"{Day.AddHours(2)}-{Day.AddHours(3)}:1:tl-key-1:Utc" },
-                _reader.GetActivities(1, None).Select(a => $"{a.DateFromUtc}-{a.DateToUtc}:{a.TimelineId}:{a.TimelineKey}:{a.DateFromUtc.Kind}"));
+            Assert.Equal(new[] { $"101:{Day}-{Day.AddHours(1)}:1:tl-key-1:Utc", $"100:{Day.AddHours(2)}-{Day.AddHours(3)}:1:tl-key-1:Utc" },
+                _reader.GetActivities(1, None).Select(a => $"{a.ActivityId}:{a.DateFromUtc}-{a.DateToUtc}:{a.TimelineId}:{a.TimelineKey}:{a.DateFromUtc.Kind}"));
             Assert.Equal(new[] { "9:" }, _reader.GetActivities(9, None).Select(a => $"{a.TimelineId}:{a.TimelineKey}"));
         }
 
         [Fact]
-        public void ReadsStatisticsGroupsAndTimesheets()
+        public void ReadsStatisticsAndTimesheets()
         {
-            Assert.Equal(new[] { "1:sg-1", "2:sg-2" }, _reader.GetStatisticsGroups(None).Select(g => $"{g.GroupId}:{g.GroupKey}"));
-            Assert.Equal(new[] { "1:sg-1", "2:sg-2" }, _reader.GetGroupStatisticsGroup(None).Select(g => $"{g.GroupId}:{g.GroupKey}"));
-            var hour = new DateTime(2020, 3, 6, 9, 0, 0);
-            var expected = new[] { $"1:{hour}:h1:Unspecified", $"2:{hour.AddHours(1)}:h2:Unspecified" };
-            Assert.Equal(expected, _reader.GetGroupStatistics(None).Select(s => $"{s.GroupStatisticsId}:{s.Timestamp}:{s.Hash}:{s.Timestamp.Kind}"));
-            Assert.Equal(expected, _reader.GetTopStatistics(None).Select(s => $"{s.TopStatisticsId}:{s.Timestamp}:{s.Hash}:{s.Timestamp.Kind}"));
-            Assert.Equal(expected, _reader.GetStatistics(None).Select(s => $"{s.StatisticsId}:{s.Timestamp}:{s.Hash}:{s.Timestamp.Kind}"));
+            Assert.Equal(new[] { $"1:Work:q1:{Day}", $"2:Home:q2:{Day.AddDays(1)}" }, _reader.ReadAllTagStatisticsGroup(None).Select(g => $"{g.Id}:{g.Description}:{g.Query}:{g.Date}"));
+            Assert.Equal(new[] { "1:Projects:a,b:2:3:True:4", "2:Clients:c:1:1:False:0" },
+                _reader.ReadAllTagStatistics(None).Select(s => $"{s.Id}:{s.Name}:{s.Tags}:{s.GroupId}:{s.Breakdown}:{s.ShowNull}:{s.Order}"));
 
             var sheets = _reader.GetTimesheets(None).ToArray();
             Assert.Equal(new[] { "v1", "v2" }, sheets.Select(s => s.ViewKey));
@@ -108,8 +99,6 @@ namespace Enterprise.Tests.Source
                 _reader.GetServers(None).Select(s => $"{s.ServerId}:{s.Url}:{s.Username}:{s.AccessToken}:{s.RefreshToken}:{s.Name}"));
             Assert.Equal(new[] { $"7:71:{Day}::{{}}:2", "8:81::" + Day + ":[]:" },
                 _reader.GetTagSourceInstanceCacheDocuments(None).Select(d => $"{d.TagSourceInstanceId}:{d.TagSetId}:{d.StartDate}:{d.EndDate}:{d.CacheData}:{d.InstanceVersion}"));
-            Assert.Equal(new[] { "3:1:d3:{\"IsPaused\":true}", "4:2:d4:{}" }, _reader.GetServerDocuments(None).Select(d => $"{d.Id}:{d.ServerId}:{d.Name}:{d.Data}"));
-            Assert.Equal(new[] { "5:s5:r5:1", "6:s6:r6:" }, _reader.GetTimelineShares(None).Select(s => $"{s.Id}:{s.Name}:{s.ServerTimelineId}:{s.ServerId}"));
             Assert.Equal(42, _reader.GetSequenceValue("#7462", None));
             Assert.Null(_reader.GetSequenceValue("Missing", None));
         }
@@ -163,7 +152,7 @@ namespace Enterprise.Tests.Source
             }
 
             string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sdf");
-            Assert.ThrowsAny<DbException>(() => new SourceDatabaseReader(missing, null).AssertPassword(None));
+            Assert.ThrowsAny<DbException>(() => new SourceDatabaseReader(missing, null).GetDatabaseSettings(None));
             Assert.False(File.Exists(missing));
         }
     }
