@@ -19,7 +19,9 @@ INSERT INTO Folders (FolderId, FolderKey, Name, DateFrom, DateTo, Type, ParentFo
 INSERT INTO Activities (ActivityId, DateFrom, DateTo, TimelineID) VALUES
 	(1, '2020-03-05 08:00:00', '2020-03-05 09:30:00', 1), (2, '2020-03-05 10:00:00', '2020-03-05 12:00:00', 1),
 	(3, '2020-03-05 08:15:00', '2020-03-05 08:45:00', 2);
-INSERT INTO Groups (GroupId, GroupKey) VALUES (1, 'statistics-1'), (2, 'statistics-2');
+INSERT INTO StatisticsGroups VALUES (1, 'Work', '', '2020-03-05 00:00:00'), (2, 'Home', '', '2020-03-05 00:00:00');
+INSERT INTO Statistics (StatisticsId, Name, Tags, StatisticsGroupId, Breakdown, ShowNull, [Order])
+	VALUES (1, 'Projects', 'work', 1, 1, 0, 1), (2, 'Chores', 'home', 2, 1, 0, 1);
 INSERT INTO TimeSheetViews (ViewKey, Type, PredefinedRange, ShowDayWeekAndMonthSpan, CreatedTimestamp, TimelineID, FolderId)
 	VALUES ('view-1', 1, 0, 0, '2020-03-05 00:00:00', 1, 10), ('view-2', 1, 0, 0, '2020-03-05 00:00:00', 2, 20);
 INSERT INTO TimelineUserSettings (FolderId, Name, UserId, IsSynchronized, IsShared, IsUserSetting)
