@@ -37,7 +37,7 @@ internal partial class MigrationStartupService : IStartupService
 
             foreach (var sourceTimeline in OrderTimelines(sourceDatabaseReader.GetTimelines(cancellationToken).ToArray()))
             {
-                var timelineKey = Guid.NewGuid().ToString("N");
+                var timelineKey = sourceTimeline.TimelineKey;
                 var timeline = Timeline.CreateMaster(timelineKey, null, null, environmentId, 0, sourceTimeline.Name, GetSchema(sourceTimeline.SchemaName),
                     new ChangeLog(Guid.NewGuid().ToString("N"), 0, null, null), TimelineUpdateProtocol.Full, environment, new TimelineProperty[0]);
                 await timelineService.SaveTimelineAsync(timeline, cancellationToken).ConfigureAwait(false);

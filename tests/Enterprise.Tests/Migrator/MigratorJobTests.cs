@@ -137,6 +137,7 @@ namespace Enterprise.Tests.Migrator
             Assert.Empty(Contents(timelines["Empty"]));
             var viewTimeline = _full.Documents("ViewTimeline").Single(v => (string)v["Name"] == "Calendar");
             Assert.Equal(new[] { "cal-1", "Work" }, viewTimeline["CustomData"].Values<JProperty>().Select(p => (string)p.Value));
+            Assert.Equal((string)timelines["Calendar"]["TimelineKey"], (string)viewTimeline["TimelineID"]);
             Assert.Contains("[Info] 3" + Environment.NewLine, _full.Output);
         }
 
