@@ -46,7 +46,7 @@ namespace Finkit.ManicTime.Shared.AppSettings
 		public IGlobalAppSettingsSnapshot GetSnapshot()
 		{
 			lock (_sync)
-				return new Snapshot((JObject)_values.DeepClone(), _filePath);
+				return new Snapshot(_values, _filePath);
 		}
 
 		public Task<Updater> CreateUpdaterAsync(CancellationToken cancellationToken)
