@@ -38,6 +38,11 @@ namespace Shared.Storage.DocumentDb
 		internal readonly List<string> MembersNotInDocument = new List<string>();
 		internal readonly List<Tuple<string[], bool>> Indexes = new List<Tuple<string[], bool>>();
 
+		/// <summary>
+		/// The members of all indexes, each once: each gets a column of its own.
+		/// </summary>
+		internal string[] IndexColumns => Indexes.SelectMany(i => i.Item1).Distinct().ToArray();
+
 		public DocumentConfiguration<T> HasName(string name)
 		{
 			Name = name;

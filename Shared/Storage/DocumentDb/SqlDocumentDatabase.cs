@@ -104,7 +104,7 @@ namespace Shared.Storage.DocumentDb
 					document = configuration.Bind(document, new DocumentMetadata(id, id.ToString(CultureInfo.InvariantCulture), timestamp, updatedUtcTime));
 
 				var json = JObject.FromObject(document, Serializer);
-				var indexColumns = configuration.Indexes.SelectMany(i => i.Item1).Distinct().ToArray();
+				var indexColumns = configuration.IndexColumns;
 				var parameters = indexColumns.Select((member, i) => DbQueryParameter.Create("@ix" + i, GetIndexValue(json[member]))).ToList();
 				foreach (var member in configuration.MembersNotInDocument)
 					json.Remove(member);
@@ -149,8 +149,7 @@ namespace Shared.Storage.DocumentDb
 		{
 			var database = _provider.Database;
 			var table = configuration.Name;
-			var indexColumns = configuration.Indexes.SelectMany(i => i.Item1).Distinct();
-			database.Execute("CREATE TABLE IF NOT EXISTS [" + table + "] (Id INTEGER NOT NULL UNIQUE, Key TEXT NOT NULL PRIMARY KEY, Timestamp TEXT NOT NULL, UpdatedUtcTime TEXT NOT NULL, Json TEXT NOT NULL" + string.Concat(indexColumns.Select(c => ", [ix_" + c + "]")) + ")", null);
+			database.Execute("CREATE TABLE IF NOT EXISTS [" + table + "] (Id INTEGER NOT NULL UNIQUE, Key TEXT NOT NULL PRIMARY KEY, Timestamp TEXT NOT NULL, UpdatedUtcTime TEXT NOT NULL, Json TEXT NOT NULL" + string.Concat(configuration.IndexColumns.Select(c => ", [ix_" + c + "]")) + ")", null);
 			foreach (var index in configuration.Indexes)
 				database.Execute("CREATE " + (index.Item2 ? "UNIQUE " : "") + "INDEX IF NOT EXISTS [IX_" + table + "_" + string.Join("_", index.Item1) + "] ON [" + table + "] (" + string.Join(", ", index.Item1.Select(c => "[ix_" + c + "]")) + ")", null);
 			return database;
