@@ -87,8 +87,7 @@ namespace Shared.Storage.DocumentDb
 		/// </summary>
 		public DocumentConfiguration<T> OnCreate(Func<T, DocumentMetadata, T> create)
 		{
-			Bind = create;
-			return this;
+			return BindMetadata(create);
 		}
 
 		/// <summary>
