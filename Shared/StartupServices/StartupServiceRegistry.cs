@@ -1,6 +1,5 @@
 using System.Linq;
 using Autofac;
-using Autofac.Core;
 
 namespace Finkit.ManicTime.Shared.StartupServices
 {
