@@ -8,6 +8,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// <summary>
 		/// Null gives default(T), anything else is converted.
 		/// </summary>
-		public static T To<T>(object value) => value == null || value is DBNull ? default(T) : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+		public static T To<T>(object value) => value == null || value is DBNull ? default(T) : (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), CultureInfo.InvariantCulture);
 	}
 }

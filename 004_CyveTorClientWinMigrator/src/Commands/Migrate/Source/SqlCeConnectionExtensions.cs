@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
-using System.Globalization;
 using System.Linq;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
@@ -14,12 +13,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// </summary>
 		public static T ExecuteScalar<T>(this SqlCeConnection connection, string sql, params KeyValuePair<string, object>[] parameters)
 		{
-			object value;
 			using (SqlCeCommand command = CreateCommand(connection, sql, parameters))
-				value = command.ExecuteScalar();
-			if (value == null || value is DBNull)
-				return default(T);
-			return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), CultureInfo.InvariantCulture);
+				return Dynamic.To<T>(command.ExecuteScalar());
 		}
 
 		/// <summary>
