@@ -90,6 +90,7 @@ internal partial class MigrationStartupService : IStartupService
         Dictionary<string, int> reverseKeyIdMap, Dictionary<int, int> idMap, RandomSequence lastSequence, int maxChangeId, CancellationToken cancellationToken)
     {
         var changes = new List<Change>();
+        var tableName = GetSchema(schemaName).TableName;
         foreach (var activity in activities)
         {
             cancellationToken.ThrowIfCancellationRequested();
@@ -100,7 +101,7 @@ internal partial class MigrationStartupService : IStartupService
             changes.Add(new Change(lastSequence, maxChangeId, ChangeContent.Create(new
             {
                 ChangeId = lastSequence.Value,
-                Table = GetSchema(schemaName).TableName,
+                Table = tableName,
                 Start = activity.DateFromUtc,
                 End = activity.DateToUtc,
                 GroupId = groupId
