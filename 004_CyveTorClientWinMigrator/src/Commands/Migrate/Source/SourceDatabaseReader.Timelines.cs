@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlServerCe;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -12,12 +13,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// A plugin timeline keeps its settings in CoreDocuments under the timeline's key, as JSON
         /// whose Plugin member names the plugin; a plain timeline has no such row.
         /// </summary>
-        private SourceTimeline WithTextData(SourceTimeline timeline, CancellationToken cancellationToken)
+        private static SourceTimeline WithTextData(SqlCeConnection connection, SourceTimeline timeline)
         {
-            using (var connection = OpenConnection(cancellationToken))
-            {
-                timeline.TextData = connection.ExecuteScalar<string>("SELECT TextData FROM CoreDocuments WHERE [Key] = @Key", new KeyValuePair<string, object>("@Key", timeline.FolderKey));
-            }
+            timeline.TextData = connection.ExecuteScalar<string>("SELECT TextData FROM CoreDocuments WHERE [Key] = @Key", new KeyValuePair<string, object>("@Key", timeline.FolderKey));
 
             TimelinePluginEnum plugin;
             timeline.Plugin = timeline.TextData != null && Enum.TryParse(JObject.Parse(timeline.TextData).Value<string>("Plugin"), out plugin) ? plugin : TimelinePluginEnum.None;

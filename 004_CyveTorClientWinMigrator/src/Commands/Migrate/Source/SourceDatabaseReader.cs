@@ -78,7 +78,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     while (vreader.Read())
                     {
-                        yield return WithTextData(new SourceTimeline
+                        yield return WithTextData(connection, new SourceTimeline
                         {
                             TimelineId = GetInt(vreader, "TimelineId"),
                             Name = GetString(vreader, "Name"),
@@ -88,7 +88,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                             FolderKey = GetString(vreader, "FolderKey"),
                             SchemaName = GetString(vreader, "DataDirectory"),
                             TimelineKey = GetString(vreader, "FolderKey")
-                        }, cancellationToken);
+                        });
                     }
                 }
             }
