@@ -17,7 +17,6 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags;
 using Newtonsoft.Json;
-using Shared.Storage.DocumentDb;
 using Shared.Storage.QuickBooksSettings;
 using Shared.Storage.Timesheets;
 
