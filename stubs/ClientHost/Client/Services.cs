@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Shared.Ioc;
 using Finkit.ManicTime.Shared.ObjectBuilding;
