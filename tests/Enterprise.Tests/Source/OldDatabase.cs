@@ -19,13 +19,14 @@ namespace Enterprise.Tests.Source
 
         public string Path { get; }
 
-        public void Execute(string sql)
+        public void Execute(string sql, params SqliteParameter[] parameters)
         {
             using (var connection = new SqliteConnection("Data Source=" + Path))
             using (var command = connection.CreateCommand())
             {
                 connection.Open();
                 command.CommandText = sql;
+                command.Parameters.AddRange(parameters);
                 command.ExecuteNonQuery();
             }
         }
@@ -36,16 +37,9 @@ namespace Enterprise.Tests.Source
         public void Insert(string table, object row)
         {
             var columns = row.GetType().GetProperties();
-            using (var connection = new SqliteConnection("Data Source=" + Path))
-            using (var command = connection.CreateCommand())
-            {
-                connection.Open();
-                command.CommandText = $"INSERT INTO {table} ({string.Join(", ", columns.Select(c => "[" + c.Name + "]"))}) " +
-                    $"VALUES ({string.Join(", ", columns.Select(c => "@" + c.Name))})";
-                foreach (var column in columns)
-                    command.Parameters.Add(new SqliteParameter("@" + column.Name, column.GetValue(row) ?? DBNull.Value));
-                command.ExecuteNonQuery();
-            }
+            Execute($"INSERT INTO {table} ({string.Join(", ", columns.Select(c => "[" + c.Name + "]"))}) " +
+                $"VALUES ({string.Join(", ", columns.Select(c => "@" + c.Name))})",
+                columns.Select(c => new SqliteParameter("@" + c.Name, c.GetValue(row) ?? DBNull.Value)).ToArray());
         }
 
         public void Dispose()
