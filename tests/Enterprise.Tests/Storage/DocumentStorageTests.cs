@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Shared.Storage.DocumentDb;
 using Shared.Storage.Timesheets;
 using Xunit;
@@ -16,16 +15,6 @@ namespace Enterprise.Tests.Storage
 		public void Dispose()
 		{
 			_storage.Dispose();
-		}
-
-		internal static async Task<T> ReadSingleAsync<T>(SqlDocumentDatabase db)
-		{
-			return (await db.GetAsync<T>(null, DocumentQuery.All, CancellationToken.None)).Single();
-		}
-
-		internal static void AssertEqualJson(object expected, object actual)
-		{
-			Assert.Equal(JsonConvert.SerializeObject(expected), JsonConvert.SerializeObject(actual));
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
@@ -9,12 +10,13 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 using Finkit.ManicTime.Shared;
 using Mono.Data.Sqlite;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shared.Storage.AppSettings;
+using Shared.Storage.DocumentDb;
 using Shared.Storage.QuickBooksSettings;
 using Shared.Storage.Timesheets;
 using Xunit;
-using static Enterprise.Tests.Storage.DocumentStorageTests;
 
 namespace Enterprise.Tests.Storage
 {
@@ -25,6 +27,16 @@ namespace Enterprise.Tests.Storage
 		public void Dispose()
 		{
 			_storage.Dispose();
+		}
+
+		static async Task<T> ReadSingleAsync<T>(SqlDocumentDatabase db)
+		{
+			return (await db.GetAsync<T>(null, DocumentQuery.All, CancellationToken.None)).Single();
+		}
+
+		static void AssertEqualJson(object expected, object actual)
+		{
+			Assert.Equal(JsonConvert.SerializeObject(expected), JsonConvert.SerializeObject(actual));
 		}
 
 		[Fact]
