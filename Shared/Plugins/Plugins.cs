@@ -15,7 +15,7 @@ namespace Finkit.ManicTime.Shared.Plugins
 		void RegisterInstance<T>(T instance);
 
 		/// <summary>
-		/// Registers T, built from the registered services when it is first needed.
+		/// Registers T, built from the services registered so far.
 		/// </summary>
 		void RegisterInstance<T>();
 	}
