@@ -15,7 +15,8 @@ namespace Enterprise.Tests.Tracker
                 "11", "  Pane", "    Group", "      Edit = song.mp3",
                 "12", "  Pane Player", "    Custom", "      Edit Title = old song.wma",
                 "13", "  Pane", "    Group", "      Edit = 01:23",
-                "14", "  Pane", "    Edit = loose.mp3"
+                "14", "  Pane", "    Edit = loose.mp3",
+                "16", "  Pane", "    Group", "      Edit"
             });
             Environment.SetEnvironmentVariable("FAKE_WINDOWS", windows);
             using (var plugin = new HostedPlugin("Plugins.WMP.dll", HostedPlugin.NewFolder()))
@@ -34,6 +35,7 @@ namespace Enterprise.Tests.Tracker
                 Assert.Equal(none, plugin.Run("document vlc.exe t 2 11"));
                 Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 14"));
                 Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 15"));
+                Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 16"));
             }
         }
     }

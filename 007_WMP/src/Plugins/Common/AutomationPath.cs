@@ -19,7 +19,7 @@ namespace Plugins.Common
         }
 
         /// <summary>
-        /// The last node's value, else its name; null when the window or a node is not found.
+        /// The last node's value, else its name; null when the window or a node is not found or has no text.
         /// </summary>
         public string GetText(IntPtr windowHandle)
         {
@@ -34,9 +34,10 @@ namespace Plugins.Common
                 }
 
                 object pattern;
-                if (element.TryGetCurrentPattern(ValuePattern.Pattern, out pattern))
-                    return ((ValuePattern)pattern).Current.Value;
-                return element.Current.Name;
+                var text = element.TryGetCurrentPattern(ValuePattern.Pattern, out pattern)
+                    ? ((ValuePattern)pattern).Current.Value
+                    : element.Current.Name;
+                return text == "" ? null : text;
             }
             catch (ElementNotAvailableException)
             {
