@@ -1,3 +1,5 @@
+using System.Windows;
+using System.Windows.Controls;
 using Finkit.ManicTime.Client.Main.Views;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
@@ -7,12 +9,17 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
     /// </summary>
     public partial class AddExchangeCalendarSourceTimelineView : ViewControl
     {
-        /// <summary>
-        /// The XAML declares no content, so this control has no UI of its own.
-        /// </summary>
         public AddExchangeCalendarSourceTimelineView()
         {
             InitializeComponent();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is AddExchangeCalendarSourceTimelineViewModel viewModel)
+            {
+                viewModel.Password = ((PasswordBox)sender).Password;
+            }
         }
     }
 }
