@@ -17,13 +17,13 @@ partial class MigrationStartupService : IStartupService
 
         await MigrateTagShortcutsAsync(cancellationToken).ConfigureAwait(false);
         await MigrateTagSourcesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateDynamicSettingsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await LoadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await CopyTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await CopyStatisticsAsync(cancellationToken).ConfigureAwait(false);
         await CopyActiveTagAsync(cancellationToken).ConfigureAwait(false);
         await MigrateRecentSearchesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await MigrateQuickBooksSettingsAsync(cancellationToken).ConfigureAwait(false);
-        await MigrateDynamicSettingsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
         // Reached only when every step above finished. An exception in any awaited step skips
         // this, so the migration stays not completed.
@@ -35,7 +35,7 @@ partial class MigrationStartupService : IStartupService
 
     private static IEnumerable<SourceTimeline> OrderTimelines(IEnumerable<SourceTimeline> timelines)
     {
-        // DirectoryOrder only breaks ties between timelines with equal Order.
+        // DirectoryOrder only breaks ties between timelines with equal DisplayOrder.
         return timelines.OrderBy(t => t.DisplayOrder).ThenBy(t => t.DirectoryOrder);
     }
 

@@ -37,6 +37,8 @@ internal partial class MigrationStartupService : IStartupService
 
             foreach (var sourceTimeline in OrderTimelines(sourceDatabaseReader.GetTimelines(cancellationToken).ToArray()))
             {
+                if (string.IsNullOrEmpty(sourceTimeline.TimelineKey))
+                    sourceTimeline.TimelineKey = Guid.NewGuid().ToString("N");
                 var timelineKey = sourceTimeline.TimelineKey;
                 var timeline = Timeline.CreateMaster(timelineKey, null, null, environmentId, 0, sourceTimeline.Name, GetSchema(sourceTimeline.SchemaName),
                     new ChangeLog(Guid.NewGuid().ToString("N"), 0, null, null), TimelineUpdateProtocol.Full, environment, new TimelineProperty[0]);

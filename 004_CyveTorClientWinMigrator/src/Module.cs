@@ -17,6 +17,7 @@ public static class Module
 {
     private const string MigrateCommand = "migrate";
     public const string SettingsFileSuffix = ".settings.json";
+    private const string Usage = "Usage: migrate --source <old database> --target <new database> [--password <password>] [--repair]";
 
     public static async Task<int> Run(string[] args, CancellationToken cancellationToken)
     {
@@ -24,29 +25,35 @@ public static class Module
         if (commandLine == null || !string.Equals(commandLine.Command, MigrateCommand, StringComparison.OrdinalIgnoreCase))
         {
             Logger.Info(commandLine == null
-                ? "No command given. Usage: migrate --source <old database> --target <new database> [--password <password>] [--repair]"
+                ? "No command given. " + Usage
                 : "Unknown command: " + commandLine.Command);
             commandLine = new CommandLineParserResult(string.Empty, new Dictionary<string, string>());
         }
 
         var configuration = new MigrateConfiguration(commandLine);
-        // The new settings are kept beside the new database.
-        var globalAppSettings = new GlobalAppSettings(configuration.TargetPath == null ? null : configuration.TargetPath + SettingsFileSuffix);
-        using (var updater = await globalAppSettings.CreateUpdaterAsync(cancellationToken).ConfigureAwait(false))
+        if (commandLine.Command != string.Empty && (string.IsNullOrEmpty(configuration.SourcePath) || string.IsNullOrEmpty(configuration.TargetPath)))
         {
-            updater.Set(GlobalSettingsNames.DatabasePath, configuration.TargetPath);
-            await updater.SaveAsync(cancellationToken).ConfigureAwait(false);
+            Log.WriteLine(LogLevels.Error, Usage);
+            return 1;
         }
 
-        var serviceLocator = new ApplicationConfigurator()
-            .WithAssembly(typeof(Module).Assembly)
-            .WithInstance(commandLine)
-            .WithInstance(configuration)
-            .WithInstance(globalAppSettings)
-            .WithModule(new MigratorModule())
-            .Configure();
+        // The new settings are kept beside the new database.
+        var globalAppSettings = new GlobalAppSettings(configuration.TargetPath == null ? null : configuration.TargetPath + SettingsFileSuffix);
         try
         {
+            using (var updater = await globalAppSettings.CreateUpdaterAsync(cancellationToken).ConfigureAwait(false))
+            {
+                updater.Set(GlobalSettingsNames.DatabasePath, configuration.TargetPath);
+                await updater.SaveAsync(cancellationToken).ConfigureAwait(false);
+            }
+
+            var serviceLocator = new ApplicationConfigurator()
+                .WithAssembly(typeof(Module).Assembly)
+                .WithInstance(commandLine)
+                .WithInstance(configuration)
+                .WithInstance(globalAppSettings)
+                .WithModule(new MigratorModule())
+                .Configure();
             return await serviceLocator.GetInstance<ApplicationController>().RunAsync(cancellationToken).ConfigureAwait(false);
         }
         catch (Exception exception)

@@ -57,8 +57,7 @@ internal class Launcher
 
         #endregion
 
-        // Blocking on Result keeps Main synchronous; a failure in the run surfaces as an
-        // AggregateException.
+        // Blocking on Result keeps Main synchronous; Run reports a failure as exit code 1.
         result = Run(args, cancellationTokenSource.Token).Result;
 
         // The exit message is only written when mustExit is set, after uptime is initialized from

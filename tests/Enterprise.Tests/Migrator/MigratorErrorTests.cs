@@ -18,13 +18,17 @@ namespace Enterprise.Tests.Migrator
             }
         }
 
-        [Fact]
-        public void A_missing_old_database_fails_with_the_engine_error()
+        [Theory]
+        [InlineData("[Error] Unable to open the database file", "missing.db")]
+        [InlineData("[Error] Could not find a part of the path", "missing/new.db")]
+        [InlineData("[Error] Usage: migrate", "")]
+        public void A_missing_old_database_target_folder_or_option_fails_with_its_error(string line, string target)
         {
-            using (var run = new MigratorRun(_ => { }, new[] { "migrate", "--source", Path.Combine(Path.GetTempPath(), "missing.sdf"), "--target", Path.Combine(Path.GetTempPath(), "missing.db") }))
+            using (var run = new MigratorRun(_ => { }, new[] { "migrate", "--source", Path.Combine(Path.GetTempPath(), "missing.sdf"), "--target", target == "" ? "" : Path.Combine(Path.GetTempPath(), target) }))
             {
                 Assert.Equal(1, run.ExitCode);
-                Assert.Contains("[Error] Unable to open the database file", run.Output);
+                Assert.Contains(line, run.Output);
+                Assert.False(File.Exists(global::Module.SettingsFileSuffix));
             }
         }
 

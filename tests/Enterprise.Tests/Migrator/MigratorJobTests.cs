@@ -22,6 +22,10 @@ namespace Enterprise.Tests.Migrator
             db.Insert("Timelines", new { TimelineId = 1, Name = "Computer usage", DataDirectory = "ComputerUsage", TimelineType = 1, FolderKey = "tl-1", FolderId = 10 });
             db.Insert("Timelines", new { TimelineId = 2, Name = "Calendar", DataDirectory = "Documents", TimelineType = 2, FolderKey = "tl-2", FolderId = 20 });
             db.Insert("Timelines", new { TimelineId = 3, Name = "Empty", DataDirectory = "Other", TimelineType = 3, FolderKey = "tl-3", FolderId = 30 });
+            db.Insert("Timelines", new { TimelineId = 4, Name = "Server", DataDirectory = "Documents", TimelineType = 2, FolderKey = "tl-4" });
+            db.Insert("Timelines", new { TimelineId = 5, Name = "No key", DataDirectory = "Documents", TimelineType = 2 });
+            db.Insert("Timelines", new { TimelineId = 6, Name = "No key either", DataDirectory = "Documents", TimelineType = 2 });
+            db.Insert("CoreDocuments", new { Key = "tl-4", TextData = "{\"Plugin\":\"Server\",\"SourceAddress\":\"2 remote-key\"}" });
             db.Insert("CoreDocuments", new { Key = "tl-2", TextData = "{\"Plugin\":\"GoogleCalendar\",\"CalendarId\":\"cal-1\",\"CalendarName\":\"Work\",\"ViewTimelineKey\":\"view-2\"}" });
             Folder(db, 10, "tf-10", "Computer usage", 2, null);
             Folder(db, 20, "tf-20", "Calendar", 2, null);
@@ -48,6 +52,7 @@ namespace Enterprise.Tests.Migrator
             db.Insert("TagSourceInstanceDocuments", new { Id = 8L, FactoryPluginName = "FreshBooks", InstanceVersion = 1, InstanceData = "{\"EnableRounding\":true}" });
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 7L, TagSetId = 1L, CacheData = "{\"Tags\":[{\"Tags\":[\"server\"],\"Notes\":\"n\"}]}" });
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 8L, TagSetId = 2L, CacheData = "{\"Tags\":[{\"Tags\":[\"books\"]},{\"Tags\":[\"invoice\"]}]}" });
+            db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 8L, TagSetId = 3L, CacheData = "{\"Tags\":[{\"Tags\":[\"payment\"]}]}" });
             db.Insert("TagShortcuts", new { TagShortcutId = 1, TagShortcutKey = "ts-1", UserId = 1, TagPath = "work", KeyboardShortcutKeyCode = 87, CreatedTimestamp = Day });
             db.Insert("TagShortcuts", new { TagShortcutId = 2, TagShortcutKey = "ts-2", UserId = 1, TagPath = "home", KeyboardShortcutKeyCode = 72, CreatedTimestamp = Day });
             db.Insert("PinnedTags", new { TagPaths = "{\"PinnedTags\":[{\"TagPath\":\"work\"},{\"TagPath\":\"home\"}]}" });
@@ -116,14 +121,15 @@ namespace Enterprise.Tests.Migrator
             Assert.True((bool)instances[1]["Settings"]["EnableRounding"]);
             var lists = _full.Documents("TagCombinationListDto");
             Assert.Equal(newIds, lists.Select(d => (int)d["TagCombinationListId"]));
-            Assert.Equal(new[] { "books", "invoice" }, lists[1]["TagCombinations"].Select(c => (string)c["Tags"][0]));
+            Assert.Equal(new[] { "books", "invoice", "payment" }, lists[1]["TagCombinations"].Select(c => (string)c["Tags"][0]));
         }
 
         [Fact]
         public void M3_timelines_get_their_changes_in_order_with_folders_groups_and_plugin_settings()
         {
             var timelines = _full.Rows("SELECT Json FROM [Timelines]").Select(r => JObject.Parse((string)r[0])).ToDictionary(t => (string)t["Name"]);
-            Assert.Equal(new[] { "Calendar", "Computer usage", "Empty" }, timelines.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "Calendar", "Computer usage", "Empty", "No key", "No key either", "Server" }, timelines.Keys.OrderBy(k => k));
+            Assert.NotEqual((string)timelines["No key"]["TimelineKey"], (string)timelines["No key either"]["TimelineKey"]);
             var usage = Contents(timelines["Computer usage"]);
             Assert.Equal(new[] { "Group 0", "Group 1", "Group 2", "Group 3" }, usage.Take(4).Select(c => (string)c["Name"]));
             var activities = usage.Skip(4).ToArray();
@@ -138,6 +144,8 @@ namespace Enterprise.Tests.Migrator
             var viewTimeline = _full.Documents("ViewTimeline").Single(v => (string)v["Name"] == "Calendar");
             Assert.Equal(new[] { "cal-1", "Work" }, viewTimeline["CustomData"].Values<JProperty>().Select(p => (string)p.Value));
             Assert.Equal((string)timelines["Calendar"]["TimelineKey"], (string)viewTimeline["TimelineID"]);
+            var serverId = (string)_full.Documents("Settings").Single()["Values"]["#7652"].Single()["ServerId"];
+            Assert.Equal(serverId + " remote-key", (string)_full.Documents("ViewTimeline").Single(v => (string)v["Name"] == "Server")["Data"]);
             Assert.Contains("[Info] 3" + Environment.NewLine, _full.Output);
         }
 
@@ -167,6 +175,7 @@ namespace Enterprise.Tests.Migrator
             Assert.Equal(new[] { "Clients", "Projects" }, groups[0]["Statistics"].Select(s => (string)s["Name"]));
             Assert.Equal(new[] { "a", "b" }, groups[0]["Statistics"][1]["GroupKeys"].Select(k => (string)k["Key"]));
             Assert.Equal("Chores", (string)groups[1]["Statistics"].Single()["Name"]);
+            Assert.All(groups.SelectMany(g => g["Statistics"]), s => Assert.True((bool)s["IsVisible"]));
         }
 
         [Fact]

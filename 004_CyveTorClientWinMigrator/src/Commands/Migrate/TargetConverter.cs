@@ -43,7 +43,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
                     statisticsByGroup[group.Id].OrderBy(s => s.Order).Select(s => StatisticsDto.CreateGroupStatisticsDto(
                         s.Id.ToString(), s.Name, 0, null, s.Breakdown.ToString(),
                         (s.Tags ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => new StatisticsGroupKeyDto(t.Trim(), s.Breakdown)).ToArray(),
-                        null, null, s.ShowNull)).ToArray()))
+                        null, null, true)).ToArray()))
                 .ToArray();
         }
 
@@ -138,25 +138,25 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
         }
 
         /// <summary>
-        /// The cached tag combinations of each migrated instance, as a list under the instance's
-        /// new id.
+        /// The cached tag combinations of all cache rows of each migrated instance, as one list
+        /// under the instance's new id.
         /// </summary>
         public static IEnumerable<TagCombinationListDto> GetTagCombinationLists(SourceDatabaseReader reader, Dictionary<int, int> tagIdMap, CancellationToken cancellationToken)
         {
-            foreach (var cache in reader.GetTagSourceInstanceCacheDocuments(cancellationToken).ToArray())
+            foreach (var caches in reader.GetTagSourceInstanceCacheDocuments(cancellationToken).ToArray().GroupBy(c => c.TagSourceInstanceId))
             {
                 int tagSourceInstanceId;
-                if (!tagIdMap.TryGetValue((int)cache.TagSourceInstanceId, out tagSourceInstanceId))
+                if (!tagIdMap.TryGetValue((int)caches.Key, out tagSourceInstanceId))
                     continue;
 
-                if (cache.Tags == null && cache.CacheData != null)
+                foreach (var cache in caches.Where(c => c.Tags == null && c.CacheData != null))
                     JsonConvert.PopulateObject(cache.CacheData, cache);
 
                 yield return new TagCombinationListDto
                 {
                     TagCombinationListId = tagSourceInstanceId,
-                    CacheTimestamp = cache.Timestamp,
-                    TagCombinations = (cache.Tags ?? new SourceTagSourceItem[0]).Select(t => new TagCombinationDto(t.Tags, t.Notes)).ToArray()
+                    CacheTimestamp = caches.Max(c => c.Timestamp),
+                    TagCombinations = caches.SelectMany(c => c.Tags ?? new SourceTagSourceItem[0]).Select(t => new TagCombinationDto(t.Tags, t.Notes)).ToArray()
                 };
             }
         }

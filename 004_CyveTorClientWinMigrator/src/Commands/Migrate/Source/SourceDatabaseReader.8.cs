@@ -70,7 +70,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         group.Name = Convert.ToString(row[1], null);
                         group.DisplayOrder = Convert.ToInt32(row[2]);
                         // Columns 0 to 2 are read by literal index, the rest through
-                        // StateCodes.daw; the row layout must match the column order of the query
+                        // StateCodes.Get; the row layout must match the column order of the query
                         // text.
                         group.StatisticsGroupType = Convert.ToInt32(row[StateCodes.Get(6)]);
                         group.Date = Convert.ToDateTime(row[StateCodes.Get(15)]);

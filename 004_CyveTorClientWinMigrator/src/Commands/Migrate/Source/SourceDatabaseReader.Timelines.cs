@@ -11,14 +11,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
     {
         /// <summary>
         /// A plugin timeline keeps its settings in CoreDocuments under the timeline's key, as JSON
-        /// whose Plugin member names the plugin; a plain timeline has no such row.
+        /// whose Plugin member names the plugin and SourceAddress its address; a plain timeline has
+        /// no such row.
         /// </summary>
         private static SourceTimeline WithTextData(SqlCeConnection connection, SourceTimeline timeline)
         {
             timeline.TextData = connection.ExecuteScalar<string>("SELECT TextData FROM CoreDocuments WHERE [Key] = @Key", new KeyValuePair<string, object>("@Key", timeline.FolderKey));
 
+            var textData = timeline.TextData == null ? null : JObject.Parse(timeline.TextData);
             TimelinePluginEnum plugin;
-            timeline.Plugin = timeline.TextData != null && Enum.TryParse(JObject.Parse(timeline.TextData).Value<string>("Plugin"), out plugin) ? plugin : TimelinePluginEnum.None;
+            timeline.Plugin = textData != null && Enum.TryParse(textData.Value<string>("Plugin"), out plugin) ? plugin : TimelinePluginEnum.None;
+            timeline.SourceAddress = textData?.Value<string>("SourceAddress");
             return timeline;
         }
 

@@ -39,14 +39,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         }
 
         /// <summary>
-        /// Values of the view timeline made from this timeline under the given key; false when its plugin's
-        /// settings cannot be carried over.
+        /// Values of the view timeline made from this timeline under the given key, its data the
+        /// migrated address; false when its plugin's settings cannot be carried over.
         /// </summary>
         public bool TryGetViewTimelineValues(string timelineKey, MigrationInfo migrationInfo, out string name, out string state, out string type, out Dictionary<string, object> customData)
         {
             name = Name;
             state = State;
-            return TimelinePluginsHelper.MigrateTargetValues(this, timelineKey, migrationInfo, out _, out _, out type, out customData);
+            string sourceAddress;
+            var migrated = TimelinePluginsHelper.MigrateTargetValues(this, timelineKey, migrationInfo, out _, out sourceAddress, out type, out customData);
+            Data = sourceAddress;
+            return migrated;
         }
 
         public SourceTimeline(
