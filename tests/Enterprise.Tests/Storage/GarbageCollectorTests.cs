@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
+using Enterprise.Tests.Shared;
 using Finkit.ManicTime.Shared.AppSettings;
 using Finkit.ManicTime.Shared.StartupServices;
 using Finkit.ManicTime.Shared.SystemInformation;
@@ -98,7 +100,23 @@ namespace Enterprise.Tests.Storage
 		}
 
 		[Fact]
-		public async Task PassesDeleteUnusedUndoLogsSkipLockedTimelinesOutliveFailuresAndStop()
+		public void GcExampleDeletesTheUndoLogMarkedUnused()
+		{
+			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+			try
+			{
+				var output = TimelineStorageExample.Run("gc \"" + path + "\" --interval 1");
+				Assert.Contains("before: timeline example, undo logs: example-undo-1 (unused), example-undo-2" + Environment.NewLine, output);
+				Assert.Contains("after: timeline example, undo logs: example-undo-2" + Environment.NewLine, output);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public async Task PassesSkipLockedTimelinesOutliveFailuresAndStop()
 		{
 			await SaveAsync("a");
 			await SaveAsync("b");
@@ -113,7 +131,6 @@ namespace Enterprise.Tests.Storage
 				Assert.True(HasUnusedLog("a"));
 				heldLock.Dispose();
 				WaitUntil(() => !HasUnusedLog("a"));
-				Assert.Equal(new[] { "a-kept" }, (await _timelines.GetTimelinesAsync(CancellationToken.None))[0].UndoChangeLogs.Select(c => c.ChangeLogKey));
 
 				await controller.ExitAsync(TimeSpan.FromSeconds(5), CancellationToken.None);
 				await SaveAsync("c");
