@@ -67,7 +67,7 @@ namespace Enterprise.Tests.Shared
 			var controller = builder.Build().Resolve<StartupServiceController>();
 			Service.Stop = new TaskCompletionSource<bool>();
 
-			Assert.Equal(StartupServiceStartResult.Started, await controller.StartAsync(CancellationToken.None));
+			await controller.StartAsync(CancellationToken.None);
 			Assert.True(Service.Started);
 			await Assert.ThrowsAsync<TimeoutException>(() => controller.ExitAsync(TimeSpan.FromMilliseconds(100), CancellationToken.None));
 		}

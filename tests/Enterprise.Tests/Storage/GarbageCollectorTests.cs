@@ -124,7 +124,7 @@ namespace Enterprise.Tests.Storage
 			{
 				var controller = container.Resolve<StartupServiceController>();
 				var heldLock = await container.Resolve<TimelineLockService>().LockAndGetTimelineForUpdateAsync("a", TimeSpan.FromSeconds(1), CancellationToken.None);
-				Assert.Equal(StartupServiceStartResult.Started, await controller.StartAsync(CancellationToken.None));
+				await controller.StartAsync(CancellationToken.None);
 
 				// The first pass waits for "a", skips it, goes on to "b" and then fails.
 				WaitUntil(() => !HasUnusedLog("b"));
@@ -146,7 +146,7 @@ namespace Enterprise.Tests.Storage
 			using (var container = Build("0"))
 			{
 				var controller = container.Resolve<StartupServiceController>();
-				Assert.Equal(StartupServiceStartResult.Started, await controller.StartAsync(CancellationToken.None));
+				await controller.StartAsync(CancellationToken.None);
 				await Task.Delay(1500);
 				Assert.True(HasUnusedLog("a"));
 				await controller.ExitAsync(TimeSpan.FromSeconds(5), CancellationToken.None);
