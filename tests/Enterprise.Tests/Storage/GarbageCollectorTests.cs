@@ -163,7 +163,7 @@ namespace Enterprise.Tests.Storage
 				transaction.Commit();
 			}
 			await _timelines.DeleteUnusedChangeLogsAsync((await _timelines.GetTimelinesAsync(CancellationToken.None))[0], CancellationToken.None);
-			Func<string, int> tables = suffix => _storage.Database.Query("SELECT COUNT(*) FROM sqlite_master WHERE name LIKE '%" + suffix + "'", null, r => r.GetInt32(0)).Single();
+			Func<string, int> tables = suffix => _storage.Database.Query("SELECT COUNT(*) FROM sqlite_master WHERE name LIKE @name", new[] { DbQueryParameter.Create("@name", "%" + suffix) }, r => r.GetInt32(0)).Single();
 			Func<int> rows = () => _storage.Database.Query("SELECT COUNT(*) FROM " + SqlTimelineDatabase.GetContentTableName("a-unused"), null, r => r.GetInt32(0)).Single();
 
 			await _timelines.CollectGarbageAsync(TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), 10, CancellationToken.None);
