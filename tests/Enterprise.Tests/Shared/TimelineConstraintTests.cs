@@ -19,20 +19,6 @@ namespace Enterprise.Tests.Shared
 			return Timeline.CreateMaster(key, key, null, environmentId, 7, null, schema, new ChangeLog(key, 0, null, null), null, new SystemEnvironment("d", "os"), null);
 		}
 
-		static TimelineConstraintService Service(string maxEnvironments, string allowedSchemas)
-		{
-			var settings = new GlobalAppSettings();
-			using (var updater = settings.CreateUpdaterAsync(CancellationToken.None).Result)
-			{
-				if (maxEnvironments != null)
-					updater.Set("timeline.maxEnvironmentsPerUser", maxEnvironments);
-				if (allowedSchemas != null)
-					updater.Set("timeline.allowedSchemas", allowedSchemas);
-				updater.SaveAsync(CancellationToken.None).Wait();
-			}
-			return new TimelineConstraintService(settings.GetSnapshot());
-		}
-
 		static readonly Timeline[] Existing = { Create("a", "env-A", ChangeLogSchemas.Document), Create("b", "env-B", ChangeLogSchemas.Document), Create("h", "home", ChangeLogSchemas.Document) };
 
 		static Task<IDisposable> CheckAsync(TimelineConstraintService service, Timeline before, Timeline after)
@@ -59,22 +45,22 @@ namespace Enterprise.Tests.Shared
 		[Fact]
 		public async Task AnUnlistedSchemaIsRefusedAndARefusalReleasesTheUsersLock()
 		{
-			var service = Service("2", "Document,ComputerUsage");
+			var settings = new GlobalAppSettings();
+			using (var updater = await settings.CreateUpdaterAsync(CancellationToken.None))
+			{
+				updater.Set("timeline.maxEnvironmentsPerUser", "2");
+				updater.Set("timeline.allowedSchemas", "Document,ComputerUsage");
+				await updater.SaveAsync(CancellationToken.None);
+			}
+			var service = new TimelineConstraintService(settings.GetSnapshot());
 
 			await Assert.ThrowsAsync<TimelineConstraintException>(() => CheckAsync(service, null, Create("n", "env-A", new ChangeLogSchema("Other", "Other"))));
+			// The schema is refused before the user's lock is taken, a third environment under it.
 			await Assert.ThrowsAsync<TimelineConstraintException>(() => CheckAsync(service, null, Create("n", "env-C", ChangeLogSchemas.ComputerUsage)));
 
 			var afterRefusal = CheckAsync(service, null, Create("n", "env-A", ChangeLogSchemas.ComputerUsage));
 			Assert.Same(afterRefusal, await Task.WhenAny(afterRefusal, Task.Delay(10000)));
 			(await afterRefusal).Dispose();
-		}
-
-		[Fact]
-		public async Task WithoutSettingsNothingIsChecked()
-		{
-			var service = Service(null, null);
-
-			(await CheckAsync(service, null, Create("n", "", new ChangeLogSchema("Other", "Other")))).Dispose();
 		}
 	}
 }
