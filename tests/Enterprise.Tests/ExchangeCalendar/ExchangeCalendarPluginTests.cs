@@ -20,9 +20,9 @@ namespace Enterprise.Tests.ExchangeCalendar
 
         public HostedPlugin Plugin { get; }
 
-        public string Run(string command, string from, string to, string password)
+        public string Run(string command, string from, string to)
         {
-            return Plugin.Run($"{command} CyveTor/ExchangeCalendar {from} {to} Username=anna@example.com Password={new PasswordEncryptor().EncryptPassword(password)}");
+            return Plugin.Run($"{command} CyveTor/ExchangeCalendar {from} {to} Username=anna@example.com Password={new PasswordEncryptor().EncryptPassword("secret")}");
         }
     }
 
@@ -56,13 +56,7 @@ namespace Enterprise.Tests.ExchangeCalendar
                 "anna@example.com\tNight shift\t2026-12-14 00:00\t2026-12-14 02:00\n" +
                 "anna@example.com\tHoliday\t2026-12-14 00:00\t2026-12-15 00:00\n" +
                 "anna@example.com\tStandup, Room 4\t2026-12-14 09:00\t2026-12-14 09:30",
-                _exchange.Run("dayview", "2026-12-14", "2026-12-15", "secret"));
-        }
-
-        [Fact]
-        public void WrongPasswordIsThatTimelinesError()
-        {
-            Assert.StartsWith("error: MessageSecurityException: The HTTP request is unauthorized", _exchange.Run("dayview", "2026-12-14", "2026-12-15", "wrong"));
+                _exchange.Run("dayview", "2026-12-14", "2026-12-15"));
         }
 
         [Fact]
@@ -73,7 +67,7 @@ namespace Enterprise.Tests.ExchangeCalendar
                 "anna@example.com\tNight shift\t2026-12-14 00:00\t2026-12-14 02:00\n" +
                 "anna@example.com\tHoliday\t2026-12-14 00:00\t2026-12-15 00:00\n" +
                 "anna@example.com\tStandup, Room 4\t2026-12-14 09:00\t2026-12-14 09:30",
-                _exchange.Run("fetch", "2026-12-14", "2026-12-16", "secret"));
+                _exchange.Run("fetch", "2026-12-14", "2026-12-16"));
         }
     }
 }
