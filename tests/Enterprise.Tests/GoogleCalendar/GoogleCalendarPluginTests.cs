@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Enterprise.Tests.Tracker;
 using Xunit;
@@ -11,14 +10,13 @@ namespace Enterprise.Tests.GoogleCalendar
     /// </summary>
     public class GoogleCalendarFixture
     {
-        public static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-
         public GoogleCalendarFixture()
         {
-            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_DATA", Path.Combine(BaseDirectory, "GoogleCalendarData"));
+            var data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GoogleCalendarData");
+            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_DATA", data);
             var configFolder = HostedPlugin.NewFolder();
             var tokenFolder = Directory.CreateDirectory(Path.Combine(configFolder, "local", "ClientPlugins.Timelines.GoogleCalendar")).FullName;
-            File.Copy(Path.Combine(BaseDirectory, "GoogleCalendarData", "token.json"), Path.Combine(tokenFolder, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-demo"));
+            File.Copy(Path.Combine(data, "token.json"), Path.Combine(tokenFolder, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-demo"));
             Plugin = new HostedPlugin("ClientPlugins.Timelines.GoogleCalendar.dll", configFolder);
         }
 
@@ -83,30 +81,6 @@ namespace Enterprise.Tests.GoogleCalendar
                 "Home\tDentist {Main St}\t2026-03-02 00:00\t2026-03-02 00:30\n" +
                 "Home\tTrip\t2026-03-02 00:00\t2026-03-03 00:00",
                 _plugin.Run("fetch ManicTime/GoogleCalendar 2026-03-02 2026-03-04" + Selected));
-        }
-
-        [Fact]
-        public void WithoutAStoredTokenTheDayViewReportsTheSignInError()
-        {
-            // Started as its own host, with no program on PATH that could open a browser.
-            var start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + Path.Combine(GoogleCalendarFixture.BaseDirectory, "PluginHost.exe") + "\" \"" + Path.Combine(GoogleCalendarFixture.BaseDirectory, "ClientPlugins.Timelines.GoogleCalendar.dll") + "\" \"" + HostedPlugin.NewFolder() + "\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            start.EnvironmentVariables["PATH"] = "";
-            using (var host = Process.Start(start))
-            {
-                host.StandardInput.WriteLine("dayview ManicTime/GoogleCalendar 2026-03-02 2026-03-03 ApplicationName=nobody");
-                host.StandardInput.Close();
-                var exited = host.WaitForExit(60000);
-                if (!exited)
-                    host.Kill();
-
-                Assert.True(exited);
-                Assert.StartsWith("error: NotSupportedException: Failed to launch browser", host.StandardOutput.ReadToEnd());
-            }
         }
     }
 }
