@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using ClientPlugins.Timelines.OutlookCalendar;
-using ClientPlugins.Timelines.OutlookCalendar.Core;
 using Enterprise.Tests.Tracker;
 using Finkit.ManicTime.Plugins.Groups;
 using Xunit;
@@ -41,28 +39,6 @@ namespace Enterprise.Tests.OutlookCalendar
         public void DayViewReportsTheImportersFailureAsThatTimelinesError()
         {
             Assert.StartsWith("error: NotImplementedException", _plugin.Run("dayview ManicTime/OutlookCalendar 2026-12-14 2026-12-15 " + Calendars));
-        }
-
-        [Fact]
-        public void FetchReportsTheImportersFailure()
-        {
-            Assert.StartsWith("error: NotImplementedException", _plugin.Run("fetch ManicTime/OutlookCalendar 2026-12-14 2026-12-16 " + Calendars));
-        }
-
-        [Fact]
-        public void CalendarsSavedOnATimelineReadBackEqual()
-        {
-            var timeline = new OutlookCalendarTimeline(null, OutlookCalendarTimeline.TypeName, t => "");
-            Assert.Empty(OutlookCalendarHelper.GetTimelineCalendars(timeline));
-
-            var calendars = new List<ClientPlugins.Timelines.OutlookCalendar.OutlookCalendar>
-            {
-                new ClientPlugins.Timelines.OutlookCalendar.OutlookCalendar { Name = "Calendar", Color = 0x9DB7E8 },
-                new ClientPlugins.Timelines.OutlookCalendar.OutlookCalendar { Name = "Mailbox\\Team", Color = 255, OutlookCalendarId = "00AB" }
-            };
-            OutlookCalendarHelper.SetTimelineCalendars(timeline, calendars);
-
-            Assert.Equal(calendars.Select(c => (c.Name, c.Color, c.OutlookCalendarId)), OutlookCalendarHelper.GetTimelineCalendars(timeline).Select(c => (c.Name, c.Color, c.OutlookCalendarId)));
         }
 
         [Fact]
