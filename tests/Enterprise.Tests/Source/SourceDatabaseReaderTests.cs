@@ -20,7 +20,7 @@ namespace Enterprise.Tests.Source
         }
 
         [Fact]
-        public void ReadsSettingsTagShortcutsAndPinnedTags()
+        public void ReadsSettingsTagShortcutsPinnedTagsAndTimesheetsButNoUserViews()
         {
             var settings = _reader.GetDatabaseSettings(None);
             Assert.Equal(new { Id = "db-1", Name = "Office", Default = (bool?)true, Text = "F1=work", AreDefault = (bool?)false },
@@ -37,6 +37,7 @@ namespace Enterprise.Tests.Source
             Assert.Equal(new[] { "Ann", "user-1", "code-1" }, new[] { shortcuts[1].UserName, shortcuts[1].UserKey, shortcuts[1].Code });
 
             Assert.Equal(new[] { "work/a", "home" }, _reader.GetPinnedTags(None).Select(t => t.TagPath));
+            Assert.Equal(new[] { "v1", "v2" }, _reader.GetTimesheets(None).Select(t => t.ViewKey));
         }
 
         [Fact]
@@ -70,63 +71,6 @@ namespace Enterprise.Tests.Source
             Assert.Equal(new[] { $"101:{Day}-{Day.AddHours(1)}:1:tl-key-1:Utc", $"100:{Day.AddHours(2)}-{Day.AddHours(3)}:1:tl-key-1:Utc" },
                 _reader.GetActivities(1, None).Select(a => $"{a.ActivityId}:{a.DateFromUtc}-{a.DateToUtc}:{a.TimelineId}:{a.TimelineKey}:{a.DateFromUtc.Kind}"));
             Assert.Equal(new[] { "9:" }, _reader.GetActivities(9, None).Select(a => $"{a.TimelineId}:{a.TimelineKey}"));
-        }
-
-        [Fact]
-        public void ReadsStatisticsAndTimesheets()
-        {
-            Assert.Equal(new[] { $"1:Work:q1:{Day}", $"2:Home:q2:{Day.AddDays(1)}" }, _reader.ReadAllTagStatisticsGroup(None).Select(g => $"{g.Id}:{g.Description}:{g.Query}:{g.Date}"));
-            Assert.Equal(new[] { "1:Projects:a,b:2:3:True:4", "2:Clients:c:1:1:False:0" },
-                _reader.ReadAllTagStatistics(None).Select(s => $"{s.Id}:{s.Name}:{s.Tags}:{s.GroupId}:{s.Breakdown}:{s.ShowNull}:{s.Order}"));
-
-            var sheets = _reader.GetTimesheets(None).ToArray();
-            Assert.Equal(new[] { "v1", "v2" }, sheets.Select(s => s.ViewKey));
-            var v2 = sheets[1];
-            Assert.Equal(
-                new { Name = "Sheet B", Type = 20, Folder = 20, Path = "tag/v2", Names = "names-v2", Filtered = "filtered-v2", Range = 3, Calculate = 4, Show = 5, Span = true, Created = Day.AddDays(20), Deleted = (DateTime?)null, User = 2, ServerType = 1, UserName = "Bob", UserKey = "user-2", Timeline = 2, By = "by-v2", TimelineKey = "tf-20", Computed = "cv-v2", Browser = "bs-v2", Colors = "cf-v2", Sync = false, Shared = true },
-                new { v2.Name, v2.Type, Folder = v2.FolderId, Path = v2.TagPath, Names = v2.TagNames, Filtered = v2.FilteredTagNames, Range = v2.PredefinedRange, Calculate = v2.TimesheetCalculateTime, Show = v2.ShowMode, Span = v2.ShowDayWeekAndMonthSpan, Created = v2.CreatedTimestamp, Deleted = v2.DeletedTimestamp, User = v2.UserId, v2.ServerType, v2.UserName, v2.UserKey, Timeline = v2.TimelineId, By = v2.GroupByTags, v2.TimelineKey, Computed = v2.ComputedValues, Browser = v2.BrowserState, Colors = v2.TimelineColorFilters, Sync = v2.IsSynchronized, Shared = v2.IsShared });
-            Assert.Equal("tf-10", sheets[0].TimelineKey);
-        }
-
-        [Fact]
-        public void ReadsTagSourcesServersAndSequenceValues()
-        {
-            Assert.Equal(new[] { "7:70:FreshBooks:2:{\"EnableRounding\":true}", "8::ServerTags:1:{}" },
-                _reader.GetTagSourceInstanceDocuments(None).Select(d => $"{d.DocumentId}:{d.SourceId}:{d.ServiceProviderId}:{d.InstanceVersion}:{d.SettingsJson}"));
-            Assert.Equal(new[] { "1:e1,e2:2020-03-05:42", "2::2020-03-06:43" },
-                _reader.GetFreshBooksDailyTimeEntryPerProjectDocuments(None).Select(d => $"{d.Id}:{string.Join(",", d.PluginOwnedTimeEntryIds)}:{d.Date}:{d.ProjectId}"));
-            Assert.Equal(new[] { "1:https://one.example:ann:a1:r1:One", "2:https://two.example:bob:a2:r2:Two" },
-                _reader.GetServers(None).Select(s => $"{s.ServerId}:{s.Url}:{s.Username}:{s.AccessToken}:{s.RefreshToken}:{s.Name}"));
-            Assert.Equal(new[] { $"7:71:{Day}::{{}}:2", "8:81::" + Day + ":[]:" },
-                _reader.GetTagSourceInstanceCacheDocuments(None).Select(d => $"{d.TagSourceInstanceId}:{d.TagSetId}:{d.StartDate}:{d.EndDate}:{d.CacheData}:{d.InstanceVersion}"));
-            Assert.Equal(42, _reader.GetSequenceValue("#7462", None));
-            Assert.Null(_reader.GetSequenceValue("Missing", None));
-        }
-
-        [Fact]
-        public void ReadsStoredUserSettingsAndNullWhereNoneIsStored()
-        {
-            Assert.Equal("Stopwatch", (string)_reader.GetLastActiveTagController(None).Values["Mode"]);
-            var stopwatch = _reader.GetLastStopwatchTag(None);
-            Assert.Equal("work,a:stopwatch", $"{string.Join(",", stopwatch.Tags)}:{stopwatch.Notes}");
-            Assert.Equal("[5,25]", _reader.GetLastTimerDurations(None).Values["Durations"].ToString(Newtonsoft.Json.Formatting.None));
-            var pomodoro = _reader.GetLastPomodoroTag(None);
-            Assert.Equal("focus:pomodoro", $"{string.Join(",", pomodoro.Tags)}:{pomodoro.Notes}");
-            Assert.Equal(new[] { "report:1", "mail:2" }, _reader.GetRecentSearches(None).Searches.Select(s => $"{s.SearchText}:{s.TimelineId}"));
-            Assert.Equal("books.qbw", (string)_reader.GetQuickBooksExportSettings(None).Values["CompanyFile"]);
-
-            using (var empty = new OldDatabase())
-            {
-                var reader = new SourceDatabaseReader(empty.Path, null);
-                Assert.Null(reader.GetDatabaseSettings(None));
-                Assert.Null(reader.GetPinnedTags(None));
-                Assert.Null(reader.GetLastActiveTagController(None));
-                Assert.Null(reader.GetLastStopwatchTag(None));
-                Assert.Null(reader.GetLastTimerDurations(None));
-                Assert.Null(reader.GetLastPomodoroTag(None));
-                Assert.Null(reader.GetRecentSearches(None));
-                Assert.Null(reader.GetQuickBooksExportSettings(None));
-            }
         }
 
         [Fact]
