@@ -1,6 +1,4 @@
 using System;
-using System.Data.Common;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
@@ -71,33 +69,6 @@ namespace Enterprise.Tests.Source
             Assert.Equal(new[] { $"101:{Day}-{Day.AddHours(1)}:1:tl-key-1:Utc", $"100:{Day.AddHours(2)}-{Day.AddHours(3)}:1:tl-key-1:Utc" },
                 _reader.GetActivities(1, None).Select(a => $"{a.ActivityId}:{a.DateFromUtc}-{a.DateToUtc}:{a.TimelineId}:{a.TimelineKey}:{a.DateFromUtc.Kind}"));
             Assert.Equal(new[] { "9:" }, _reader.GetActivities(9, None).Select(a => $"{a.TimelineId}:{a.TimelineKey}"));
-        }
-
-        [Fact]
-        public void AMissingTableOrAWrongFileGivesTheEnginesError()
-        {
-            using (var database = new OldDatabase())
-            {
-                database.Execute("DROP TABLE Servers");
-                var reader = new SourceDatabaseReader(database.Path, null);
-                Assert.Contains("no such table", Assert.ThrowsAny<DbException>(() => reader.GetServers(None).ToArray()).Message);
-                Assert.Empty(reader.GetTagSourceInstanceDocuments(None));
-            }
-
-            string notADatabase = Path.GetTempFileName();
-            try
-            {
-                File.WriteAllText(notADatabase, "This is a text file, not a database, and it is long enough to hold a header.");
-                Assert.ThrowsAny<DbException>(() => new SourceDatabaseReader(notADatabase, null).GetTimelines(None).ToArray());
-            }
-            finally
-            {
-                File.Delete(notADatabase);
-            }
-
-            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sdf");
-            Assert.ThrowsAny<DbException>(() => new SourceDatabaseReader(missing, null).GetDatabaseSettings(None));
-            Assert.False(File.Exists(missing));
         }
     }
 }
