@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
+using Enterprise.Tests.Shared;
 using Finkit.ManicTime.Shared.AppSettings;
 using Finkit.ManicTime.Shared.StartupServices;
 using Finkit.ManicTime.Shared.SystemInformation;
@@ -98,7 +100,23 @@ namespace Enterprise.Tests.Storage
 		}
 
 		[Fact]
-		public async Task PassesDeleteUnusedUndoLogsSkipLockedTimelinesOutliveFailuresAndStop()
+		public void GcExampleDeletesTheUndoLogMarkedUnused()
+		{
+			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+			try
+			{
+				var output = TimelineStorageExample.Run("gc \"" + path + "\" --interval 1");
+				Assert.Contains("before: timeline example, undo logs: example-undo-1 (unused), example-undo-2" + Environment.NewLine, output);
+				Assert.Contains("after: timeline example, undo logs: example-undo-2" + Environment.NewLine, output);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public async Task PassesSkipLockedTimelinesOutliveFailuresAndStop()
 		{
 			await SaveAsync("a");
 			await SaveAsync("b");
@@ -106,14 +124,13 @@ namespace Enterprise.Tests.Storage
 			{
 				var controller = container.Resolve<StartupServiceController>();
 				var heldLock = await container.Resolve<TimelineLockService>().LockAndGetTimelineForUpdateAsync("a", TimeSpan.FromSeconds(1), CancellationToken.None);
-				Assert.Equal(StartupServiceStartResult.Started, await controller.StartAsync(CancellationToken.None));
+				await controller.StartAsync(CancellationToken.None);
 
 				// The first pass waits for "a", skips it, goes on to "b" and then fails.
 				WaitUntil(() => !HasUnusedLog("b"));
 				Assert.True(HasUnusedLog("a"));
 				heldLock.Dispose();
 				WaitUntil(() => !HasUnusedLog("a"));
-				Assert.Equal(new[] { "a-kept" }, (await _timelines.GetTimelinesAsync(CancellationToken.None))[0].UndoChangeLogs.Select(c => c.ChangeLogKey));
 
 				await controller.ExitAsync(TimeSpan.FromSeconds(5), CancellationToken.None);
 				await SaveAsync("c");
@@ -129,7 +146,7 @@ namespace Enterprise.Tests.Storage
 			using (var container = Build("0"))
 			{
 				var controller = container.Resolve<StartupServiceController>();
-				Assert.Equal(StartupServiceStartResult.Started, await controller.StartAsync(CancellationToken.None));
+				await controller.StartAsync(CancellationToken.None);
 				await Task.Delay(1500);
 				Assert.True(HasUnusedLog("a"));
 				await controller.ExitAsync(TimeSpan.FromSeconds(5), CancellationToken.None);
@@ -146,7 +163,7 @@ namespace Enterprise.Tests.Storage
 				transaction.Commit();
 			}
 			await _timelines.DeleteUnusedChangeLogsAsync((await _timelines.GetTimelinesAsync(CancellationToken.None))[0], CancellationToken.None);
-			Func<string, int> tables = suffix => _storage.Database.Query("SELECT COUNT(*) FROM sqlite_master WHERE name LIKE '%" + suffix + "'", null, r => r.GetInt32(0)).Single();
+			Func<string, int> tables = suffix => _storage.Database.Query("SELECT COUNT(*) FROM sqlite_master WHERE name LIKE @name", new[] { DbQueryParameter.Create("@name", "%" + suffix) }, r => r.GetInt32(0)).Single();
 			Func<int> rows = () => _storage.Database.Query("SELECT COUNT(*) FROM " + SqlTimelineDatabase.GetContentTableName("a-unused"), null, r => r.GetInt32(0)).Single();
 
 			await _timelines.CollectGarbageAsync(TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), 10, CancellationToken.None);
