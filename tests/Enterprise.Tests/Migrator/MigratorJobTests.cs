@@ -53,6 +53,7 @@ namespace Enterprise.Tests.Migrator
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 7L, TagSetId = 1L, CacheData = "{\"Tags\":[{\"Tags\":[\"server\"],\"Notes\":\"n\"}]}" });
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 8L, TagSetId = 2L, CacheData = "{\"Tags\":[{\"Tags\":[\"books\"]},{\"Tags\":[\"invoice\"]}]}" });
             db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 8L, TagSetId = 3L, CacheData = "{\"Tags\":[{\"Tags\":[\"payment\"]}]}" });
+            db.Insert("FreshBooksDailyTimeEntryPerProjectDocuments", new { Id = 1L, Document = "{\"PluginOwnedTimeEntryIds\":[\"e1\"],\"Date\":\"2020-03-05\",\"ProjectId\":\"42\"}" });
             db.Insert("TagShortcuts", new { TagShortcutId = 1, TagShortcutKey = "ts-1", UserId = 1, TagPath = "work", KeyboardShortcutKeyCode = 87, CreatedTimestamp = Day });
             db.Insert("TagShortcuts", new { TagShortcutId = 2, TagShortcutKey = "ts-2", UserId = 1, TagPath = "home", KeyboardShortcutKeyCode = 72, CreatedTimestamp = Day });
             db.Insert("PinnedTags", new { TagPaths = "{\"PinnedTags\":[{\"TagPath\":\"work\"},{\"TagPath\":\"home\"}]}" });
@@ -119,6 +120,7 @@ namespace Enterprise.Tests.Migrator
             var newIds = instances.Select(d => (int)d["TagSourceInstanceId"]).ToArray();
             Assert.Equal(newIds.Length, newIds.Distinct().Count(id => id > 0));
             Assert.True((bool)instances[1]["Settings"]["EnableRounding"]);
+            Assert.Equal("2020-03-05_42", (string)instances[1]["Settings"]["Documents"].Single()["Index"]);
             var lists = _full.Documents("TagCombinationListDto");
             Assert.Equal(newIds, lists.Select(d => (int)d["TagCombinationListId"]));
             Assert.Equal(new[] { "books", "invoice", "payment" }, lists[1]["TagCombinations"].Select(c => (string)c["Tags"][0]));

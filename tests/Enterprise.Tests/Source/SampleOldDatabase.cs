@@ -3,7 +3,7 @@ using System;
 namespace Enterprise.Tests.Source
 {
     /// <summary>
-    /// The old database with two or more rows in each table that the migration reads, and rows that the queries leave out.
+    /// The old database with two or more rows in each table that the reader tests read, and rows that the queries leave out.
     /// </summary>
     public sealed class SampleOldDatabase : IDisposable
     {
@@ -30,10 +30,6 @@ namespace Enterprise.Tests.Source
             db.Insert("Activities", new { ActivityId = 100L, DateFrom = Day.AddHours(2), DateTo = Day.AddHours(3), TimelineID = 1 });
             db.Insert("Activities", new { ActivityId = 101L, DateFrom = Day, DateTo = Day.AddHours(1), TimelineID = 1 });
             db.Insert("Activities", new { ActivityId = 102L, DateFrom = Day, DateTo = Day.AddHours(1), TimelineID = 9 });
-            db.Insert("StatisticsGroups", new { StatisticsGroupId = 1, Description = "Work", Query = "q1", Date = Day });
-            db.Insert("StatisticsGroups", new { StatisticsGroupId = 2, Description = "Home", Query = "q2", Date = Day.AddDays(1) });
-            db.Insert("Statistics", new { StatisticsId = 1, Name = "Projects", Tags = "a,b", StatisticsGroupId = 2, Breakdown = 3, ShowNull = true, Order = 4 });
-            db.Insert("Statistics", new { StatisticsId = 2, Name = "Clients", Tags = "c", StatisticsGroupId = 1, Breakdown = 1, ShowNull = false, Order = 0 });
             TimeSheet("v2", 20, "Sheet B", 2, userSetting: false);
             TimeSheet("v1", 10, "Sheet A", 1, userSetting: false);
             TimeSheet("v3", 11, "Own view", 1, userSetting: true);
@@ -41,22 +37,6 @@ namespace Enterprise.Tests.Source
             TagShortcut(2, "ts-2", 2, 70, null);
             TagShortcut(3, "ts-3", 1, 80, Day);
             db.Insert("PinnedTags", new { TagPaths = "{\"PinnedTags\":[{\"TagPath\":\"work/a\"},{\"TagPath\":\"home\"}]}" });
-            db.Insert("UserSettings", new { Key = "ActiveTagController.16.8.0.0", UserSettingsJson = "{\"Mode\":\"Stopwatch\",\"Since\":3}" });
-            db.Insert("UserSettings", new { Key = "Stopwatch.16.8.0.0", UserSettingsJson = "{\"Tags\":[\"work\",\"a\"],\"Notes\":\"stopwatch\"}" });
-            db.Insert("UserSettings", new { Key = "Timer.16.8.0.0", UserSettingsJson = "{\"Durations\":[5,25]}" });
-            db.Insert("Settings", new { Name = "LastPomodoroTag", Value = "{\"Tags\":[\"focus\"],\"Notes\":\"pomodoro\"}" });
-            db.Insert("Settings", new { Name = "RecentSearches", Value = "{\"Searches\":[{\"SearchText\":\"report\",\"TimelineId\":1},{\"SearchText\":\"mail\",\"TimelineId\":2}]}" });
-            db.Insert("Settings", new { Name = "QuickBooksExportSettings", Value = "{\"CompanyFile\":\"books.qbw\"}" });
-            db.Insert("TagSourceInstanceDocuments", new { Id = 7L, SourceId = 70L, FactoryPluginName = "FreshBooks", InstanceVersion = 2, InstanceData = "{\"EnableRounding\":true}" });
-            db.Insert("TagSourceInstanceDocuments", new { Id = 8L, FactoryPluginName = "ServerTags", InstanceVersion = 1, InstanceData = "{}" });
-            db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 7L, TagSetId = 71L, StartDate = Day.Ticks, CacheData = "{}", InstanceVersion = 2 });
-            db.Insert("TagSourceInstanceCacheDocuments", new { TagSourceInstanceId = 8L, TagSetId = 81L, EndDate = Day.Ticks, CacheData = "[]" });
-            db.Insert("Servers", new { Id = 1L, Url = "https://one.example", Username = "ann", AccessToken = "a1", RefreshToken = "r1", Name = "One" });
-            db.Insert("Servers", new { Id = 2L, Url = "https://two.example", Username = "bob", AccessToken = "a2", RefreshToken = "r2", Name = "Two" });
-            db.Insert("FreshBooksDailyTimeEntryPerProjectDocuments", new { Id = 1L, Document = "{\"PluginOwnedTimeEntryIds\":[\"e1\",\"e2\"],\"Date\":\"2020-03-05\",\"ProjectId\":\"42\"}" });
-            db.Insert("FreshBooksDailyTimeEntryPerProjectDocuments", new { Id = 2L, Document = "{\"PluginOwnedTimeEntryIds\":[],\"Date\":\"2020-03-06\",\"ProjectId\":\"43\"}" });
-            db.Insert("SeqID", new { SeqName = "#7462", SeqID = 42 });
-            db.Insert("SeqID", new { SeqName = "Other", SeqID = 7 });
         }
 
         public OldDatabase Database { get; } = new OldDatabase();
