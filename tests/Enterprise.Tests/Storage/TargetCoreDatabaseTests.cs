@@ -23,9 +23,9 @@ namespace Enterprise.Tests.Storage
 			_storage.Dispose();
 		}
 
-		int[] ReadInts(string sql)
+		int[] ReadInts(string sql, params DbQueryParameter[] parameters)
 		{
-			return _storage.Database.Query(sql, null, r => r.GetInt32(0)).ToArray();
+			return _storage.Database.Query(sql, parameters, r => r.GetInt32(0)).ToArray();
 		}
 
 		[Fact]
@@ -53,8 +53,8 @@ namespace Enterprise.Tests.Storage
 			Assert.Equal(new ChangeLog("t-public", 1, new CommitedRange(first, first), null), stored);
 			Assert.Equal(new[] { 1, 5, 0, (int)ChangeState.SyncPending }, _storage.Database.Query("SELECT * FROM " + SqlTimelineDatabase.GetChangeTableName("t-public"), null, r => Enumerable.Range(0, 4).Select(r.GetInt32).ToArray()).Single());
 			Assert.Equal(new[] { 5 }, ReadInts("SELECT Id FROM " + SqlTimelineDatabase.GetContentTableName("t-public")));
-			Assert.Equal(new[] { 12 }, ReadInts("SELECT LastSequence FROM Sequence WHERE Name = 'raised'"));
-			Assert.Empty(ReadInts("SELECT LastSequence FROM Sequence WHERE Name = 'never'"));
+			Assert.Equal(new[] { 12 }, ReadInts("SELECT LastSequence FROM Sequence WHERE Name = @name", DbQueryParameter.Create("@name", "raised")));
+			Assert.Empty(ReadInts("SELECT LastSequence FROM Sequence WHERE Name = @name", DbQueryParameter.Create("@name", "never")));
 		}
 	}
 }
