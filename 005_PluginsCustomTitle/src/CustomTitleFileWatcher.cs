@@ -171,7 +171,10 @@ namespace Plugins.CustomTitle
                 return;
             }
 
-            if (string.Compare(e.OldFullPath, m_path, StringComparison.CurrentCultureIgnoreCase) == 0)
+            // The file was renamed away, or another file (an editor's temporary copy) was renamed
+            // onto it.
+            if (string.Compare(e.OldFullPath, m_path, StringComparison.CurrentCultureIgnoreCase) == 0 ||
+                string.Compare(e.FullPath, m_path, StringComparison.CurrentCultureIgnoreCase) == 0)
             {
                 OnChanged();
             }

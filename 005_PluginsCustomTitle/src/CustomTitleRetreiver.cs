@@ -241,8 +241,8 @@ namespace Plugins.CustomTitle
                 return lines.Where(s => !s.StartsWith(def_plus) && s.IndexOfAny(new[] { ',' }) > 0).
                     Select(s =>
                     {
-                        // Commas split fields, so a pattern cannot contain one; index 4 is never
-                        // read, and the document format is the sixth field.
+                        // Commas split fields, so a pattern cannot contain one; the document
+                        // format is the fifth field.
                         var values = s.Split(',');
                         return new TitleRule
                         {
@@ -250,7 +250,7 @@ namespace Plugins.CustomTitle
                             TitlePattern = values[1].Uncomment(),
                             TitleFormat = GetNonEmptyValue(values, 2),
                             DocumentPattern = GetNonEmptyValue(values, 3),
-                            DocumentFormat = GetNonEmptyValue(values, 5),
+                            DocumentFormat = GetNonEmptyValue(values, 4),
                         };
                     }).
                     ToArray();

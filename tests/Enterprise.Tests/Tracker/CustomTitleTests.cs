@@ -81,7 +81,7 @@ namespace Enterprise.Tests.Tracker
                 "notepad.exe",
                 ",notepad.exe,^(.*)$",
                 "notepad.exe,^(.*) - Notepad$",
-                "code.exe,^(.*) - (.*) - Visual Studio Code$,$2/$1,^(.*) - (.*) - Visual,,$2\\$1");
+                "code.exe,^(.*) - (.*) - Visual Studio Code$,$2/$1,^(.*) - (.*) - Visual,$2\\$1");
             Write(LocalFile,
                 "word.exe,^(.*) - Other$,$1",
                 "word.exe,^(.*) - Word$, ,^(.*)\\.docx - Word$");
@@ -103,14 +103,24 @@ namespace Enterprise.Tests.Tracker
                 Assert.Equal(Retreiver + "none", plugin.Run("document calc.exe \"1 + 2\""));
 
                 File.WriteAllText(CommonFile, "calc.exe,^(.*) \\+");
-                var output = "";
-                for (var attempt = 0; attempt < 300 && !output.EndsWith("=1"); attempt++)
-                {
-                    Thread.Sleep(100);
-                    output = plugin.Run("document calc.exe \"1 + 2\"");
-                }
-                Assert.Equal(Document("1", "1"), output);
+                Assert.Equal(Document("1", "1"), DocumentOnceChanged(plugin, "=1"));
+
+                var saved = CommonFile + ".tmp";
+                File.WriteAllText(saved, "calc.exe,^1 (.*) 2");
+                File.Replace(saved, CommonFile, null);
+                Assert.Equal(Document("+", "+"), DocumentOnceChanged(plugin, "=+"));
             }
+        }
+
+        private static string DocumentOnceChanged(HostedPlugin plugin, string ending)
+        {
+            var output = "";
+            for (var attempt = 0; attempt < 300 && !output.EndsWith(ending); attempt++)
+            {
+                Thread.Sleep(100);
+                output = plugin.Run("document calc.exe \"1 + 2\"");
+            }
+            return output;
         }
     }
 }
