@@ -26,16 +26,16 @@ namespace Enterprise.Tests.Tracker
                 Assert.Equal("service CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking.IDocumentRetreiver: Plugins.WMP.WindowsMediaPlayerRetreiver\n" +
                     "service CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking.IDocumentRetreiver: Plugins.WMP.WindowsMediaPlayerLegacyRetreiver", plugin.Run("register"));
                 Assert.Equal("Plugins.WMP.WindowsMediaPlayerRetreiver: ApplicationName= LongName=song.mp3 Type=File Path=song.mp3\nPlugins.WMP.WindowsMediaPlayerLegacyRetreiver: none",
-                    plugin.Run("document wmplayer.exe t 2 11"));
+                    plugin.Run("document wmplayer.exe t 20 11"));
                 Assert.Equal("Plugins.WMP.WindowsMediaPlayerRetreiver: none\nPlugins.WMP.WindowsMediaPlayerLegacyRetreiver: ApplicationName= LongName=old song.wma Type=File Path=old song.wma",
-                    plugin.Run("document WMPlayer.exe t 9.5 12"));
-                Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 13"));
-                Assert.Equal(none, plugin.Run("document wmplayer.exe t 10 11"));
+                    plugin.Run("document WMPlayer.exe t 10 12"));
+                Assert.Equal(none, plugin.Run("document wmplayer.exe t 20 13"));
+                Assert.Equal(none, plugin.Run("document wmplayer.exe t 9.5 11"));
                 Assert.Equal(none, plugin.Run("document wmplayer.exe t"));
-                Assert.Equal(none, plugin.Run("document vlc.exe t 2 11"));
-                Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 14"));
-                Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 15"));
-                Assert.Equal(none, plugin.Run("document wmplayer.exe t 2 16"));
+                Assert.Equal(none, plugin.Run("document vlc.exe t 20 11"));
+                Assert.Equal(none, plugin.Run("document wmplayer.exe t 20 14"));
+                Assert.Equal(none, plugin.Run("document wmplayer.exe t 20 15"));
+                Assert.Equal(none, plugin.Run("document wmplayer.exe t 20 16"));
             }
         }
     }

@@ -30,8 +30,8 @@ namespace Plugins.WMP
         }
 
         /// <summary>
-        /// Same rule as the newer retriever: wmplayer.exe with a non-null RunningDuration under 10
-        /// seconds. Any other process returns false.
+        /// Same rule as the newer retriever: wmplayer.exe unless its known RunningDuration is under
+        /// 10 seconds. Any other process returns false.
         /// </summary>
         private static bool IsWindowsMediaPlayer(ApplicationInfo application)
         {
@@ -39,7 +39,7 @@ namespace Plugins.WMP
             {
                 TimeSpan? applicationRunningDuration = application.RunningDuration;
 
-                return applicationRunningDuration < TimeSpan.FromSeconds(10) && applicationRunningDuration.HasValue;
+                return !(applicationRunningDuration < TimeSpan.FromSeconds(10));
             }
 
             return false;

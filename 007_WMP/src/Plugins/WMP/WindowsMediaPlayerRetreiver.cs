@@ -28,8 +28,8 @@ namespace Plugins.WMP
         }
 
         /// <summary>
-        /// True only for wmplayer.exe with a known RunningDuration under 10 seconds. A null
-        /// duration fails the lifted comparison, so it also returns false.
+        /// True for wmplayer.exe unless its known RunningDuration is under 10 seconds; an unknown
+        /// duration counts as running long enough.
         /// </summary>
         private static bool IsWindowsMediaPlayer(ApplicationInfo application)
         {
@@ -37,7 +37,7 @@ namespace Plugins.WMP
             {
                 TimeSpan? applicationRunningDuration = application.RunningDuration;
 
-                return applicationRunningDuration < TimeSpan.FromSeconds(10) && applicationRunningDuration.HasValue;
+                return !(applicationRunningDuration < TimeSpan.FromSeconds(10));
             }
 
             return false;
