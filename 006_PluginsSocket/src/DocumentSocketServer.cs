@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Timers;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using WebSocketSharp;
@@ -14,11 +14,11 @@ namespace Plugins.Socket
 {
     public class DocumentSocketServer
     {
-        private static Dictionary<string, BrowserMessageContainer> _documentCache;
+        private static ConcurrentDictionary<string, BrowserMessageContainer> _documentCache;
         private int _port;
         private WebSocketServer _websocketServer;
 
-        public static Dictionary<string, BrowserMessageContainer> DocumentCache
+        public static ConcurrentDictionary<string, BrowserMessageContainer> DocumentCache
         {
             get { return _documentCache; }
             private set { _documentCache = value; }
@@ -27,7 +27,7 @@ namespace Plugins.Socket
         public DocumentSocketServer()
         {
             _port = 5555;
-            DocumentCache = new Dictionary<string, BrowserMessageContainer>();
+            DocumentCache = new ConcurrentDictionary<string, BrowserMessageContainer>();
 
             StartWebSocket();
 
