@@ -29,7 +29,16 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             // so the two lines must stay together.
             calendarViewType.MaxEntriesReturned = 250;
             calendarViewType.MaxEntriesReturnedSpecified = true;
-            return exchangeServicePortTypeClient.GetItems(calendarViewType);
+            try
+            {
+                return exchangeServicePortTypeClient.GetItems(calendarViewType);
+            }
+            finally
+            {
+                // The items come back as an array, so the channel is released at once, also after
+                // a failed request.
+                exchangeServicePortTypeClient.Abort();
+            }
         }
 
         public ExchangeCalendarService() : base()

@@ -43,6 +43,10 @@ namespace Finkit.ManicTime.Client.Exchange365WebService
             return (view.MaxEntriesReturnedSpecified ? items.Take(view.MaxEntriesReturned) : items).ToArray();
         }
 
+        public void Abort()
+        {
+        }
+
         private class Mailbox
         {
             public string Password { get; set; }
