@@ -152,7 +152,17 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                     ? Translator.Translate("AddGoogleTimelineDialog")
                     : State.EditedTimeline.Title;
 
-                await LoadAccountCalendars();
+                // async void, so a failure is shown here; it could not reach a caller.
+                try
+                {
+                    await LoadAccountCalendars();
+                }
+                catch (Exception e)
+                {
+                    Error = e;
+                    OnPropertyChanged(nameof(ConnectionSuccessful));
+                    ConnectionStatusVisible = true;
+                }
             }
 
             AuthorizeCommand.IsEnabled = isNewTimeline;
