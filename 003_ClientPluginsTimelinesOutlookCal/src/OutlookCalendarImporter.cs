@@ -192,6 +192,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                         Marshal.ReleaseComObject(appointment);
                         appointment = InvokeMember(restrictedAppointments, "GetNext", System.Reflection.BindingFlags.InvokeMethod, null);
                     }
+                    Marshal.ReleaseComObject(restrictedAppointments);
                     Marshal.ReleaseComObject(outlookAppointments);
                     Marshal.ReleaseComObject(calendarFolder);
                 }

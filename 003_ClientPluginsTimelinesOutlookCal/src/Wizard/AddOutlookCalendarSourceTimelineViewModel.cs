@@ -243,9 +243,9 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 				// Cleared so an error from an earlier run does not stay on the timeline once it is
 				// saved again.
 				outlookCalendarTimeline.LastUpdateError = "";
-				// Imports entries into new groups and activities created for this timeline; both
-				// range bounds are the current time.
-				OutlookCalendarHelper.SetCalendars(calendars, UseCategories, () => timelineEntityFactory.Create<Group>(outlookCalendarTimeline), () => timelineEntityFactory.Create<Activity>(outlookCalendarTimeline), Clock.Now().DateTime, Clock.Now().AddDays(0).DateTime);
+				// Imports entries into new groups and activities created for this timeline, over the
+				// day from the current time.
+				OutlookCalendarHelper.SetCalendars(calendars, UseCategories, () => timelineEntityFactory.Create<Group>(outlookCalendarTimeline), () => timelineEntityFactory.Create<Activity>(outlookCalendarTimeline), Clock.Now().DateTime, Clock.Now().AddDays(1).DateTime);
 				if (State.EditedTimeline == null)
 					State.AddedTimelines.Add(outlookCalendarTimeline);
 				else
