@@ -27,6 +27,11 @@ namespace Enterprise.Tests.Source
             Folder(30, "g-30", "Group 30", 2, 10, null, owner: 1, listed: TimeSpan.FromMinutes(90));
             Folder(31, "g-31", "Group 31", 2, 20, null, owner: 2);
             Folder(32, "g-32", "Deleted group", 2, 10, Day);
+            db.Insert("Groups", new { GroupId = 40, Name = "List 40", ShortName = "L40", GroupClassification = "ActivityGroup", BaseClassification = 1 });
+            db.Insert("Groups", new { GroupId = 41, Name = "Empty list", ShortName = "L41", GroupClassification = "activity", BaseClassification = 1 });
+            db.Insert("Groups", new { GroupId = 42, Name = "Tag", ShortName = "T", GroupClassification = "Activity", BaseClassification = 0 });
+            db.Insert("ActivityItems", new { ActivityGroupIdFk = 40, GroupId = 7, LevelFromTop = 2 });
+            db.Insert("ActivityItems", new { ActivityGroupIdFk = 40, GroupId = 6, LevelFromTop = 0 });
             db.Insert("Activities", new { ActivityId = 100L, DateFrom = Day.AddHours(2), DateTo = Day.AddHours(3), TimelineID = 1 });
             db.Insert("Activities", new { ActivityId = 101L, DateFrom = Day, DateTo = Day.AddHours(1), TimelineID = 1 });
             db.Insert("Activities", new { ActivityId = 102L, DateFrom = Day, DateTo = Day.AddHours(1), TimelineID = 9 });

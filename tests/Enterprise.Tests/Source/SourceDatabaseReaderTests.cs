@@ -59,6 +59,9 @@ namespace Enterprise.Tests.Source
             Assert.Equal(
                 new { Id = 30, Name = "Group 30", From = Day, To = Day.AddDays(1), Parent = 1030, Color = "Z", Type = 0, Label = "B", Data = "xxxxx", ServerType = 1, Listed = (TimeSpan?)TimeSpan.FromMinutes(90), ListedCreated = Day.AddSeconds(30), Recalc = Day.AddSeconds(60), Sync = true, Shared = false, Created = (DateTime?)Day.AddDays(-30), Deleted = (DateTime?)null, ServerGroup = 730, Url = "http://xyz.com", ServerTimeline = 630, ServerTimelineKey = "st-30", ServerUser = 830, ServerUserKey = "su-30", TimelineKey = "tl-key-1", User = "Ann" },
                 new { Id = g30.GroupId, g30.Name, From = g30.DateFromUtc, To = g30.DateToUtc, Parent = g30.ParentGroupId, Color = g30.PluginLabelBackColor, g30.Type, Label = g30.PluginLabel, Data = g30.PluginData, g30.ServerType, Listed = g30.GroupListedTime, ListedCreated = g30.GroupListedTimeCreated, Recalc = g30.GroupListedTimeNextRecalc, Sync = g30.IsSynchronized, Shared = g30.IsShared, Created = g30.CreatedTimestampUTC, Deleted = g30.DeletedTimestampUTC, ServerGroup = g30.ServerGroupId, Url = g30.ServerUrl, ServerTimeline = g30.ServerTimelineId, ServerTimelineKey = g30.ServerTimelineKey, ServerUser = g30.ServerUserId, ServerUserKey = g30.ServerUserKey, TimelineKey = g30.TimelineFolderKey, User = g30.UserName });
+
+            Assert.Equal(new[] { "40:List 40:L40:ActivityGroup:6,7", "41:Empty list:L41:Activity:" },
+                _reader.GetGroupLists(None).Select(g => $"{g.GroupListId}:{g.Name}:{g.ShortName}:{g.Classification}:{string.Join(",", g.GroupIds)}"));
         }
 
         [Fact]

@@ -275,7 +275,15 @@ FROM TagSourceInstanceCacheDocuments";
 
                 var result = new SqlCeConnection(_connectionString);
 
-                result.Open();
+                try
+                {
+                    result.Open();
+                }
+                catch
+                {
+                    result.Dispose();
+                    throw;
+                }
 
                 return result;
             }

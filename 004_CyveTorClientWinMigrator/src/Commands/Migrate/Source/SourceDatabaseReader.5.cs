@@ -100,9 +100,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						GroupClassificationType groupClassification;
 						Enum.TryParse<GroupClassificationType>(row[3].ToString(), true, out groupClassification);
 						// A group whose id has no rows in ActivityItems has no key in the
-						// dictionary, so this lookup throws KeyNotFoundException and ends the
-						// enumeration.
-						yield return new SourceGroupList(Convert.ToInt32(row[0]), row[1].ToString(), row[2].ToString(), groupClassification, dictionary[Convert.ToInt32(row[0])]);
+						// dictionary and gets no member ids.
+						int[] groupIds;
+						dictionary.TryGetValue(Convert.ToInt32(row[0]), out groupIds);
+						yield return new SourceGroupList(Convert.ToInt32(row[0]), row[1].ToString(), row[2].ToString(), groupClassification, groupIds ?? new int[0]);
 					}
 				}
 			}

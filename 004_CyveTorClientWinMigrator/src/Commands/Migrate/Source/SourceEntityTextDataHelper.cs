@@ -25,7 +25,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 			foreach (var subElement in element.Elements())
 			{
-				if (subElement.IsEmpty || subElement.Name.LocalName == "xsi:nil") continue;
+				if (subElement.IsEmpty || (bool?)subElement.Attribute(XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance") + "nil") == true) continue;
 
 				object value;
 				if(subElement.Name.LocalName == "activityId")
