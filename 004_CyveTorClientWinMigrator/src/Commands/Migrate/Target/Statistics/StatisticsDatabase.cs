@@ -18,7 +18,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics
                 .HasName("StatisticsGroups")
                 .HasKey(b => b.StatisticsGroupId, false)
                 .KeyToString(b => b.StatisticsGroupId.ToString(),
-                    b => new string(RandomSequenceCloner.Clone(b.ToCharArray())))
+                    b => int.Parse(b).ToString())
                 .HasMetadata(b => b.UpdatedUtcTime, false)
                 .HasMetadata(b => b.Timestamp)
                 .BindMetadata((a, b) => a.SetMetadata(int.Parse(b.Key), b.Timestamp, b.UpdatedUtcTime)));
