@@ -14,7 +14,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
         public static async Task CopyAsync(string sourceFileName, string destinationFileName, bool overwrite, Action<long> progress, CancellationToken cancellationToken) 
         {
             cancellationToken.ThrowIfCancellationRequested();
-            using (var source = File.Open(sourceFileName, FileMode.Open))
+            using (var source = File.Open(sourceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 // Without overwrite, CreateNew throws if the destination already exists instead of
