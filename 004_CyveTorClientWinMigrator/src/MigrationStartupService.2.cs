@@ -29,7 +29,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (DisposableFactory.Create(StringTable.Get(7434), null))
         {
-            Tuple<int?, SettingsServerDto[]> settingsChangeLog = TargetMigrationReader.Read(sourceDatabaseReader, migrationState, migrationInfo, ct);
+            Tuple<int?, SettingsServerDto[]> settingsChangeLog = TargetMigrationReader.Read(sourceDatabaseReader, stringProtector, migrationInfo, ct);
             int? dataTimestamp = settingsChangeLog.Item1;
             SettingsServerDto[] targetSettingsDtos = settingsChangeLog.Item2;
             // With no settings rows, this returns before validation and targetSettings is left

@@ -36,7 +36,7 @@ internal partial class MigrationStartupService : IStartupService
     private readonly Shared.Storage.AppSettings.SettingsDatabase settingsDatabase;
     private readonly TagSourceInstanceDatabase tagSourceInstanceDatabase;
     private readonly TagCombinationListDatabase tagCombinationListDatabase;
-    private readonly IDocumentDatabase migrationState;
+    private readonly IStringProtector stringProtector;
     private readonly SourceDatabaseReader sourceDatabaseReader;
 
     /// <summary>
@@ -62,7 +62,7 @@ internal partial class MigrationStartupService : IStartupService
         Shared.Storage.AppSettings.SettingsDatabase settingsDatabase,
         TagSourceInstanceDatabase tagSourceInstanceDatabase,
         TagCombinationListDatabase tagCombinationListDatabase,
-        IDocumentDatabase migrationState)
+        IStringProtector stringProtector)
     {
         this.targetCoreDatabase = targetCoreDatabase;
         this.deviceInfoReader = deviceInfoReader;
@@ -78,7 +78,7 @@ internal partial class MigrationStartupService : IStartupService
         this.settingsDatabase = settingsDatabase;
         this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
         this.tagCombinationListDatabase = tagCombinationListDatabase;
-        this.migrationState = migrationState;
+        this.stringProtector = stringProtector;
         // The target SQL database is opened from the database path in the current global settings
         // snapshot, so that setting must be in place before this service is constructed; the
         // repair flag from the configuration is passed to this database, the password to the source

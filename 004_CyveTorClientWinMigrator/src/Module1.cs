@@ -81,10 +81,10 @@ public class MigratorModule : Autofac.Module
         .SingleInstance();
         builder.RegisterType<TagCombinationListDatabase>()
         .SingleInstance();
-        // Resolved per dependency, not shared; every consumer of IDocumentDatabase receives its
+        // Resolved per dependency, not shared; every consumer of IStringProtector receives its
         // own DpapiStringProtector.
         builder.RegisterType<DpapiStringProtector>()
-        .As<IDocumentDatabase>();
+        .As<IStringProtector>();
         builder.RegisterType<ProgressReport>()
         .SingleInstance();
     }

@@ -26,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server
         /// The old server accounts, the first one the primary, with their new ids entered in the
         /// migration's server map; returns the primary's old id with the accounts.
         /// </summary>
-        public static Tuple<int?, SettingsServerDto[]> Read(SourceDatabaseReader reader, IDocumentDatabase protector, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+        public static Tuple<int?, SettingsServerDto[]> Read(SourceDatabaseReader reader, IStringProtector protector, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
             var servers = reader.GetServers(cancellationToken).OrderBy(s => s.ServerId).ToArray();
             var dtos = servers.Select((server, index) =>

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 {
-    public interface IDocumentDatabase
+    public interface IStringProtector
     {
         string Protect(string value);
     }
@@ -12,7 +12,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
     /// <summary>
     /// Protects strings for the current user: only the same user can read them back.
     /// </summary>
-    public class DpapiStringProtector : IDocumentDatabase
+    public class DpapiStringProtector : IStringProtector
     {
         public string Protect(string value)
         {
