@@ -223,7 +223,7 @@ namespace Shared.Storage.Timelines
 		{
 			// Returns this when the key has no unused time, so callers can check for a change by
 			// reference.
-			if (!Clone().UndoChangeLogUnusedUtcTimes.ContainsKey(changeLogKey))
+			if (!UndoChangeLogUnusedUtcTimes.ContainsKey(changeLogKey))
 				return this;
 
 			var timeline = Clone();
