@@ -242,29 +242,29 @@ namespace ClientPlugins.Timelines.OutlookCalendar
         /// </summary>
         private static void AddCalendarFolders(List<OutlookCalendarFolder> foldersList, string parentPath, object foldersObject, int depth)
         {
-            object folderItems = InvokeMember(foldersObject, "GetFirst", System.Reflection.BindingFlags.InvokeMethod, null);
-            while (folderItems != null)
+            object folder = InvokeMember(foldersObject, "GetFirst", System.Reflection.BindingFlags.InvokeMethod, null);
+            while (folder != null)
             {
                 try
                 {
                     // A value of 1 marks a folder whose default items are appointments.
-                    int defCals = Convert.ToInt32(folderItems.GetType().InvokeMember("DefaultItemType", System.Reflection.BindingFlags.GetProperty, null, folderItems, null));
-                    string name = folderItems.GetType().InvokeMember("Name", System.Reflection.BindingFlags.GetProperty, null, folderItems, null).ToString();
+                    int defaultItemType = Convert.ToInt32(folder.GetType().InvokeMember("DefaultItemType", System.Reflection.BindingFlags.GetProperty, null, folder, null));
+                    string name = folder.GetType().InvokeMember("Name", System.Reflection.BindingFlags.GetProperty, null, folder, null).ToString();
 
-                    if (defCals == 1)
+                    if (defaultItemType == 1)
                     {
                         foldersList.Add(new OutlookCalendarFolder
                         {
                             Name = string.IsNullOrWhiteSpace(parentPath) ? name : parentPath + "\\" + name,
-                            OutlookCalendarId = folderItems.GetType().InvokeMember("EntryID", System.Reflection.BindingFlags.GetProperty, null, folderItems, null).ToString()
+                            OutlookCalendarId = folder.GetType().InvokeMember("EntryID", System.Reflection.BindingFlags.GetProperty, null, folder, null).ToString()
                         });
                     }
-                    object nextFolders = folderItems.GetType().InvokeMember("Folders", System.Reflection.BindingFlags.GetProperty, null, folderItems, null);
+                    object subfolders = folder.GetType().InvokeMember("Folders", System.Reflection.BindingFlags.GetProperty, null, folder, null);
                     // depth 0 and 1 are the store and its top folders; below that, only calendar
                     // subfolders are descended into.
-                    if (defCals == 1 || depth <= 1)
-                        AddCalendarFolders(foldersList, string.IsNullOrWhiteSpace(parentPath) ? name : parentPath + "\\" + name, nextFolders, depth + 1);
-                    Marshal.ReleaseComObject(nextFolders);
+                    if (defaultItemType == 1 || depth <= 1)
+                        AddCalendarFolders(foldersList, string.IsNullOrWhiteSpace(parentPath) ? name : parentPath + "\\" + name, subfolders, depth + 1);
+                    Marshal.ReleaseComObject(subfolders);
                 }
                 catch (Exception ex)
                 {
@@ -274,8 +274,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(folderItems);
-                    folderItems = InvokeMember(foldersObject, "GetNext", System.Reflection.BindingFlags.InvokeMethod, null);
+                    Marshal.ReleaseComObject(folder);
+                    folder = InvokeMember(foldersObject, "GetNext", System.Reflection.BindingFlags.InvokeMethod, null);
                 }
             }
         }
