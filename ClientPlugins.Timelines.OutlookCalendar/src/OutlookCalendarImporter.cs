@@ -24,7 +24,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
             // Activities collected across all listed calendars, in calendar order, then
             // appointment order within each calendar.
             var result = new List<Activity>();
-            var outlook = new OutlookGroups();
+            var outlookGroups = new OutlookGroups();
 
             // Kept outside the try so the finally can release whichever instance was attached or
             // created, and skip release if none was obtained.
@@ -80,7 +80,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                         // FindOrCreateByNativeId can match it against an appointment's Categories
                         // text.
                         group.SetNativeData0(group.Title);
-                        outlook.Add(group);
+                        outlookGroups.Add(group);
                     }
                     Marshal.ReleaseComObject(outlookCategories);
                 }
@@ -113,7 +113,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     calendarGroup.Title = outlookCalendar.Name;
                     calendarGroup.SetDisplayKey(calendarGroup.Title);
                     calendarGroup.SetNativeData0(outlookCalendar.OutlookCalendarId);
-                    outlook.SetCalendarGroup(calendarGroup);
+                    outlookGroups.SetCalendarGroup(calendarGroup);
 
                     // Sort must come before IncludeRecurrences and Restrict, otherwise recurring
                     // occurrences are not expanded into the restricted set.
@@ -150,7 +150,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             string nativeCategoryName = InvokeMember(appointment, "Categories", System.Reflection.BindingFlags.GetProperty, null).ToString();
                             if (useCategories)
                             {
-                                activity.Group = outlook.FindOrCreateByNativeId(nativeCategoryName);
+                                activity.Group = outlookGroups.FindOrCreateByNativeId(nativeCategoryName);
                             }
                             else
                             {
