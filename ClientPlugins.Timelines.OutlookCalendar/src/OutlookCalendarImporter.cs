@@ -127,15 +127,15 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
                     while (appointment != null)
                     {
-                        DateTime uniqueStartDate = (DateTime)InvokeMember(appointment, "Start", System.Reflection.BindingFlags.GetProperty, null);
-                        DateTime uniqueEndDate = (DateTime)InvokeMember(appointment, "End", System.Reflection.BindingFlags.GetProperty, null);
+                        DateTime startDate = (DateTime)InvokeMember(appointment, "Start", System.Reflection.BindingFlags.GetProperty, null);
+                        DateTime endDate = (DateTime)InvokeMember(appointment, "End", System.Reflection.BindingFlags.GetProperty, null);
                         bool isAllDay = (bool)InvokeMember(appointment, "AllDayEvent", System.Reflection.BindingFlags.GetProperty, null);
 
                         // Rechecked here because the string filter is coarse: timed items must
                         // overlap the range with a positive length, while all-day items only need
                         // to start on or before the range start's date.
-                        if ((!isAllDay && uniqueStartDate <= to && uniqueEndDate >= from && uniqueStartDate < uniqueEndDate)
-                            || (isAllDay && uniqueStartDate.Date <= from.Date))
+                        if ((!isAllDay && startDate <= to && endDate >= from && startDate < endDate)
+                            || (isAllDay && startDate.Date <= from.Date))
                         {
                             string title = InvokeMember(appointment, "Subject", System.Reflection.BindingFlags.GetProperty, null).ToString();
                             string location = InvokeMember(appointment, "Location", System.Reflection.BindingFlags.GetProperty, null).ToString();
@@ -181,8 +181,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             {
                                 // Timed items are clipped to the range, e.g. 9:00-11:00 with range
                                 // 10:00-12:00 gives 10:00-11:00.
-                                activity.StartTime = from > uniqueStartDate ? from : uniqueStartDate;
-                                activity.EndTime = to < uniqueEndDate ? to : uniqueEndDate;
+                                activity.StartTime = from > startDate ? from : startDate;
+                                activity.EndTime = to < endDate ? to : endDate;
                             }
                             result.Add(activity);
                         }
