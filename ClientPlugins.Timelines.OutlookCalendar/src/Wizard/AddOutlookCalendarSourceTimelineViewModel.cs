@@ -276,12 +276,12 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			return OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).Any(x => x.OutlookCalendarId == item.Folder.OutlookCalendarId);
 		}
 
-		private OutlookCalendar GetOutlookCalendar(OutlookCalendarModelItem outlookCalendar)
+		private OutlookCalendar GetOutlookCalendar(OutlookCalendarModelItem item)
 		{
 			var newOutlookCalendar = new OutlookCalendar();
-			newOutlookCalendar.Name = outlookCalendar.Folder.Name;
-			newOutlookCalendar.OutlookCalendarId = outlookCalendar.Folder.OutlookCalendarId;
-			newOutlookCalendar.Color = GetCalendarColor(outlookCalendar.Folder.OutlookCalendarId);
+			newOutlookCalendar.Name = item.Folder.Name;
+			newOutlookCalendar.OutlookCalendarId = item.Folder.OutlookCalendarId;
+			newOutlookCalendar.Color = GetCalendarColor(item.Folder.OutlookCalendarId);
 			return newOutlookCalendar;
 		}
 	}
