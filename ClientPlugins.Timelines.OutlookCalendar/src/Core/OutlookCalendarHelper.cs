@@ -27,7 +27,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Core
             timeline.Properties[CalendarsProperty] = JsonConvert.SerializeObject(calendars);
         }
 
-        public static Activity[] SetCalendars(List<OutlookCalendar> calendars, bool useCategories, Func<Group> getNewGroup, Func<Activity> getNewActivity, DateTime from, DateTime to)
+        public static Activity[] GetEvents(List<OutlookCalendar> calendars, bool useCategories, Func<Group> getNewGroup, Func<Activity> getNewActivity, DateTime from, DateTime to)
         {
             return OutlookCalendarImporter.GetEvents(calendars, useCategories, getNewGroup, getNewActivity, from, to);
         }

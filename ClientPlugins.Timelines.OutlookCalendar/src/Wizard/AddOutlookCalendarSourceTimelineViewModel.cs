@@ -245,7 +245,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 				outlookCalendarTimeline.LastUpdateError = "";
 				// Imports entries into new groups and activities created for this timeline, over the
 				// day from the current time.
-				OutlookCalendarHelper.SetCalendars(calendars, UseCategories, () => timelineEntityFactory.Create<Group>(outlookCalendarTimeline), () => timelineEntityFactory.Create<Activity>(outlookCalendarTimeline), Clock.Now().DateTime, Clock.Now().AddDays(1).DateTime);
+				OutlookCalendarHelper.GetEvents(calendars, UseCategories, () => timelineEntityFactory.Create<Group>(outlookCalendarTimeline), () => timelineEntityFactory.Create<Activity>(outlookCalendarTimeline), Clock.Now().DateTime, Clock.Now().AddDays(1).DateTime);
 				if (State.EditedTimeline == null)
 					State.AddedTimelines.Add(outlookCalendarTimeline);
 				else
