@@ -153,13 +153,11 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			base.OnViewLoaded(isReloaded);
 			// Rebuilt on every load, so selections made before a reload are lost and are set again
 			// below.
-			var allOutlookCalendars = OutlookCalendarHelper.GetOutlookCalendars().Select(x => new OutlookCalendarModelItem { Folder = x }).ToList();
-			OutlookCalendars = allOutlookCalendars;
+			OutlookCalendars = OutlookCalendarHelper.GetOutlookCalendars().Select(x => new OutlookCalendarModelItem { Folder = x }).ToList();
 			//if only one calendar is available, select it
 			if (OutlookCalendars.Count() == 1)
 			{
-				var singleOutlookCalendar = OutlookCalendars.ElementAt(0);
-				singleOutlookCalendar.IsSelected = true;
+				OutlookCalendars.ElementAt(0).IsSelected = true;
 			}
 			if (State.EditedTimeline != null)
 			{
