@@ -147,10 +147,10 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             // "Standup" + "Room 4" gives "Standup, Room 4".
                             activity.Title = title + (string.IsNullOrWhiteSpace(location) ? "" : ", " + location);
 
-                            string nativeCategoryName = InvokeMember(appointment, "Categories", System.Reflection.BindingFlags.GetProperty, null).ToString();
+                            string categoriesText = InvokeMember(appointment, "Categories", System.Reflection.BindingFlags.GetProperty, null).ToString();
                             if (useCategories)
                             {
-                                activity.Group = outlookGroups.FindOrCreateByNativeId(nativeCategoryName);
+                                activity.Group = outlookGroups.FindOrCreateByNativeId(categoriesText);
                             }
                             else
                             {
