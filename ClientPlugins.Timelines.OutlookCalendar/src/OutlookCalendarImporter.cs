@@ -24,7 +24,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
             // Activities collected across all listed calendars, in calendar order, then
             // appointment order within each calendar.
             var result = new List<Activity>();
-            var outlook = new OutlookGroups();
+            var outlookGroups = new OutlookGroups();
 
             // Kept outside the try so the finally can release whichever instance was attached or
             // created, and skip release if none was obtained.
@@ -80,7 +80,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                         // FindOrCreateByNativeId can match it against an appointment's Categories
                         // text.
                         group.SetNativeData0(group.Title);
-                        outlook.Add(group);
+                        outlookGroups.Add(group);
                     }
                     Marshal.ReleaseComObject(outlookCategories);
                 }
@@ -113,7 +113,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                     calendarGroup.Title = outlookCalendar.Name;
                     calendarGroup.SetDisplayKey(calendarGroup.Title);
                     calendarGroup.SetNativeData0(outlookCalendar.OutlookCalendarId);
-                    outlook.SetCalendarGroup(calendarGroup);
+                    outlookGroups.SetCalendarGroup(calendarGroup);
 
                     // Sort must come before IncludeRecurrences and Restrict, otherwise recurring
                     // occurrences are not expanded into the restricted set.
@@ -127,15 +127,15 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
                     while (appointment != null)
                     {
-                        DateTime uniqueStartDate = (DateTime)InvokeMember(appointment, "Start", System.Reflection.BindingFlags.GetProperty, null);
-                        DateTime uniqueEndDate = (DateTime)InvokeMember(appointment, "End", System.Reflection.BindingFlags.GetProperty, null);
+                        DateTime startDate = (DateTime)InvokeMember(appointment, "Start", System.Reflection.BindingFlags.GetProperty, null);
+                        DateTime endDate = (DateTime)InvokeMember(appointment, "End", System.Reflection.BindingFlags.GetProperty, null);
                         bool isAllDay = (bool)InvokeMember(appointment, "AllDayEvent", System.Reflection.BindingFlags.GetProperty, null);
 
                         // Rechecked here because the string filter is coarse: timed items must
                         // overlap the range with a positive length, while all-day items only need
                         // to start on or before the range start's date.
-                        if ((!isAllDay && uniqueStartDate <= to && uniqueEndDate >= from && uniqueStartDate < uniqueEndDate)
-                            || (isAllDay && uniqueStartDate.Date <= from.Date))
+                        if ((!isAllDay && startDate <= to && endDate >= from && startDate < endDate)
+                            || (isAllDay && startDate.Date <= from.Date))
                         {
                             string title = InvokeMember(appointment, "Subject", System.Reflection.BindingFlags.GetProperty, null).ToString();
                             string location = InvokeMember(appointment, "Location", System.Reflection.BindingFlags.GetProperty, null).ToString();
@@ -147,10 +147,10 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             // "Standup" + "Room 4" gives "Standup, Room 4".
                             activity.Title = title + (string.IsNullOrWhiteSpace(location) ? "" : ", " + location);
 
-                            string nativeCategoryName = InvokeMember(appointment, "Categories", System.Reflection.BindingFlags.GetProperty, null).ToString();
+                            string categoriesText = InvokeMember(appointment, "Categories", System.Reflection.BindingFlags.GetProperty, null).ToString();
                             if (useCategories)
                             {
-                                activity.Group = outlook.FindOrCreateByNativeId(nativeCategoryName);
+                                activity.Group = outlookGroups.FindOrCreateByNativeId(categoriesText);
                             }
                             else
                             {
@@ -181,8 +181,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             {
                                 // Timed items are clipped to the range, e.g. 9:00-11:00 with range
                                 // 10:00-12:00 gives 10:00-11:00.
-                                activity.StartTime = from > uniqueStartDate ? from : uniqueStartDate;
-                                activity.EndTime = to < uniqueEndDate ? to : uniqueEndDate;
+                                activity.StartTime = from > startDate ? from : startDate;
+                                activity.EndTime = to < endDate ? to : endDate;
                             }
                             result.Add(activity);
                         }
@@ -242,29 +242,29 @@ namespace ClientPlugins.Timelines.OutlookCalendar
         /// </summary>
         private static void AddCalendarFolders(List<OutlookCalendarFolder> foldersList, string parentPath, object foldersObject, int depth)
         {
-            object folderItems = InvokeMember(foldersObject, "GetFirst", System.Reflection.BindingFlags.InvokeMethod, null);
-            while (folderItems != null)
+            object folder = InvokeMember(foldersObject, "GetFirst", System.Reflection.BindingFlags.InvokeMethod, null);
+            while (folder != null)
             {
                 try
                 {
                     // A value of 1 marks a folder whose default items are appointments.
-                    int defCals = Convert.ToInt32(folderItems.GetType().InvokeMember("DefaultItemType", System.Reflection.BindingFlags.GetProperty, null, folderItems, null));
-                    string name = folderItems.GetType().InvokeMember("Name", System.Reflection.BindingFlags.GetProperty, null, folderItems, null).ToString();
+                    int defaultItemType = Convert.ToInt32(folder.GetType().InvokeMember("DefaultItemType", System.Reflection.BindingFlags.GetProperty, null, folder, null));
+                    string name = folder.GetType().InvokeMember("Name", System.Reflection.BindingFlags.GetProperty, null, folder, null).ToString();
 
-                    if (defCals == 1)
+                    if (defaultItemType == 1)
                     {
                         foldersList.Add(new OutlookCalendarFolder
                         {
                             Name = string.IsNullOrWhiteSpace(parentPath) ? name : parentPath + "\\" + name,
-                            OutlookCalendarId = folderItems.GetType().InvokeMember("EntryID", System.Reflection.BindingFlags.GetProperty, null, folderItems, null).ToString()
+                            OutlookCalendarId = folder.GetType().InvokeMember("EntryID", System.Reflection.BindingFlags.GetProperty, null, folder, null).ToString()
                         });
                     }
-                    object nextFolders = folderItems.GetType().InvokeMember("Folders", System.Reflection.BindingFlags.GetProperty, null, folderItems, null);
+                    object subfolders = folder.GetType().InvokeMember("Folders", System.Reflection.BindingFlags.GetProperty, null, folder, null);
                     // depth 0 and 1 are the store and its top folders; below that, only calendar
                     // subfolders are descended into.
-                    if (defCals == 1 || depth <= 1)
-                        AddCalendarFolders(foldersList, string.IsNullOrWhiteSpace(parentPath) ? name : parentPath + "\\" + name, nextFolders, depth + 1);
-                    Marshal.ReleaseComObject(nextFolders);
+                    if (defaultItemType == 1 || depth <= 1)
+                        AddCalendarFolders(foldersList, string.IsNullOrWhiteSpace(parentPath) ? name : parentPath + "\\" + name, subfolders, depth + 1);
+                    Marshal.ReleaseComObject(subfolders);
                 }
                 catch (Exception ex)
                 {
@@ -274,8 +274,8 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(folderItems);
-                    folderItems = InvokeMember(foldersObject, "GetNext", System.Reflection.BindingFlags.InvokeMethod, null);
+                    Marshal.ReleaseComObject(folder);
+                    folder = InvokeMember(foldersObject, "GetNext", System.Reflection.BindingFlags.InvokeMethod, null);
                 }
             }
         }

@@ -153,13 +153,11 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			base.OnViewLoaded(isReloaded);
 			// Rebuilt on every load, so selections made before a reload are lost and are set again
 			// below.
-			var allOutlookCalendars = OutlookCalendarHelper.GetOutlookCalendars().Select(x => new OutlookCalendarModelItem { Folder = x }).ToList();
-			OutlookCalendars = allOutlookCalendars;
+			OutlookCalendars = OutlookCalendarHelper.GetOutlookCalendars().Select(x => new OutlookCalendarModelItem { Folder = x }).ToList();
 			//if only one calendar is available, select it
 			if (OutlookCalendars.Count() == 1)
 			{
-				var singleOutlookCalendar = OutlookCalendars.ElementAt(0);
-				singleOutlookCalendar.IsSelected = true;
+				OutlookCalendars.ElementAt(0).IsSelected = true;
 			}
 			if (State.EditedTimeline != null)
 			{
@@ -245,7 +243,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 				outlookCalendarTimeline.LastUpdateError = "";
 				// Imports entries into new groups and activities created for this timeline, over the
 				// day from the current time.
-				OutlookCalendarHelper.SetCalendars(calendars, UseCategories, () => timelineEntityFactory.Create<Group>(outlookCalendarTimeline), () => timelineEntityFactory.Create<Activity>(outlookCalendarTimeline), Clock.Now().DateTime, Clock.Now().AddDays(1).DateTime);
+				OutlookCalendarHelper.GetEvents(calendars, UseCategories, () => timelineEntityFactory.Create<Group>(outlookCalendarTimeline), () => timelineEntityFactory.Create<Activity>(outlookCalendarTimeline), Clock.Now().DateTime, Clock.Now().AddDays(1).DateTime);
 				if (State.EditedTimeline == null)
 					State.AddedTimelines.Add(outlookCalendarTimeline);
 				else
@@ -276,12 +274,12 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 			return OutlookCalendarHelper.GetTimelineCalendars((OutlookCalendarTimeline)State.EditedTimeline).Any(x => x.OutlookCalendarId == item.Folder.OutlookCalendarId);
 		}
 
-		private OutlookCalendar GetOutlookCalendar(OutlookCalendarModelItem outlookCalendar)
+		private OutlookCalendar GetOutlookCalendar(OutlookCalendarModelItem item)
 		{
 			var newOutlookCalendar = new OutlookCalendar();
-			newOutlookCalendar.Name = outlookCalendar.Folder.Name;
-			newOutlookCalendar.OutlookCalendarId = outlookCalendar.Folder.OutlookCalendarId;
-			newOutlookCalendar.Color = GetCalendarColor(outlookCalendar.Folder.OutlookCalendarId);
+			newOutlookCalendar.Name = item.Folder.Name;
+			newOutlookCalendar.OutlookCalendarId = item.Folder.OutlookCalendarId;
+			newOutlookCalendar.Color = GetCalendarColor(item.Folder.OutlookCalendarId);
 			return newOutlookCalendar;
 		}
 	}
