@@ -20,14 +20,14 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             // below and must match in all of them, and ExchangeCalendarLoaderPluginConstants holds
             // the same value. Multiple instances are allowed, so a user can add one timeline per
             // Exchange account.
-            var timelinetype = new Finkit.ManicTime.Plugins.Timelines.TimelineType(pluginContext, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
-            timelineTypeRegistry.RegisterTimelineType(timelinetype, true);
+            var timelineType = new Finkit.ManicTime.Plugins.Timelines.TimelineType(pluginContext, "CyveTor/ExchangeCalendar", () => _translator.Translate(ExchangeCalendarName)).SetAllowMultipleInstances(true);
+            timelineTypeRegistry.RegisterTimelineType(timelineType, true);
             // The day-view loader is built once and shared by every timeline of this type, not
             // created per timeline.
             var exchangeCalendarDayViewLoader = objectBuilder.Build<ExchangeCalendarDayViewLoader>();
             // Each new timeline defaults its display name to the owner's display name with
             // surrounding whitespace trimmed.
-            timelineTypeRegistry.RegisterTimelineFactory<ExchangeCalendarTimeline>("CyveTor/ExchangeCalendar", () => new ExchangeCalendarTimeline(timelinetype, "CyveTor/ExchangeCalendar", "CyveTor/ExchangeCalendar", x => x.Owner.DisplayName.Trim()));
+            timelineTypeRegistry.RegisterTimelineFactory<ExchangeCalendarTimeline>("CyveTor/ExchangeCalendar", () => new ExchangeCalendarTimeline(timelineType, "CyveTor/ExchangeCalendar", "CyveTor/ExchangeCalendar", x => x.Owner.DisplayName.Trim()));
             timelineTypeRegistry.RegisterTimelineEntityFactory("CyveTor/ExchangeCalendar", () => new SingleGroupActivity(null));
             sourceTypeRegistry.RegisterTimelineViewLoader("CyveTor/ExchangeCalendar", exchangeCalendarDayViewLoader);
             sourceTypeRegistry.RegisterViewModelFunc("CyveTor/ExchangeCalendar", () => serviceLocator.GetInstance<Wizard.AddExchangeCalendarSourceTimelineViewModel>());

@@ -86,9 +86,9 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
             }
         }
 
-        public AddExchangeCalendarSourceTimelineViewModel(IPasswordEncryptor iPasswordEncryptor, ITimelineFactory timelineFactory, ITimelineEntityFactory timelineEntityFactory)
+        public AddExchangeCalendarSourceTimelineViewModel(IPasswordEncryptor passwordEncryptor, ITimelineFactory timelineFactory, ITimelineEntityFactory timelineEntityFactory)
         {
-            _passwordEncryptor = iPasswordEncryptor;
+            _passwordEncryptor = passwordEncryptor;
             _timelineFactory = timelineFactory;
             _timelineEntityFactory = timelineEntityFactory;
             PageTitle = Translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name");
