@@ -41,7 +41,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             }
         }
 
-        public ExchangeCalendarService() : base()
+        public ExchangeCalendarService()
         {
         }
     }

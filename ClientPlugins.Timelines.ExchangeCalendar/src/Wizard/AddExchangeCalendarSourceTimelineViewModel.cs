@@ -106,12 +106,10 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
                 // An empty saved title falls back to the translated plugin name, the same default
                 // the constructor sets.
                 Title = string.IsNullOrEmpty(State.EditedTimeline.Title) ? Translator.Translate("CyveTor.Plugin.ExchangeCalendar.Name") : State.EditedTimeline.Title;
-                var refreshInterval = State.EditedTimeline.RefreshInterval;
-                var refreshIntervalInMinutes = refreshInterval.TotalMinutes;
                 // TotalMinutes is a double, so a whole-minute interval such as 90 shows as "90". A
                 // fractional interval would keep its decimals and then fail the int parse in
                 // CanMoveToNextPageSync.
-                UpdateInterval = refreshIntervalInMinutes.ToString();
+                UpdateInterval = State.EditedTimeline.RefreshInterval.TotalMinutes.ToString();
                 // These casts assume the edited timeline is an ExchangeCalendarTimeline; any other
                 // type throws InvalidCastException.
                 Username = ((ExchangeCalendarTimeline)State.EditedTimeline).Username;
@@ -147,7 +145,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
         {
             // A blank or non-numeric interval is quietly reset to 60 minutes rather than blocking
             // the page.
-            if (string.IsNullOrEmpty(UpdateInterval) || !int.TryParse(UpdateInterval, out var updateInterval))
+            if (string.IsNullOrEmpty(UpdateInterval) || !int.TryParse(UpdateInterval, out _))
             {
                 UpdateInterval = "60";
             }
