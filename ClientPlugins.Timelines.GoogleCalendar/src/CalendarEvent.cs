@@ -30,8 +30,8 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 				Description = googleEvent.Description,
 				Location = googleEvent.Location,
 				IsAllDay = isAllDay,
-				StartTime = startDate ?? DateTime.Parse(googleEvent.Start.DateRaw, null, System.Globalization.DateTimeStyles.RoundtripKind),
-				EndTime = endDate ?? DateTime.Parse(googleEvent.End.DateRaw, null, System.Globalization.DateTimeStyles.RoundtripKind)
+				StartTime = startDate ?? DateTime.Parse(googleEvent.Start.Date, null, System.Globalization.DateTimeStyles.RoundtripKind),
+				EndTime = endDate ?? DateTime.Parse(googleEvent.End.Date, null, System.Globalization.DateTimeStyles.RoundtripKind)
 			};
 		}
 	}

@@ -55,7 +55,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             var colorsRequest = service.Colors.Get();
             var color = await colorsRequest.ExecuteAsync();
 
-            CalendarColors = color.CalendarColors;
+            CalendarColors = color.Calendar;
         }
 
         public async Task<UserCredential> GetCredentialsAsync(string timelineKey, CancellationToken cancellationToken)

@@ -28,7 +28,7 @@ namespace Google.Apis.Calendar.v3.Data
 	public class Colors
 	{
 		[JsonProperty("calendar")]
-		public virtual IDictionary<string, ColorDefinition> CalendarColors { get; set; }
+		public virtual IDictionary<string, ColorDefinition> Calendar { get; set; }
 	}
 
 	public class ColorDefinition
@@ -67,7 +67,7 @@ namespace Google.Apis.Calendar.v3.Data
 	public class EventDateTime
 	{
 		[JsonProperty("date")]
-		public virtual string DateRaw { get; set; }
+		public virtual string Date { get; set; }
 
 		[JsonProperty("dateTime")]
 		public virtual string DateTimeRaw { get; set; }
