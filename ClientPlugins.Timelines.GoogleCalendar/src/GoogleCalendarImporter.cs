@@ -26,11 +26,11 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 			DateTime from,
 			DateTime to)
 		{
-			var events = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds).GetAwaiter().GetResult();
-			var activities = events.SelectMany(GetActivity);
+			var calendarGroups = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds).GetAwaiter().GetResult();
+			var activities = calendarGroups.SelectMany(GetActivities);
 			return activities.ToArray();
 
-			IEnumerable<Activity> GetActivity(CalendarGroup group)
+			IEnumerable<Activity> GetActivities(CalendarGroup group)
 			{
 				var activityGroup = createGroup();
 				activityGroup.Title = group.Title;

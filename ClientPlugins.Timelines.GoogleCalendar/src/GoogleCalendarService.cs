@@ -53,9 +53,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             });
 
             var colorsRequest = service.Colors.Get();
-            var color = await colorsRequest.ExecuteAsync();
+            var colors = await colorsRequest.ExecuteAsync();
 
-            CalendarColors = color.Calendar;
+            CalendarColors = colors.Calendar;
         }
 
         public async Task<UserCredential> GetCredentialsAsync(string timelineKey, CancellationToken cancellationToken)
