@@ -27,8 +27,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 			DateTime to)
 		{
 			var calendarGroups = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds).GetAwaiter().GetResult();
-			var activities = calendarGroups.SelectMany(GetActivities);
-			return activities.ToArray();
+			return calendarGroups.SelectMany(GetActivities).ToArray();
 
 			IEnumerable<Activity> GetActivities(CalendarGroup group)
 			{
@@ -53,7 +52,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 						return true;
 					});
 
-				var groupActivities = calendarEvents
+				return calendarEvents
 					.Select(calendarEvent =>
 					{
 						var activity = createActivity();
@@ -81,8 +80,6 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
 						return activity;
 					});
-
-				return groupActivities;
 			}
 		}
 	}

@@ -161,7 +161,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
             var calendarList = await service.CalendarList.List().ExecuteAsync();
 
-            var calendars = calendarList.Items
+            return calendarList.Items
                                         .Select(c => new GoogleCalendarListItem()
                                         {
                                             Id = c.Id,
@@ -169,8 +169,6 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                                             Selected = false,
                                             Name = c.Summary
                                         }).ToArray();
-
-            return calendars;
         }
         /// <summary>
         /// Converts a packed ARGB integer from System.Drawing into a WPF colour with the same
