@@ -26,11 +26,10 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 			DateTime from,
 			DateTime to)
 		{
-			var events = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds).GetAwaiter().GetResult();
-			var activities = events.SelectMany(GetActivity);
-			return activities.ToArray();
+			var calendarGroups = _googleCalendarService.GetCalendarEvents(timelineKey, from, to, calendarIds).GetAwaiter().GetResult();
+			return calendarGroups.SelectMany(GetActivities).ToArray();
 
-			IEnumerable<Activity> GetActivity(CalendarGroup group)
+			IEnumerable<Activity> GetActivities(CalendarGroup group)
 			{
 				var activityGroup = createGroup();
 				activityGroup.Title = group.Title;
@@ -53,7 +52,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 						return true;
 					});
 
-				var groupActivities = calendarEvents
+				return calendarEvents
 					.Select(calendarEvent =>
 					{
 						var activity = createActivity();
@@ -81,8 +80,6 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
 						return activity;
 					});
-
-				return groupActivities;
 			}
 		}
 	}

@@ -53,9 +53,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             });
 
             var colorsRequest = service.Colors.Get();
-            var color = await colorsRequest.ExecuteAsync();
+            var colors = await colorsRequest.ExecuteAsync();
 
-            CalendarColors = color.CalendarColors;
+            CalendarColors = colors.Calendar;
         }
 
         public async Task<UserCredential> GetCredentialsAsync(string timelineKey, CancellationToken cancellationToken)
@@ -161,7 +161,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
             var calendarList = await service.CalendarList.List().ExecuteAsync();
 
-            var calendars = calendarList.Items
+            return calendarList.Items
                                         .Select(c => new GoogleCalendarListItem()
                                         {
                                             Id = c.Id,
@@ -169,8 +169,6 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                                             Selected = false,
                                             Name = c.Summary
                                         }).ToArray();
-
-            return calendars;
         }
         /// <summary>
         /// Converts a packed ARGB integer from System.Drawing into a WPF colour with the same
