@@ -37,7 +37,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // skip the call when there are no ids.
             string sqlText = "SELECT [CU].[fl_id] [CuId], [CU].[fl_name] [CuName], [CU].[fl_type] [CuType], [PR].[fl_id] [PrId], [PR].[fl_name] [PrName], [PR].[fl_type] [PrType] FROM [core_folder] [PR] INNER JOIN [core_folder] [CU] ON LOWER([CU].[fl_updid]) = LOWER([PR].[fl_guid]) WHERE [CU].[fl_id] IN (" + string.Join<int>(", ", (IEnumerable<int>)ids) + ") ORDER BY [CU].[fl_order]";
             cancellationToken.ThrowIfCancellationRequested();
-            using (IDisposable transaction = DisposableFactory.Create("GetFolders", null))
+            using (IDisposable scope = DisposableFactory.Create("GetFolders", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))
             {
                 foreach (var values in conn.Query(sqlText, new KeyValuePair<string, object>[0]))
@@ -48,13 +48,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 }
             }
         }
-        public IEnumerable<SourceFolder> GetFolders(CancellationToken cancelToken, string[] names)
+        public IEnumerable<SourceFolder> GetFolders(CancellationToken cancelToken, string[] keys)
         {
             // Each key is quoted with single quotes doubled, so "a'b" becomes 'a''b'; a null key
             // is matched as an empty string.
-            string sqlText = "SELECT [CU].[fl_id] [CuId], [CU].[fl_name] [CuName], [CU].[fl_type] [CuType], [PR].[fl_id] [PrId], [PR].[fl_name] [PrName], [PR].[fl_type] [PrType] FROM [core_folder] [PR] INNER JOIN [core_folder] [CU] ON LOWER([CU].[fl_updid]) = LOWER([PR].[fl_guid]) WHERE [CU].[fl_guid] IN (" + string.Join(", ", names.Select(i => "'" + (i ?? string.Empty).Replace("'", "''") + "'")) + ") ORDER BY [CU].[fl_order]";
+            string sqlText = "SELECT [CU].[fl_id] [CuId], [CU].[fl_name] [CuName], [CU].[fl_type] [CuType], [PR].[fl_id] [PrId], [PR].[fl_name] [PrName], [PR].[fl_type] [PrType] FROM [core_folder] [PR] INNER JOIN [core_folder] [CU] ON LOWER([CU].[fl_updid]) = LOWER([PR].[fl_guid]) WHERE [CU].[fl_guid] IN (" + string.Join(", ", keys.Select(key => "'" + (key ?? string.Empty).Replace("'", "''") + "'")) + ") ORDER BY [CU].[fl_order]";
             cancelToken.ThrowIfCancellationRequested();
-            using (IDisposable resource = DisposableFactory.Create("GetFolders", null))
+            using (IDisposable scope = DisposableFactory.Create("GetFolders", null))
             using (SqlCeConnection conn = OpenConnection(cancelToken))
             {
                 foreach (var values in conn.Query(sqlText, new KeyValuePair<string, object>[0]))

@@ -17,29 +17,29 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// </summary>
 		public IEnumerable<SourceServer> ReadServers(CancellationToken cancellationToken)
 		{
-			SqlCeConnection cn = null;
+			SqlCeConnection connection = null;
 			try
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				cn = OpenConnection(cancellationToken);
+				connection = OpenConnection(cancellationToken);
 				string cmdSql = this.sql["Server"];
-				IEnumerator<object[]> enumerator = cn.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+				IEnumerator<object[]> enumerator = connection.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						object[] array = enumerator.Current;
+						object[] row = enumerator.Current;
 						// Columns are read by fixed position, so these indexes must match the
 						// column order of the "Server" query; a null in an Int32 column converts
 						// to 0.
 						yield return new SourceServer
 						{
-							CreateTimeUtc = Convert.ToInt32(array[0]),
-							ServerAddress = Convert.ToString(array[4], null),
-							ServerName = Convert.ToString(array[3], null),
-							Password = Convert.ToString(array[6], null),
-							Port = Convert.ToInt32(array[15]),
-							ApproveTagSetup = (ApproveServerTagsType)Convert.ToInt32(array[14])
+							CreateTimeUtc = Convert.ToInt32(row[0]),
+							ServerAddress = Convert.ToString(row[4], null),
+							ServerName = Convert.ToString(row[3], null),
+							Password = Convert.ToString(row[6], null),
+							Port = Convert.ToInt32(row[15]),
+							ApproveTagSetup = (ApproveServerTagsType)Convert.ToInt32(row[14])
 						};
 					}
 				}
@@ -57,32 +57,32 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			{
 				// Null when OpenConnection threw or cancellation was requested first, so there is
 				// nothing to release.
-				if (cn != null)
+				if (connection != null)
 				{
-					cn.Dispose();
+					connection.Dispose();
 				}
 			}
 		}
 
 		public IEnumerable<SourceServerDocument> ReadServerDocuments(CancellationToken cancellationToken)
 		{
-			SqlCeConnection cn = null;
+			SqlCeConnection connection = null;
 			try
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				cn = OpenConnection(cancellationToken);
+				connection = OpenConnection(cancellationToken);
 				string cmdSql = this.sql["ServerDocument"];
-				IEnumerator<object[]> enumerator = cn.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+				IEnumerator<object[]> enumerator = connection.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						object[] array = enumerator.Current;
+						object[] row = enumerator.Current;
 						// Column 0 holds the settings document as UTF-8 JSON bytes, and the whole
 						// object comes from it; only ServerId is taken from a separate column
 						// afterwards.
-						SourceServerDocument document = JsonConvert.DeserializeObject<SourceServerDocument>(Encoding.UTF8.GetString((byte[])array[0]), JsonSettingsFactory.Create());
-						document.ServerId = Convert.ToInt32(array[4]);
+						SourceServerDocument document = JsonConvert.DeserializeObject<SourceServerDocument>(Encoding.UTF8.GetString((byte[])row[0]), JsonSettingsFactory.Create());
+						document.ServerId = Convert.ToInt32(row[4]);
 						yield return document;
 					}
 				}
@@ -96,22 +96,22 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			}
 			finally
 			{
-				if (cn != null)
+				if (connection != null)
 				{
-					cn.Dispose();
+					connection.Dispose();
 				}
 			}
 		}
 
 		public IEnumerable<SourceTimelineShare> ReadTimelineShares(CancellationToken cancellationToken)
 		{
-			SqlCeConnection cn = null;
+			SqlCeConnection connection = null;
 			try
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				cn = OpenConnection(cancellationToken);
+				connection = OpenConnection(cancellationToken);
 				string cmdSql = this.sql["TimelineShare"];
-				IEnumerator<object[]> enumerator = cn.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+				IEnumerator<object[]> enumerator = connection.Query(cmdSql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -139,9 +139,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			}
 			finally
 			{
-				if (cn != null)
+				if (connection != null)
 				{
-					cn.Dispose();
+					connection.Dispose();
 				}
 			}
 		}

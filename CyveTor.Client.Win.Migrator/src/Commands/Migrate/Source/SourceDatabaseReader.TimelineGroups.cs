@@ -43,7 +43,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             }
         }
 
-        public IEnumerable<SourceGroup> GetTimelineGroups(CancellationToken cancelToken, string[] names)
+        public IEnumerable<SourceGroup> GetTimelineGroups(CancellationToken cancelToken, string[] keys)
         {
             using (DisposableFactory.Create("TimelineGroups", null))
             {
@@ -55,7 +55,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     var query = @"
                 SELECT *
                 FROM TimelineGroup_AutoGuid
-                WHERE FolderTransferGuid IN(" + string.Join(",", names.Select(x => "'" + (x ?? string.Empty).Replace("'", "''") + "'")) + ")";
+                WHERE FolderTransferGuid IN(" + string.Join(",", keys.Select(key => "'" + (key ?? string.Empty).Replace("'", "''") + "'")) + ")";
                     foreach (var row in connection.Query(query))
                     {
                         cancelToken.ThrowIfCancellationRequested();

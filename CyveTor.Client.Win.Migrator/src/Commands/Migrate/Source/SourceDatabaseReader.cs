@@ -684,16 +684,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     while (vreader.Read())
                     {
-                        SourceActivity v = new SourceActivity();
+                        SourceActivity activity = new SourceActivity();
 
-                        v.ActivityId = GetInt(vreader, "ActivityId");
-                        v.DateFromUtc = GetDateTime(vreader, "DateFrom", DateTimeKind.Utc);
-                        v.DateToUtc = GetDateTime(vreader, "DateTo", DateTimeKind.Utc);
+                        activity.ActivityId = GetInt(vreader, "ActivityId");
+                        activity.DateFromUtc = GetDateTime(vreader, "DateFrom", DateTimeKind.Utc);
+                        activity.DateToUtc = GetDateTime(vreader, "DateTo", DateTimeKind.Utc);
 
-                        v.TimelineId = GetInt(vreader, "TimelineId");
-                        v.TimelineKey = GetString(vreader, "TimelineKey");
+                        activity.TimelineId = GetInt(vreader, "TimelineId");
+                        activity.TimelineKey = GetString(vreader, "TimelineKey");
 
-                        yield return v;
+                        yield return activity;
                     }
                 }
             }
