@@ -35,7 +35,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         {
             // An empty ids array yields "IN ()", which the database rejects, so callers should
             // skip the call when there are no ids.
-            string sqlText = "SELECT [CU].[fl_id] [CuId], [CU].[fl_name] [CuName], [CU].[fl_type] [CuType], [PR].[fl_id] [PrId], [PR].[fl_name] [PrName], [PR].[fl_type] [PrType] FROM [core_folder] [PR] INNER JOIN [core_folder] [CU] ON LOWER([CU].[fl_updid]) = LOWER([PR].[fl_guid]) WHERE [CU].[fl_id] IN (" + string.Join<int>(", ", (IEnumerable<int>)ids) + ") ORDER BY [CU].[fl_order]";
+            string sqlText = "SELECT [CU].[fl_id] [CuId], [CU].[fl_name] [CuName], [CU].[fl_type] [CuType], [PR].[fl_id] [PrId], [PR].[fl_name] [PrName], [PR].[fl_type] [PrType] FROM [core_folder] [PR] INNER JOIN [core_folder] [CU] ON LOWER([CU].[fl_updid]) = LOWER([PR].[fl_guid]) WHERE [CU].[fl_id] IN (" + string.Join<int>(", ", ids) + ") ORDER BY [CU].[fl_order]";
             cancellationToken.ThrowIfCancellationRequested();
             using (IDisposable scope = DisposableFactory.Create("GetFolders", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))

@@ -256,8 +256,7 @@ FROM TagSourceInstanceCacheDocuments";
                 cancellationToken.ThrowIfCancellationRequested();
                 // The name is passed as a parameter, not concatenated into the SQL; a missing
                 // sequence gives null rather than zero.
-                var result = connection.ExecuteScalar<int?>(selectSql, new KeyValuePair<string, object>("SeqName", sequenceName));
-                return result;
+                return connection.ExecuteScalar<int?>(selectSql, new KeyValuePair<string, object>("SeqName", sequenceName));
             }
         }
 

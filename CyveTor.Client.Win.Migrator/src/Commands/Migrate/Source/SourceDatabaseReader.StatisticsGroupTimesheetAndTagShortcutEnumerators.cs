@@ -114,7 +114,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -1;
                 if (disposable != null)
                 {
-                    ((IDisposable)(disposable)).Dispose();
+                    disposable.Dispose();
                 }
             }
 
@@ -122,9 +122,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             {
                 // Dropping to -3 leaves only the scope disposable for any later cleanup.
                 state = -3;
-                if ((object)(connection) != null)
+                if (connection != null)
                 {
-                    ((IDisposable)(connection)).Dispose();
+                    connection.Dispose();
                 }
             }
 
@@ -134,7 +134,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -4;
                 if (rowEnumerator != null)
                 {
-                    ((IDisposable)(rowEnumerator)).Dispose();
+                    rowEnumerator.Dispose();
                 }
             }
 
@@ -307,16 +307,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -1;
                 if (disposable != null)
                 {
-                    ((IDisposable)(disposable)).Dispose();
+                    disposable.Dispose();
                 }
             }
 
             private void ClearConnection()
             {
                 state = -3;
-                if ((object)(connection) != null)
+                if (connection != null)
                 {
-                    ((IDisposable)(connection)).Dispose();
+                    connection.Dispose();
                 }
             }
 
@@ -325,7 +325,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -4;
                 if (rowEnumerator != null)
                 {
-                    ((IDisposable)(rowEnumerator)).Dispose();
+                    rowEnumerator.Dispose();
                 }
             }
 
@@ -489,7 +489,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 state = -1;
                 if (disposable != null)
                 {
-                    ((IDisposable)(disposable)).Dispose();
+                    disposable.Dispose();
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
                 // Only the first row's value is read, and null means no settings were stored.
                 string databaseSettingsJson = connection.ExecuteScalar<string>(Sql);
-                return databaseSettingsJson == null ? (SourceDatabaseSettings)null : JsonConvert.DeserializeObject<SourceDatabaseSettings>(databaseSettingsJson, JsonSettingsFactory.Create());
+                return databaseSettingsJson == null ? null : JsonConvert.DeserializeObject<SourceDatabaseSettings>(databaseSettingsJson, JsonSettingsFactory.Create());
             }
         }
 
@@ -648,9 +648,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     new KeyValuePair<string, object>("@TimelineID", timelineId)
                 };
 
-                var count = connection.ExecuteScalar<int>(sql, parameters);
-
-                return count;
+                return connection.ExecuteScalar<int>(sql, parameters);
             }
         }
 
