@@ -79,12 +79,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				// All activity items are read and grouped before the group query runs, so each
 				// group row needs only a dictionary lookup. Member ids are sorted by LevelFromTop
 				// ascending: levels 2, 0, 1 give the ids in level order 0, 1, 2.
-				Dictionary<int, int[]> dictionary = connection.Query(actItemsQuery, new KeyValuePair<string, object>[0]).Select((object[] i) => new
+				Dictionary<int, int[]> groupIdsByActivityGroupId = connection.Query(actItemsQuery, new KeyValuePair<string, object>[0]).Select((object[] row) => new
 				{
-					ActivityGroupId = Convert.ToInt32(i[0]),
-					GroupId = Convert.ToInt32(i[1]),
-					LevelFromTop = Convert.ToInt32(i[2])
-				}).GroupBy(i => i.ActivityGroupId).ToDictionary(i => i.Key, i => i.OrderBy(g => g.LevelFromTop).Select(l => l.GroupId).ToArray<int>());
+					ActivityGroupId = Convert.ToInt32(row[0]),
+					GroupId = Convert.ToInt32(row[1]),
+					LevelFromTop = Convert.ToInt32(row[2])
+				}).GroupBy(item => item.ActivityGroupId).ToDictionary(items => items.Key, items => items.OrderBy(item => item.LevelFromTop).Select(item => item.GroupId).ToArray<int>());
 				using (IEnumerator<object[]> enumerator = connection.Query(query, new KeyValuePair<string, object>[]
 				{
 					new KeyValuePair<string, object>("@baseClassification", Classification.ActivityGroup)
@@ -102,7 +102,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						// A group whose id has no rows in ActivityItems has no key in the
 						// dictionary and gets no member ids.
 						int[] groupIds;
-						dictionary.TryGetValue(Convert.ToInt32(row[0]), out groupIds);
+						groupIdsByActivityGroupId.TryGetValue(Convert.ToInt32(row[0]), out groupIds);
 						yield return new SourceGroupList(Convert.ToInt32(row[0]), row[1].ToString(), row[2].ToString(), groupClassification, groupIds ?? new int[0]);
 					}
 				}
