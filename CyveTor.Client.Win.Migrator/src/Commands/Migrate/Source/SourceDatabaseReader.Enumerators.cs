@@ -69,7 +69,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     rows = null;
                     CloseConnection();
                     connection = null;
-                    DisposeReader();
+                    DisposeScope();
                     disposable = null;
                     return false;
                 }
@@ -80,7 +80,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 }
             }
 
-            private void DisposeReader()
+            private void DisposeScope()
             {
                 state = -1;
                 if (disposable != null)

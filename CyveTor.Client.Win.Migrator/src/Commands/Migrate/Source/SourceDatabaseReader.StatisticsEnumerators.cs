@@ -16,7 +16,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             {
                 int currentState = state;
                 // (uint)(state + 5) <= 2 holds only for states -5, -4 and -3. For example, -4
-                // gives 1, so the connection and the reader are released but not the rows. State 1
+                // gives 1, so the connection and the scope are released but not the rows. State 1
                 // means a row was yielded, so the rows are still open. Any other state means
                 // nothing is held.
                 if ((uint)(currentState + 5) <= 2u || currentState == 1)
@@ -24,14 +24,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     try
                     {
                         // This narrows the range to -5 and -4, the states where the connection was
-                        // assigned. At -3 only the reader is disposed.
+                        // assigned. At -3 only the scope is disposed.
                         if ((uint)(currentState + 5) <= 1u || currentState == 1)
                         {
                             try
                             {
                                 // Only -5 and 1 mean the rows enumerator exists. The nested
                                 // finally blocks release resources innermost first: rows, then
-                                // connection, then reader, even if an earlier release throws.
+                                // connection, then scope, even if an earlier release throws.
                                 if (currentState == -5 || currentState == 1)
                                 {
                                     try
@@ -51,7 +51,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     }
                     finally
                     {
-                        DisposeReader();
+                        DisposeScope();
                     }
                 }
             }
@@ -114,7 +114,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     rows = null;
                     CloseConnection();
                     connection = null;
-                    DisposeReader();
+                    DisposeScope();
                     disposable = null;
                     return false;
                 }
@@ -130,7 +130,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             /// <summary>
             /// Setting -1 marks the enumerator finished, so a later MoveNext returns false.
             /// </summary>
-            private void DisposeReader()
+            private void DisposeScope()
             {
                 state = -1;
                 if (disposable != null)
@@ -272,7 +272,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     }
                     finally
                     {
-                        DisposeReader();
+                        DisposeScope();
                     }
                 }
             }
@@ -285,7 +285,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     switch (state)
                     {
                         case 0:
-                            // Acquisition follows the same order of reader, then connection, then
+                            // Acquisition follows the same order of scope, then connection, then
                             // rows, with the state advanced before each step so that cleanup can
                             // match it.
                             state = -1;
@@ -328,7 +328,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     rows = null;
                     CloseConnection();
                     connection = null;
-                    DisposeReader();
+                    DisposeScope();
                     disposable = null;
                     return false;
                 }
@@ -339,7 +339,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 }
             }
 
-            private void DisposeReader()
+            private void DisposeScope()
             {
                 state = -1;
                 if (disposable != null)
@@ -445,7 +445,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             {
                 int currentState = state;
                 // This uses the same state range as the other readers. Here the handler methods
-                // perform the rows, connection and reader release steps.
+                // perform the rows, connection and scope release steps.
                 if ((uint)(currentState + 5) <= 2u || currentState == 1)
                 {
                     try
@@ -473,7 +473,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     }
                     finally
                     {
-                        DisposeReader();
+                        DisposeScope();
                     }
                 }
             }
