@@ -44,7 +44,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
                 // Only the first row's value is read, and null means no settings were stored.
                 string databaseSettingsJson = connection.ExecuteScalar<string>(Sql);
-                return databaseSettingsJson == null ? (SourceDatabaseSettings)null : JsonConvert.DeserializeObject<SourceDatabaseSettings>(databaseSettingsJson, JsonSettingsFactory.Create());
+                return databaseSettingsJson == null ? null : JsonConvert.DeserializeObject<SourceDatabaseSettings>(databaseSettingsJson, JsonSettingsFactory.Create());
             }
         }
 
@@ -648,9 +648,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     new KeyValuePair<string, object>("@TimelineID", timelineId)
                 };
 
-                var count = connection.ExecuteScalar<int>(sql, parameters);
-
-                return count;
+                return connection.ExecuteScalar<int>(sql, parameters);
             }
         }
 
@@ -684,16 +682,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     while (vreader.Read())
                     {
-                        SourceActivity v = new SourceActivity();
+                        SourceActivity activity = new SourceActivity();
 
-                        v.ActivityId = GetInt(vreader, "ActivityId");
-                        v.DateFromUtc = GetDateTime(vreader, "DateFrom", DateTimeKind.Utc);
-                        v.DateToUtc = GetDateTime(vreader, "DateTo", DateTimeKind.Utc);
+                        activity.ActivityId = GetInt(vreader, "ActivityId");
+                        activity.DateFromUtc = GetDateTime(vreader, "DateFrom", DateTimeKind.Utc);
+                        activity.DateToUtc = GetDateTime(vreader, "DateTo", DateTimeKind.Utc);
 
-                        v.TimelineId = GetInt(vreader, "TimelineId");
-                        v.TimelineKey = GetString(vreader, "TimelineKey");
+                        activity.TimelineId = GetInt(vreader, "TimelineId");
+                        activity.TimelineKey = GetString(vreader, "TimelineKey");
 
-                        yield return v;
+                        yield return activity;
                     }
                 }
             }
