@@ -57,12 +57,12 @@ namespace Plugins.WMP
 
         public DocumentInfo GetDocumentFromProcess(IntPtr windowHandle)
         {
-            TimeSpan logFileWriteTime = default(TimeSpan);
+            TimeSpan playTime;
             string fileName = MediaPath.GetText(windowHandle);
 
             // A null means the Custom-layout path found no text. A parseable TimeSpan means only a
             // play time is on screen. A bare number also parses and is rejected.
-            if (fileName == null || TimeSpan.TryParse(fileName, out logFileWriteTime))
+            if (fileName == null || TimeSpan.TryParse(fileName, out playTime))
             {
                 return null;
             }

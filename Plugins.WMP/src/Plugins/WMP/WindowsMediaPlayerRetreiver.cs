@@ -55,12 +55,12 @@ namespace Plugins.WMP
 
         public DocumentInfo GetDocumentFromProcess(IntPtr windowHandle)
         {
-            TimeSpan logFileWriteTime = default(TimeSpan);
+            TimeSpan playTime;
             string fileName = MediaPath.GetText(windowHandle);
 
             // Play-time text such as "01:23" parses as a TimeSpan and is skipped. A bare number
             // such as "5" also parses, so a file named only with digits is skipped too.
-            if (fileName == null || TimeSpan.TryParse(fileName, out logFileWriteTime))
+            if (fileName == null || TimeSpan.TryParse(fileName, out playTime))
             {
                 return null;
             }
