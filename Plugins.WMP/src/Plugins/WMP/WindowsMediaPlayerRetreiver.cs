@@ -35,9 +35,7 @@ namespace Plugins.WMP
         {
             if (application.ProcessName.Equals("wmplayer.exe", StringComparison.OrdinalIgnoreCase))
             {
-                TimeSpan? applicationRunningDuration = application.RunningDuration;
-
-                return !(applicationRunningDuration < TimeSpan.FromSeconds(10));
+                return !(application.RunningDuration < TimeSpan.FromSeconds(10));
             }
 
             return false;
