@@ -1,6 +1,5 @@
 using Finkit.ManicTime.Shared.Plugins;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using Plugins.WMP;
 
 namespace Plugins.WMP
 {

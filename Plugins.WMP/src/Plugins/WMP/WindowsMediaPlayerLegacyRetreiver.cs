@@ -2,9 +2,7 @@ using System;
 using System.Windows.Automation;
 using Plugins.Common;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.DocumentTracking;
-using Finkit.ManicTime.Shared.Logging;
 
 namespace Plugins.WMP
 {
