@@ -31,8 +31,7 @@ namespace Plugins.Socket
 
             StartWebSocket();
 
-            Timer reconnectTimer;
-            reconnectTimer = new Timer();
+            var reconnectTimer = new Timer();
             reconnectTimer.AutoReset = true;
             reconnectTimer.Interval = TimeSpan.FromSeconds(5).TotalMilliseconds;
             reconnectTimer.Elapsed += (ev, dt) =>
@@ -51,27 +50,24 @@ namespace Plugins.Socket
                 messageContainer.IsValid)
             {
                 var uri = new Uri(messageContainer.BrowserMessage.Url);
-                var documentInfo = new DocumentInfo
+                return new DocumentInfo
                 {
                     ApplicationName = uri.Host,
                     LongName = uri.ToString(),
                     Type = DocumentTypes.WebSite,
                     Path = messageContainer.BrowserMessage.Title
                 };
-
-                return documentInfo;
             }
             return null;
         }
 
         public static bool IsPrivate(string processName)
         {
-            bool? isPrivate = null;
             var messageContainer = DocumentCache.GetValueOrDefault(processName.ToLower());
 
             if (messageContainer != null && messageContainer.IsValid)
             {
-                isPrivate = messageContainer.BrowserMessage.IsPrivate;
+                var isPrivate = messageContainer.BrowserMessage.IsPrivate;
                 if (isPrivate.HasValue)
                     return isPrivate.Value;
             }
