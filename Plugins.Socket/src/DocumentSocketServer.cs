@@ -34,7 +34,7 @@ namespace Plugins.Socket
             var reconnectTimer = new Timer();
             reconnectTimer.AutoReset = true;
             reconnectTimer.Interval = TimeSpan.FromSeconds(5).TotalMilliseconds;
-            reconnectTimer.Elapsed += (ev, dt) =>
+            reconnectTimer.Elapsed += (sender, e) =>
             {
                 StartWebSocket();
             };
