@@ -1,5 +1,4 @@
 using System;
-using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 
 namespace Plugins.Socket
 {

@@ -1,6 +1,5 @@
 using System;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using Plugins.Socket;
 
 namespace Plugins.Socket
 {
