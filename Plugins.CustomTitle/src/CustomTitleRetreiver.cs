@@ -27,7 +27,7 @@ namespace Plugins.CustomTitle
         }
 
         private static readonly string rulesFileName = StringTable.Get(8157);
-        private static readonly string def_plus = StringTable.Get(8141);
+        private static readonly string commentPrefix = StringTable.Get(8141);
 
         private readonly string commonRulesDir;
         private readonly string localRulesDir;
@@ -236,9 +236,9 @@ namespace Plugins.CustomTitle
                 // one long line.
                 var lines = content.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Lines beginning with def_plus are skipped, and so are lines with no comma or a
+                // Lines beginning with commentPrefix are skipped, and so are lines with no comma or a
                 // comma in first place.
-                return lines.Where(s => !s.StartsWith(def_plus) && s.IndexOfAny(new[] { ',' }) > 0).
+                return lines.Where(s => !s.StartsWith(commentPrefix) && s.IndexOfAny(new[] { ',' }) > 0).
                     Select(s =>
                     {
                         // Commas split fields, so a pattern cannot contain one; the document
