@@ -124,12 +124,12 @@ namespace Plugins.CustomTitle
             }
         }
 
-        private bool Replace(string s, string match, string replacement, out string result)
+        private bool Replace(string s, string pattern, string replacement, out string result)
         {
             int count = 0;
             // The evaluator counts matches so that a pattern which never matches can be told apart
             // from one whose replacement leaves the text unchanged.
-            result = Regex.Replace(s, match, m =>
+            result = Regex.Replace(s, pattern, m =>
             {
                 count++;
                 return m.Result(replacement);
