@@ -34,7 +34,7 @@ namespace Plugins.CustomTitle
                 if (!File.Exists(oldFile)) return;
 
                 // an old file holding only the default rules is not kept
-                if (string.Equals(File.ReadAllText(oldFile), Resource.LocalizedText))
+                if (string.Equals(File.ReadAllText(oldFile), Resource.plugin_default_rules_txt))
                 {
                     File.Delete(oldFile);
                     return;
@@ -50,7 +50,7 @@ namespace Plugins.CustomTitle
                 }
 
                 // replace the new file only while it still holds the default rules
-                if (!string.Equals(File.ReadAllText(newFile), Resource.LocalizedText)) return;
+                if (!string.Equals(File.ReadAllText(newFile), Resource.plugin_default_rules_txt)) return;
 
                 // The delete has to come first because File.Move fails when the destination
                 // exists.
@@ -69,7 +69,7 @@ namespace Plugins.CustomTitle
                 if (File.Exists(file)) return;
 
                 CreateDirectory(file);
-                File.WriteAllText(file, Resource.LocalizedText);
+                File.WriteAllText(file, Resource.plugin_default_rules_txt);
                 Log.Debug(StringTable.Get(7979), file);
             }
             catch (Exception x) { Log.Exception(x); }

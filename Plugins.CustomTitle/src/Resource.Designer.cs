@@ -23,7 +23,7 @@ namespace Plugins.CustomTitle {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager CachedResourceManager {
+        internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Plugins.CustomTitle.Resource", typeof(Resource).Assembly);
@@ -50,9 +50,9 @@ namespace Plugins.CustomTitle {
         /// <summary>
         ///   Looks up the localized text of the default rules file.
         /// </summary>
-        internal static string LocalizedText {
+        internal static string plugin_default_rules_txt {
             get {
-                return CachedResourceManager.GetString("plugin_default_rules_txt", resourceCulture);
+                return ResourceManager.GetString("plugin_default_rules_txt", resourceCulture);
             }
         }
     }
