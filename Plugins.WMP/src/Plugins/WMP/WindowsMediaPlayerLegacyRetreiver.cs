@@ -2,9 +2,7 @@ using System;
 using System.Windows.Automation;
 using Plugins.Common;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.DocumentTracking;
-using Finkit.ManicTime.Shared.Logging;
 
 namespace Plugins.WMP
 {
@@ -37,9 +35,7 @@ namespace Plugins.WMP
         {
             if (application.ProcessName.Equals("wmplayer.exe", StringComparison.OrdinalIgnoreCase))
             {
-                TimeSpan? applicationRunningDuration = application.RunningDuration;
-
-                return !(applicationRunningDuration < TimeSpan.FromSeconds(10));
+                return !(application.RunningDuration < TimeSpan.FromSeconds(10));
             }
 
             return false;
@@ -57,12 +53,12 @@ namespace Plugins.WMP
 
         public DocumentInfo GetDocumentFromProcess(IntPtr windowHandle)
         {
-            TimeSpan logFileWriteTime = default(TimeSpan);
+            TimeSpan playTime;
             string fileName = MediaPath.GetText(windowHandle);
 
             // A null means the Custom-layout path found no text. A parseable TimeSpan means only a
             // play time is on screen. A bare number also parses and is rejected.
-            if (fileName == null || TimeSpan.TryParse(fileName, out logFileWriteTime))
+            if (fileName == null || TimeSpan.TryParse(fileName, out playTime))
             {
                 return null;
             }

@@ -2,9 +2,7 @@ using System;
 using System.Windows.Automation;
 using Plugins.Common;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.DocumentTracking;
-using Finkit.ManicTime.Shared.Logging;
 
 namespace Plugins.WMP
 {
@@ -35,9 +33,7 @@ namespace Plugins.WMP
         {
             if (application.ProcessName.Equals("wmplayer.exe", StringComparison.OrdinalIgnoreCase))
             {
-                TimeSpan? applicationRunningDuration = application.RunningDuration;
-
-                return !(applicationRunningDuration < TimeSpan.FromSeconds(10));
+                return !(application.RunningDuration < TimeSpan.FromSeconds(10));
             }
 
             return false;
@@ -55,12 +51,12 @@ namespace Plugins.WMP
 
         public DocumentInfo GetDocumentFromProcess(IntPtr windowHandle)
         {
-            TimeSpan logFileWriteTime = default(TimeSpan);
+            TimeSpan playTime;
             string fileName = MediaPath.GetText(windowHandle);
 
             // Play-time text such as "01:23" parses as a TimeSpan and is skipped. A bare number
             // such as "5" also parses, so a file named only with digits is skipped too.
-            if (fileName == null || TimeSpan.TryParse(fileName, out logFileWriteTime))
+            if (fileName == null || TimeSpan.TryParse(fileName, out playTime))
             {
                 return null;
             }
