@@ -13,7 +13,7 @@ internal partial class MigrationStartupService : IStartupService
         /// True when no group carries the name, so the name is reported as missing. The name
         /// comparison is ordinal and case-sensitive.
         /// </summary>
-        internal bool AllGroupsNamed(string name)
+        internal bool IsGroupMissing(string name)
         {
             GroupNameFilter filter = new GroupNameFilter();
             filter.Name = name;
@@ -62,7 +62,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         public Dictionary<int, int> IdMap;
 
-        internal bool HasMappedId(int id)
+        internal bool IsUnmapped(int id)
         {
             return !IdMap.ContainsKey(id);
         }

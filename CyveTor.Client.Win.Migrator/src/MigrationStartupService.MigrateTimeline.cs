@@ -40,7 +40,7 @@ internal partial class MigrationStartupService : IStartupService
 			state.Progress = progressReport.GetReporter(activityCount, StateCodes.GetScale(3) * activityCount / chunkSize);
 			SqlChangeLog changeLog = await targetCoreDatabase.GetChangeLogAsync(state.Options.Transaction, state.Options.Timeline.PublicChangeLogKey, state.Options.CancellationToken).ConfigureAwait(false);
 
-			Dictionary<int, int> timelineIdMap = new Dictionary<int, int>();
+			Dictionary<int, int> folderIdMap = new Dictionary<int, int>();
 			Dictionary<int, int> groupIdMap = new Dictionary<int, int>();
 			Dictionary<int, int> roundIdMap = new Dictionary<int, int>();
 			Dictionary<int, string> nameMap = new Dictionary<int, string>();
@@ -53,17 +53,17 @@ internal partial class MigrationStartupService : IStartupService
 			state.ChangeCount = 0;
 			Action<Change> changeHandler = new Action<Change>(state.HandleChange);
 
-			Change[] initialChanges = CreateInitialChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, timelineIdMap, groupIdMap, nameMap, keyIdMap, state.Options.CancellationToken);
+			Change[] initialChanges = CreateInitialChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, folderIdMap, groupIdMap, nameMap, keyIdMap, state.Options.CancellationToken);
 			Change firstInitialChange = initialChanges.FirstOrDefault();
 			RandomSequence firstSequence = firstInitialChange == null ? null : firstInitialChange.Id;
 			Change lastInitialChange = initialChanges.LastOrDefault();
 			RandomSequence lastSequence = lastInitialChange == null ? null : lastInitialChange.Id;
-			int maxChangeId = initialChanges.Any() ? initialChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeOrder)) : 0;
+			int maxChangeId = initialChanges.Any() ? initialChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeEntityId)) : 0;
 			EnumerableHelper.Each(initialChanges, changeHandler);
 
 			// Secondary changes continue from the last sequence and highest order of the initial
 			// changes, so their ordering follows on from the initial ones.
-			Change[] secondaryChanges = CreateSecondaryChanges(sourceTimeline.SchemaName, sourceTimeline.TimelineId, timelineIdMap, lastSequence, maxChangeId, state.Options.CancellationToken);
+			Change[] secondaryChanges = CreateSecondaryChanges(sourceTimeline.SchemaName, sourceTimeline.TimelineId, folderIdMap, lastSequence, maxChangeId, state.Options.CancellationToken);
 			// When there are no initial changes, the range starts at the first secondary change
 			// instead.
 			if (firstSequence == null)
@@ -76,7 +76,7 @@ internal partial class MigrationStartupService : IStartupService
 			// If there are no secondary changes, the last sequence from the initial changes is
 			// kept.
 			lastSequence = secondaryLastSequence ?? lastSequence;
-			maxChangeId = secondaryChanges.Any() ? secondaryChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeSortOrder)) : maxChangeId;
+			maxChangeId = secondaryChanges.Any() ? secondaryChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeEntityId)) : maxChangeId;
 			EnumerableHelper.Each(secondaryChanges, changeHandler);
 
 			IDisposable readStep = DisposableFactory.Create(StringTable.Get(7988), null);
@@ -91,13 +91,13 @@ internal partial class MigrationStartupService : IStartupService
 					readStep = null;
 					using (DisposableFactory.Create(StringTable.Get(7970), null))
 					{
-						Change[] activityChanges = CreateActivityChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, activities, timelineIdMap, groupIdMap, roundIdMap, nameMap, keyIdMap, reverseKeyIdMap, idMap, lastSequence, maxChangeId, state.Options.CancellationToken);
+						Change[] activityChanges = CreateActivityChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, activities, folderIdMap, groupIdMap, roundIdMap, nameMap, keyIdMap, reverseKeyIdMap, idMap, lastSequence, maxChangeId, state.Options.CancellationToken);
 						// The first sequence is set only once, and only if no earlier change
 						// supplied one, while the last sequence and highest order move forward
 						// with every batch.
 						firstSequence = firstSequence ?? activityChanges.First().Id;
 						lastSequence = activityChanges.Last().Id;
-						maxChangeId = activityChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeRankOrder));
+						maxChangeId = activityChanges.Max(new Func<Change, int>(DelegateCache.Instance.ChangeEntityId));
 						EnumerableHelper.Each(activityChanges, changeHandler);
 					}
 					using (DisposableFactory.Create(StringTable.Get(7952), null))

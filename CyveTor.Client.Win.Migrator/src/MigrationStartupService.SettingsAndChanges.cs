@@ -39,7 +39,7 @@ internal partial class MigrationStartupService : IStartupService
             SettingsValidator.Validate(migrationInfo, dataTimestamp);
             // First throws if no row matches, so a non-empty settings list must hold a
             // tracking-rules row.
-            SettingsServerDto trackingRulesSettings = targetSettingsDtos.First(DelegateCache.Instance.SettingsServerFilterMatch);
+            SettingsServerDto trackingRulesSettings = targetSettingsDtos.First(DelegateCache.Instance.IsPrimary);
             // Except also drops duplicates and every row equal to the tracking-rules row, so the
             // rest holds distinct rows only.
             SettingsServerDto[] otherTargetSettingsDtos = targetSettingsDtos.Except(new[] { trackingRulesSettings }).ToArray();
@@ -55,46 +55,46 @@ internal partial class MigrationStartupService : IStartupService
     /// gives an empty array.
     /// </summary>
     private Change[] ReadChangeLogs(string tableName, ChangeLogSchema schema,
-        Dictionary<int, int> offsets, Dictionary<int, int> sourceToTargetChanges, Dictionary<int, string> sourceToTargetChangeTimezoneName,
-        Dictionary<string, int> targetToSourceTimezone, CancellationToken ct)
+        Dictionary<int, int> folderIdMap, Dictionary<int, int> groupIdMap, Dictionary<int, string> nameMap,
+        Dictionary<string, int> keyIdMap, CancellationToken ct)
     {
         var idFilter = new SourceIdFilter();
-        idFilter.idMap = offsets;
+        idFilter.idMap = folderIdMap;
         using (DisposableFactory.Create(StringTable.Get(7639), null))
         {
             if (tableName == ChangeLogSchemas.Document.TableName.ToString())
             {
                 var folderLookup = new FolderLookup();
-                string[] sourceDocumentFoldersWithTimezone = new[]
+                string[] folderKeys = new[]
                 {
                     DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites),
                     DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files),
                 };
                 // ToDictionary throws on a duplicate key, so two source folders with the same key
                 // stop the migration.
-                folderLookup.foldersById = sourceDatabaseReader.GetFolders(sourceDocumentFoldersWithTimezone, ct)
-                    .ToDictionary(DelegateCache.Instance.FolderOrder);
-                string[] missingFoldersWithTimezone = sourceDocumentFoldersWithTimezone
-                    .Where(folderLookup.AllFoldersNamed)
+                folderLookup.foldersById = sourceDatabaseReader.GetFolders(folderKeys, ct)
+                    .ToDictionary(DelegateCache.Instance.FolderId);
+                string[] missingFolders = folderKeys
+                    .Where(folderLookup.IsFolderMissing)
                     .Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash)
                     .ToArray();
                 // All missing folders are reported in one exception rather than failing on the
                 // first.
-                if (missingFoldersWithTimezone.Any())
+                if (missingFolders.Any())
                 {
-                    throw new InvalidOperationException(StringTable.Get(7604) + string.Join(StringTable.Get(7613), missingFoldersWithTimezone) + StringTable.Get(7584));
+                    throw new InvalidOperationException(StringTable.Get(7604) + string.Join(StringTable.Get(7613), missingFolders) + StringTable.Get(7584));
                 }
 
                 var result = new List<Change>();
                 RandomSequence idSequence = null;
-                // idSequence and hasSeed are passed by ref, so their state carries from one
+                // idSequence and lastEntityId are passed by ref, so their state carries from one
                 // folder's write to the next.
-                int hasSeed = 0;
+                int lastEntityId = 0;
                 // Folders are written in the order of the key array above, not the order they were
                 // read in.
-                foreach (SourceFolder folder in sourceDocumentFoldersWithTimezone.Select(folderLookup.FindFolder))
+                foreach (SourceFolder folder in folderKeys.Select(folderLookup.FindFolder))
                 {
-                    FolderChangeWriter.Write(tableName, folder.FolderId, idFilter.idMap, folderLookup.foldersById, result, ref idSequence, ref hasSeed);
+                    FolderChangeWriter.Write(tableName, folder.FolderId, idFilter.idMap, folderLookup.foldersById, result, ref idSequence, ref lastEntityId);
                 }
                 return result.ToArray();
             }
@@ -102,7 +102,7 @@ internal partial class MigrationStartupService : IStartupService
             if (tableName == ChangeLogSchemas.ComputerUsage.TableName.ToString())
             {
                 var groupFinder = new GroupFinder();
-                string[] sourceComputerUsageGroupWithTimezone = new[]
+                string[] groupKeys = new[]
                 {
                     ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Active),
                     ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Away),
@@ -110,24 +110,24 @@ internal partial class MigrationStartupService : IStartupService
                     ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.PowerOff),
                 };
                 // A duplicate group key makes ToDictionary throw.
-                groupFinder.GroupsById = sourceDatabaseReader.GetGroups(sourceComputerUsageGroupWithTimezone, ct)
-                    .ToDictionary(DelegateCache.Instance.GroupOrder);
-                string[] missingGroupsWithTimezone = sourceComputerUsageGroupWithTimezone
-                    .Where(groupFinder.AllGroupsNamed)
+                groupFinder.GroupsById = sourceDatabaseReader.GetGroups(groupKeys, ct)
+                    .ToDictionary(DelegateCache.Instance.GroupId);
+                string[] missingGroups = groupKeys
+                    .Where(groupFinder.IsGroupMissing)
                     .Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash)
                     .ToArray();
-                if (missingGroupsWithTimezone.Any())
+                if (missingGroups.Any())
                 {
-                    throw new InvalidOperationException(StringTable.Get(7596) + string.Join(StringTable.Get(7613), missingGroupsWithTimezone) + StringTable.Get(7584));
+                    throw new InvalidOperationException(StringTable.Get(7596) + string.Join(StringTable.Get(7613), missingGroups) + StringTable.Get(7584));
                 }
 
                 var result = new List<Change>();
                 RandomSequence idSequence = null;
-                int hasSeed = 0;
-                // Ids are deduplicated and kept only when the offsets map holds them.
-                int[] timezoneFolderIds = groupFinder.GroupsById.Values
-                    .Where(DelegateCache.Instance.GroupHasValue)
-                    .Select(DelegateCache.Instance.GroupSortOrder)
+                int lastEntityId = 0;
+                // Ids are deduplicated and kept only when the folder id map holds them.
+                int[] parentFolderIds = groupFinder.GroupsById.Values
+                    .Where(DelegateCache.Instance.HasParentGroup)
+                    .Select(DelegateCache.Instance.ParentGroupId)
                     .Distinct()
                     .Where(idFilter.HasId)
                     .ToArray();
@@ -135,17 +135,17 @@ internal partial class MigrationStartupService : IStartupService
                 Dictionary<int, SourceFolder> folderById = new Dictionary<int, SourceFolder>();
                 // When no id survives the filter, the folder read is skipped and folderById stays
                 // empty.
-                if (timezoneFolderIds.Any())
+                if (parentFolderIds.Any())
                 {
-                    folderById.AddRange(sourceDatabaseReader.GetFolders(timezoneFolderIds, ct).ToDictionary(DelegateCache.Instance.FolderSortOrder));
+                    folderById.AddRange(sourceDatabaseReader.GetFolders(parentFolderIds, ct).ToDictionary(DelegateCache.Instance.FolderId));
                 }
 
                 // Groups are matched in the order of the key array, sharing one id sequence and
-                // seed flag.
-                foreach (SourceGroup group in sourceComputerUsageGroupWithTimezone.Select(groupFinder.FirstGroupNamed))
+                // last entity id.
+                foreach (SourceGroup group in groupKeys.Select(groupFinder.FirstGroupNamed))
                 {
-                    ChangeMatcher.Match(tableName, schema, group.GroupId, idFilter.idMap, sourceToTargetChanges,
-                        sourceToTargetChangeTimezoneName, groupFinder.GroupsById, folderById, result, targetToSourceTimezone, ref idSequence, ref hasSeed);
+                    ChangeMatcher.Match(tableName, schema, group.GroupId, idFilter.idMap, groupIdMap,
+                        nameMap, groupFinder.GroupsById, folderById, result, keyIdMap, ref idSequence, ref lastEntityId);
                 }
                 return result.ToArray();
             }
@@ -155,22 +155,22 @@ internal partial class MigrationStartupService : IStartupService
     }
 
     /// <summary>
-    /// idSequence and hasSeed are value parameters, so updates made by the writer stay within this
-    /// call.
+    /// idSequence and lastEntityId are value parameters, so updates made by the writer stay within
+    /// this call.
     /// </summary>
-    private Change[] ReadFolderChanges(string tableName, int sourceId, Dictionary<int, int> sourceToTargetChanges,
-        RandomSequence idSequence, int hasSeed, CancellationToken ct)
+    private Change[] ReadFolderChanges(string tableName, int sourceTimelineId, Dictionary<int, int> folderIdMap,
+        RandomSequence idSequence, int lastEntityId, CancellationToken ct)
     {
         var idMapFilter = new IdMapFilter();
-        idMapFilter.IdMap = sourceToTargetChanges;
+        idMapFilter.IdMap = folderIdMap;
         using (DisposableFactory.Create(StringTable.Get(7572), null))
         {
             var folderIdFilter = new FolderIdFilter();
-            SourceFolder[] folders = sourceDatabaseReader.GetFolders(sourceId, ct).ToArray();
+            SourceFolder[] folders = sourceDatabaseReader.GetFolders(sourceTimelineId, ct).ToArray();
             folderIdFilter.FolderIds = folders
-                .Select(DelegateCache.Instance.FolderRankOrder)
+                .Select(DelegateCache.Instance.FolderId)
                 .Distinct()
-                .Where(idMapFilter.HasMappedId)
+                .Where(idMapFilter.IsUnmapped)
                 .ToArray();
             // Only folders not yet in the change map are written; without any, no changes are
             // written.
@@ -183,8 +183,8 @@ internal partial class MigrationStartupService : IStartupService
             foreach (SourceFolder folder in folders)
             {
                 FolderChangeWriter.Write(tableName, folder.FolderId, idMapFilter.IdMap,
-                    folders.Where(folderIdFilter.MatchesFolder).ToDictionary(DelegateCache.Instance.FolderWeightOrder),
-                    result, ref idSequence, ref hasSeed);
+                    folders.Where(folderIdFilter.MatchesFolder).ToDictionary(DelegateCache.Instance.FolderId),
+                    result, ref idSequence, ref lastEntityId);
             }
             return result.ToArray();
         }

@@ -70,24 +70,24 @@ internal partial class MigrationStartupService : IStartupService
             ?? new ChangeLogSchema(schemaName, schemaName);
     }
 
-    private Change[] CreateInitialChanges(string schemaName, string timelineKey, Dictionary<int, int> timelineIdMap, Dictionary<int, int> groupIdMap,
+    private Change[] CreateInitialChanges(string schemaName, string timelineKey, Dictionary<int, int> folderIdMap, Dictionary<int, int> groupIdMap,
         Dictionary<int, string> nameMap, Dictionary<string, int> keyIdMap, CancellationToken cancellationToken)
     {
         var schema = GetSchema(schemaName);
-        return ReadChangeLogs(schema.TableName, schema, timelineIdMap, groupIdMap, nameMap, keyIdMap, cancellationToken);
+        return ReadChangeLogs(schema.TableName, schema, folderIdMap, groupIdMap, nameMap, keyIdMap, cancellationToken);
     }
 
-    private Change[] CreateSecondaryChanges(string schemaName, int sourceTimelineId, Dictionary<int, int> timelineIdMap, RandomSequence lastSequence,
+    private Change[] CreateSecondaryChanges(string schemaName, int sourceTimelineId, Dictionary<int, int> folderIdMap, RandomSequence lastSequence,
         int maxChangeId, CancellationToken cancellationToken)
     {
-        return ReadFolderChanges(GetSchema(schemaName).TableName, sourceTimelineId, timelineIdMap, lastSequence, maxChangeId, cancellationToken);
+        return ReadFolderChanges(GetSchema(schemaName).TableName, sourceTimelineId, folderIdMap, lastSequence, maxChangeId, cancellationToken);
     }
 
     /// <summary>
     /// One change per activity, each a new entity that refers to its group's entity when the
     /// group was migrated with the timeline; idMap gives each activity's old group.
     /// </summary>
-    private Change[] CreateActivityChanges(string schemaName, string timelineKey, SourceActivity[] activities, Dictionary<int, int> timelineIdMap,
+    private Change[] CreateActivityChanges(string schemaName, string timelineKey, SourceActivity[] activities, Dictionary<int, int> folderIdMap,
         Dictionary<int, int> groupIdMap, Dictionary<int, int> roundIdMap, Dictionary<int, string> nameMap, Dictionary<string, int> keyIdMap,
         Dictionary<string, int> reverseKeyIdMap, Dictionary<int, int> idMap, RandomSequence lastSequence, int maxChangeId, CancellationToken cancellationToken)
     {
@@ -210,17 +210,12 @@ internal partial class MigrationStartupService : IStartupService
     {
         public static readonly DelegateCache Instance = new DelegateCache();
 
-        internal int ChangeOrder(Change change) => change.EntityId;
-        internal int ChangeSortOrder(Change change) => change.EntityId;
-        internal int ChangeRankOrder(Change change) => change.EntityId;
-        internal int FolderOrder(SourceFolder folder) => folder.FolderId;
-        internal int FolderSortOrder(SourceFolder folder) => folder.FolderId;
-        internal int FolderRankOrder(SourceFolder folder) => folder.FolderId;
-        internal int FolderWeightOrder(SourceFolder folder) => folder.FolderId;
-        internal int GroupOrder(SourceGroup group) => group.GroupId;
-        internal int GroupSortOrder(SourceGroup group) => group.ParentGroupId;
-        internal bool GroupHasValue(SourceGroup group) => group.ParentGroupId != 0;
-        internal bool SettingsServerFilterMatch(CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server.SettingsServerDto server) => server.IsPrimary;
+        internal int ChangeEntityId(Change change) => change.EntityId;
+        internal int FolderId(SourceFolder folder) => folder.FolderId;
+        internal int GroupId(SourceGroup group) => group.GroupId;
+        internal int ParentGroupId(SourceGroup group) => group.ParentGroupId;
+        internal bool HasParentGroup(SourceGroup group) => group.ParentGroupId != 0;
+        internal bool IsPrimary(CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server.SettingsServerDto server) => server.IsPrimary;
     }
 
     internal sealed class FolderLookup
@@ -230,7 +225,7 @@ internal partial class MigrationStartupService : IStartupService
         /// <summary>
         /// True when no folder carries the key, so the key is reported as missing.
         /// </summary>
-        internal bool AllFoldersNamed(string key)
+        internal bool IsFolderMissing(string key)
         {
             return !foldersById.Values.Any(folder => folder.FolderKey == key);
         }
