@@ -43,18 +43,12 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 
         public ApplicationConfigurator WithInstance(object instance)
         {
-            var configurator = this;
-            object index = instance;
-            var serviceTypes = new Type[1] { instance.GetType() };
-            return configurator.WithInstance(index, serviceTypes);
+            return this.WithInstance(instance, new[] { instance.GetType() });
         }
 
         public ApplicationConfigurator WithInstance<TService>(object instance)
         {
-            var configurator = this;
-            object index = instance;
-            var serviceTypes = new Type[1] { typeof(TService) };
-            return configurator.WithInstance(index, serviceTypes);
+            return this.WithInstance(instance, new[] { typeof(TService) });
         }
 
         /// <summary>

@@ -57,8 +57,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                 var changeLogs = await _documentDb.GetAsync<ChangeLogDto>(transaction, DocumentQuery.All.Where(changeLogKey), cancellationToken).ConfigureAwait(false);
                 // Throws if more than one change log matches the key; returns null when none
                 // matches.
-                var changeLog = changeLogs.SingleOrDefault();
-                return (SqlChangeLog)changeLog;
+                return (SqlChangeLog)changeLogs.SingleOrDefault();
             }
         }
 
@@ -69,8 +68,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         {
             using (SqlTrace.Method())
             {
-                var result = (ChangeLogDto)await _documentDb.UpdateAsync(transaction, (ChangeLogDto)changeLog, cancellationToken).ConfigureAwait(false);
-                return (SqlChangeLog)result;
+                return (SqlChangeLog)await _documentDb.UpdateAsync(transaction, (ChangeLogDto)changeLog, cancellationToken).ConfigureAwait(false);
             }
         }
 
