@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Finkit.ManicTime.Shared;
 using Finkit.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using Shared.Logging;
 
 internal partial class MigrationStartupService : IStartupService
 {
@@ -11,7 +12,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (DisposableFactory.Create(StringTable.Get(8076), null))
 		{
-			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7807)));
+			Log.WriteLine(LogLevels.Info, StringTable.Get(7807));
 
 			var recentSearches = TargetConverter.Convert(sourceDatabaseReader.GetRecentSearches(token), migration);
 
@@ -28,7 +29,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (DisposableFactory.Create(StringTable.Get(7772), null))
 		{
-			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7731)));
+			Log.WriteLine(LogLevels.Info, StringTable.Get(7731));
 
 			var quickBooksSettings = TargetConverter.Convert(sourceDatabaseReader.GetQuickBooksExportSettings(token));
 
@@ -43,7 +44,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (DisposableFactory.Create(StringTable.Get(7700), null))
 		{
-			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7681)));
+			Log.WriteLine(LogLevels.Info, StringTable.Get(7681));
 
 			var settings = new DynamicSettings();
 
@@ -62,7 +63,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (DisposableFactory.Create(StringTable.Get(7927), null))
 		{
-			ErrorLogger.Log(MessageFactory.Create(StringTable.Get(7910)));
+			Log.WriteLine(LogLevels.Info, StringTable.Get(7910));
 
 			var tagIdMap = new Dictionary<int, int>();
 			var instanceDocuments = TargetConverter.GetTagSourceInstances(sourceDatabaseReader, migrationInfo, token);

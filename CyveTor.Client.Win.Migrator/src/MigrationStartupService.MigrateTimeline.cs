@@ -1,6 +1,7 @@
 using Finkit.ManicTime.Shared.Helpers;
 using Finkit.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using Shared.Logging;
 using Shared.Storage;
 using Shared.Storage.Databases;
 using Shared.Storage.Databases.Sql.Timelines;
@@ -27,7 +28,7 @@ internal partial class MigrationStartupService : IStartupService
 		{
 			MigrationState state = new MigrationState();
 			state.Options = options;
-			ErrorLogger.Log(StringTable.Get(8011) + " " + state.Options.Timeline.TimelineKey);
+			Log.WriteLine(LogLevels.Info, StringTable.Get(8011) + " " + state.Options.Timeline.TimelineKey);
 			// An empty timeline returns null, before any change log is loaded or progress scope is
 			// created.
 			if (activityCount == 0)

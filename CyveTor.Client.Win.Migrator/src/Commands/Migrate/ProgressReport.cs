@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Shared.Logging;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 {
@@ -38,7 +39,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
             if (_progress != progress)
             {
                 _progress = progress;
-                ErrorLogger.Log(progress.ToString());
+                Log.WriteLine(LogLevels.Info, progress.ToString());
             }
         }
 
