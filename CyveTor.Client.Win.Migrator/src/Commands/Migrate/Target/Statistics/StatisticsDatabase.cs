@@ -18,10 +18,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics
                 .HasName("StatisticsGroups")
                 .HasKey(b => b.StatisticsGroupId, false)
                 .KeyToString(b => b.StatisticsGroupId.ToString(),
-                    b => int.Parse(b).ToString())
+                    key => int.Parse(key).ToString())
                 .HasMetadata(b => b.UpdatedUtcTime, false)
                 .HasMetadata(b => b.Timestamp)
-                .BindMetadata((a, b) => a.SetMetadata(int.Parse(b.Key), b.Timestamp, b.UpdatedUtcTime)));
+                .BindMetadata((group, metadata) => group.SetMetadata(int.Parse(metadata.Key), metadata.Timestamp, metadata.UpdatedUtcTime)));
         }
 
         public async Task<StatisticsGroupDto> SaveAsync(StatisticsGroupDto statisticsGroup, CancellationToken cancellationToken)

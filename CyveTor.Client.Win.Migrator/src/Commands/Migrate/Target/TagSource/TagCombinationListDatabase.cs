@@ -23,16 +23,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
                 DocumentConfiguration.Create<TagCombinationListDto>()
                                      .AutoGenerateIdConvention("TagCombinationList")
                                      .IdConvention(
-                                         obj => obj.TagCombinationListId,
-                                         (obj, id) => obj.TagCombinationListId = id)
-                                     .TimestampConvention(obj => obj.Timestamp)
+                                         list => list.TagCombinationListId,
+                                         (list, id) => list.TagCombinationListId = id)
+                                     .TimestampConvention(list => list.Timestamp)
                                      .TimestampUpdateConvention(
-                                         (obj, timestamp) =>
+                                         (list, timestamp) =>
                                              {
                                                  // Millisecond precision with a 24-hour clock, so
                                                  // timestamps compare correctly as strings.
-                                                 obj.Timestamp = timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff");
-                                                 return obj;
+                                                 list.Timestamp = timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                                                 return list;
                                              }));
         }
 
