@@ -33,7 +33,7 @@ internal partial class MigrationStartupService : IStartupService
 
   private async Task CopyStatisticsAsync(CancellationToken cancellationToken)
   {
-    using (TimeMeasurement TimeMeasurement = Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
+    using (Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
     {
       Log.WriteLine(LogLevels.Info, "Copy statistics");
 
@@ -50,7 +50,7 @@ internal partial class MigrationStartupService : IStartupService
 
   private async Task CopyTimesheetsAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
   {
-    using (TimeMeasurement TimeMeasurement = Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
+    using (Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
     {
       Log.WriteLine(LogLevels.Info, "Copy timesheets");
 
@@ -67,7 +67,7 @@ internal partial class MigrationStartupService : IStartupService
 
   private async Task CopyActiveTagAsync(CancellationToken cancellationToken)
   {
-    using (TimeMeasurement TimeMeasurement = Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
+    using (Log.TimeMeasurement(MethodBase.GetCurrentMethod()))
     {
       Log.WriteLine(LogLevels.Info, "Copy last active tag");
 
