@@ -89,7 +89,7 @@ internal partial class MigrationStartupService : IStartupService
         public Dictionary<int, int> ProcessedIds;
         public Dictionary<int, SourceFolder> FoldersById;
 
-        internal bool HasLinkedId(int id)
+        internal bool LacksLinkedId(int id)
         {
             return !LinkedIds.ContainsKey(id);
         }
@@ -99,12 +99,12 @@ internal partial class MigrationStartupService : IStartupService
             GroupListsById.Add(groupList.GroupListId, groupList);
         }
 
-        internal bool HasGroupList(int id)
+        internal bool LacksGroupList(int id)
         {
             return !GroupListsById.ContainsKey(id);
         }
 
-        internal bool HasSourceId(int id)
+        internal bool LacksSourceId(int id)
         {
             return !SourceIds.ContainsKey(id);
         }
@@ -114,12 +114,12 @@ internal partial class MigrationStartupService : IStartupService
             GroupsById.Add(group.GroupId, group);
         }
 
-        internal bool HasGroup(int id)
+        internal bool LacksGroup(int id)
         {
             return !GroupsById.ContainsKey(id);
         }
 
-        internal bool HasProcessedId(int id)
+        internal bool LacksProcessedId(int id)
         {
             return !ProcessedIds.ContainsKey(id);
         }
@@ -129,7 +129,7 @@ internal partial class MigrationStartupService : IStartupService
             FoldersById.Add(folder.FolderId, folder);
         }
 
-        internal bool HasFolder(int id)
+        internal bool LacksFolder(int id)
         {
             return !FoldersById.ContainsKey(id);
         }
