@@ -14,8 +14,6 @@ internal class Launcher
 
     private static int Main(string[] args)
     {
-        int result;
-
         #region Handle ctrl+c gracefully
 
         var cancellationTokenSource = new CancellationTokenSource();
@@ -58,7 +56,7 @@ internal class Launcher
         #endregion
 
         // Blocking on Result keeps Main synchronous; Run reports a failure as exit code 1.
-        result = Run(args, cancellationTokenSource.Token).Result;
+        var result = Run(args, cancellationTokenSource.Token).Result;
 
         // The exit message is only written when mustExit is set, after uptime is initialized from
         // the stopwatch started at type load.
