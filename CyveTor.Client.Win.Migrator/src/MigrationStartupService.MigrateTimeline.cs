@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 
 internal partial class MigrationStartupService : IStartupService
 {
-	private async Task<Tuple<ChangeLog, EntityKeyItem[]>> MigrateTimelineAsync(Timeline timeline, IDatabaseTransaction transaction, CancellationToken cancellationToken, int activityCount, int chunkSize, SourceTimeline sourceTimeline, Dictionary<int, int> idMap)
+	private async Task<Tuple<ChangeLog, EntityKeyItem[]>> MigrateTimelineAsync(Timeline timeline, IDatabaseTransaction transaction, CancellationToken cancellationToken, int activityCount, int chunkSize, SourceTimeline sourceTimeline, Dictionary<int, int> activityGroupIds)
 	{
 		MigrationOptions options = new MigrationOptions();
 		options.Transaction = transaction;
@@ -92,7 +92,7 @@ internal partial class MigrationStartupService : IStartupService
 					readStep = null;
 					using (DisposableFactory.Create(StringTable.Get(7970), null))
 					{
-						Change[] activityChanges = CreateActivityChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, activities, folderIdMap, groupIdMap, roundIdMap, nameMap, keyIdMap, reverseKeyIdMap, idMap, lastSequence, maxChangeId, state.Options.CancellationToken);
+						Change[] activityChanges = CreateActivityChanges(sourceTimeline.SchemaName, state.Options.Timeline.TimelineKey, activities, folderIdMap, groupIdMap, roundIdMap, nameMap, keyIdMap, reverseKeyIdMap, activityGroupIds, lastSequence, maxChangeId, state.Options.CancellationToken);
 						// The first sequence is set only once, and only if no earlier change
 						// supplied one, while the last sequence and highest order move forward
 						// with every batch.

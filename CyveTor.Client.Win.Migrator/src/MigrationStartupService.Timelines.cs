@@ -85,11 +85,11 @@ internal partial class MigrationStartupService : IStartupService
 
     /// <summary>
     /// One change per activity, each a new entity that refers to its group's entity when the
-    /// group was migrated with the timeline; idMap gives each activity's old group.
+    /// group was migrated with the timeline; activityGroupIds gives each activity's old group.
     /// </summary>
     private Change[] CreateActivityChanges(string schemaName, string timelineKey, SourceActivity[] activities, Dictionary<int, int> folderIdMap,
         Dictionary<int, int> groupIdMap, Dictionary<int, int> roundIdMap, Dictionary<int, string> nameMap, Dictionary<string, int> keyIdMap,
-        Dictionary<string, int> reverseKeyIdMap, Dictionary<int, int> idMap, RandomSequence lastSequence, int maxChangeId, CancellationToken cancellationToken)
+        Dictionary<string, int> reverseKeyIdMap, Dictionary<int, int> activityGroupIds, RandomSequence lastSequence, int maxChangeId, CancellationToken cancellationToken)
     {
         var changes = new List<Change>();
         var tableName = GetSchema(schemaName).TableName;
@@ -97,7 +97,7 @@ internal partial class MigrationStartupService : IStartupService
         {
             cancellationToken.ThrowIfCancellationRequested();
             int sourceGroupId, groupEntityId;
-            var groupId = idMap.TryGetValue(activity.ActivityId, out sourceGroupId) && groupIdMap.TryGetValue(sourceGroupId, out groupEntityId) ? groupEntityId : (int?)null;
+            var groupId = activityGroupIds.TryGetValue(activity.ActivityId, out sourceGroupId) && groupIdMap.TryGetValue(sourceGroupId, out groupEntityId) ? groupEntityId : (int?)null;
             lastSequence = ChangeContent.NextSequence(lastSequence);
             ++maxChangeId;
             changes.Add(new Change(lastSequence, maxChangeId, ChangeContent.Create(new
