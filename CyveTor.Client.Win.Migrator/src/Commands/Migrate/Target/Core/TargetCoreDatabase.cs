@@ -137,7 +137,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 
         public Task CreateChangeRowAsync(
             IDatabaseTransaction transaction, 
-            string changeLogkey, 
+            string changeLogKey, 
             int lastSequence, 
             int contentId, 
             CancellationToken cancellationToken)
@@ -149,7 +149,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                 // SyncPending. Only the values go in as parameters, because the table name comes
                 // from the change log key.
                 var query = $@"
-                    INSERT INTO {SqlTimelineDatabase.GetChangeTableName(changeLogkey)}
+                    INSERT INTO {SqlTimelineDatabase.GetChangeTableName(changeLogKey)}
                     VALUES (@lastSequence, @contentId, 0, {(int)ChangeState.SyncPending})
                 ";
 
@@ -174,7 +174,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             // ever rises: with value 10 and a stored 7 it becomes 10, while a stored 12 is left
             // alone. When no row has this name, the comparison with NULL is never true and nothing
             // is updated.
-            const string updatesequenceQuery = @"
+            const string updateSequenceQuery = @"
 		            UPDATE Sequence
 		            SET
 			            LastSequence = @value
@@ -186,7 +186,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             const string insertSequenceQuery = @"
                     INSERT OR IGNORE INTO Sequence SELECT @name, @value WHERE @value > 0";
 
-            var updatedRows = await transaction.ExecuteQueryAsync(updatesequenceQuery, new[]
+            var updatedRows = await transaction.ExecuteQueryAsync(updateSequenceQuery, new[]
             {
                 DbQueryParameter.Create("@name", name),
                 DbQueryParameter.Create("@value", value)
