@@ -85,7 +85,7 @@ internal partial class MigrationStartupService : IStartupService
         // reader below.
         sqlDatabase = SqlDatabaseFactory.GetDatabase(
             databaseProvider,
-            ConnectionStringFactory2.Create(
+            ConnectionStringFactory.Create(
                 globalAppSettings.GetSnapshot().Get<string>(GlobalSettingsNames.DatabasePath),
                 ConfigurationMapper.GetIsDatabaseRepair(migrateConfig)));
         // The source reader uses the input path resolved from the configuration, which can differ

@@ -42,7 +42,7 @@ namespace TimelineStorage
 
 			using (var provider = new SqliteSqlDatabaseProvider())
 			{
-				provider.GetDatabase(ConnectionStringFactory2.Create(path, false));
+				provider.GetDatabase(ConnectionStringFactory.Create(path, false));
 
 				var builder = new ContainerBuilder();
 				builder.RegisterInstance(settings);

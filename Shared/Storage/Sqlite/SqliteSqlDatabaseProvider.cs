@@ -22,8 +22,8 @@ namespace Shared.Storage.Sqlite
 		public SqliteDatabase GetDatabase(string connectionString)
 		{
 			var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
-			var path = Path.GetFullPath((string)builder[ConnectionStringFactory2.DataSourceKey]);
-			var repair = builder.ContainsKey(ConnectionStringFactory2.RepairKey) && Convert.ToBoolean(builder[ConnectionStringFactory2.RepairKey]);
+			var path = Path.GetFullPath((string)builder[ConnectionStringFactory.DataSourceKey]);
+			var repair = builder.ContainsKey(ConnectionStringFactory.RepairKey) && Convert.ToBoolean(builder[ConnectionStringFactory.RepairKey]);
 
 			lock (_databases)
 			{

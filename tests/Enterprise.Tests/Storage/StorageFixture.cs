@@ -27,7 +27,7 @@ namespace Enterprise.Tests.Storage
 		{
 			Provider?.Dispose();
 			Provider = new SqliteSqlDatabaseProvider();
-			Database = Provider.GetDatabase(ConnectionStringFactory2.Create(_path, false));
+			Database = Provider.GetDatabase(ConnectionStringFactory.Create(_path, false));
 			DocumentDb = new SqliteDocumentDatabaseProvider(Provider).CreateDatabase(new SqliteSequence(Provider));
 		}
 

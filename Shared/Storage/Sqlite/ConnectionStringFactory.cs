@@ -2,7 +2,7 @@ using System.Data.Common;
 
 namespace Shared.Storage.Sqlite
 {
-	public static class ConnectionStringFactory2
+	public static class ConnectionStringFactory
 	{
 		internal const string DataSourceKey = "Data Source";
 		internal const string RepairKey = "Repair";
